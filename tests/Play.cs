@@ -1,0 +1,64 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Amf;
+using UnityEngine;
+using Xunit;
+
+// The engine is one static world: the tests take turns in it.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Runs the game's code as the player does: a fresh world, then frames until something happens.
+static class Play
+{
+	static Play()
+	{
+		string data = Path.Combine(Path.GetTempPath(), "solitaire-tests-" + Environment.ProcessId);
+		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
+	}
+
+	public static void Fresh()
+	{
+		Engine.Reset();
+		Directory.Delete(Application.persistentDataPath, true);
+		Engine.Reset();
+	}
+
+	public static void Until(Func<bool> done, float seconds = 10f)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < seconds, "timed out");
+			Engine.Step(1f / 30f);
+		}
+	}
+
+	// An AMF answer as the game's server writes it: one body holding the content.
+	public static byte[] Answer(object content)
+	{
+		MemoryStream stream = new MemoryStream();
+		AmfWriter writer = new AmfWriter(stream);
+		writer.WriteInt16(3);
+		writer.WriteInt16(0);
+		writer.WriteInt16(1);
+		writer.Write(new AmfBody { Target = "/1/onResult", Response = "null", Content = content });
+		return stream.ToArray();
+	}
+
+	public static Amf3Object Object(params object[] pairs)
+	{
+		Amf3Object o = new Amf3Object();
+		for (int i = 0; i < pairs.Length; i += 2)
+			o[(string)pairs[i]] = pairs[i + 1];
+		return o;
+	}
+
+	public static Amf3Array Array(params object[] items)
+	{
+		Amf3Array a = new Amf3Array();
+		foreach (object item in items)
+			a.DenseArray.Add(item);
+		return a;
+	}
+}
