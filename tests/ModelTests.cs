@@ -92,8 +92,8 @@ public class ModelTests
 		Assert.Equal(new List<int> { 1, 2 }, covered.childs_ids);
 		Assert.Equal(2, covered.depth);
 		Assert.Equal(15f, covered.rot);
-		Assert.Equal(400f + 2f + AppConfig.Instance.card_width / 2f - 400f, covered.iks);
-		Assert.Equal(-100f + 80f - AppConfig.Instance.card_height / 2f + 200f, covered.igrek);
+		Assert.Equal((400f + 2f + AppConfig.Instance.card_width / 2f - 400f) * AppConfig.Instance.dialogsMulty, covered.iks);
+		Assert.Equal((-100f + 80f - AppConfig.Instance.card_height / 2f + 200f) * AppConfig.Instance.dialogsMulty, covered.igrek);
 		Assert.True(level.cards[1].wild_card);
 		Assert.Empty(level.cards[1].childs_ids);
 	}

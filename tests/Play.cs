@@ -11,10 +11,15 @@ using Xunit;
 // Runs the game's code as the player does: a fresh world, then frames until something happens.
 static class Play
 {
+	// The game server's stand-in, on a free loopback port, for the whole run; the game finds it through its setting.
+	public static readonly GameServer Server = new GameServer(0);
+
 	static Play()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "solitaire-tests-" + Environment.ProcessId);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
+		Server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
 	}
 
 	public static void Fresh()

@@ -120,7 +120,7 @@ namespace UnityEngine
 				if (destroyed || !_activeSelf)
 					return false;
 				Transform p = transform.parent;
-				return p == null || p.gameObject.activeInHierarchy;
+				return (object)p == null || p.gameObject.activeInHierarchy;
 			}
 		}
 
@@ -286,13 +286,13 @@ namespace UnityEngine
 			get { return _parent; }
 			set
 			{
-				if (_parent == value)
+				if (ReferenceEquals(_parent, value))
 					return;
 				bool was = gameObject.activeInHierarchy;
-				if (_parent != null)
+				if ((object)_parent != null)
 					_parent.children.Remove(this);
 				_parent = value;
-				if (value != null)
+				if ((object)value != null)
 					value.children.Add(this);
 				if (was != gameObject.activeInHierarchy)
 					Engine.ActiveChanged(gameObject, !was);
@@ -304,7 +304,7 @@ namespace UnityEngine
 			get
 			{
 				Transform t = this;
-				while (t._parent != null)
+				while ((object)t._parent != null)
 					t = t._parent;
 				return t;
 			}

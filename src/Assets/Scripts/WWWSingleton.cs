@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 public delegate void EventHandlerWWWTexture(Texture2D texture);
+public delegate void EventHandlerWWWBytes(byte[] bytes);
 
 public class WWWSingleton : MonoBehaviour
 {
@@ -21,6 +22,24 @@ public class WWWSingleton : MonoBehaviour
 	}
 
 	// -------------------------------------------------------------------------
+	// the downloaded bytes go to the callback; a failed download is only logged
+	public void RunRequestGetBytes(string url, EventHandlerWWWBytes callback)
+	{
+		StartCoroutine(GetBytes(url, callback));
+	}
+
+	private IEnumerator GetBytes(string url, EventHandlerWWWBytes callback)
+	{
+		WWW www = new WWW(url);
+		yield return www;
+		if (www.error == null)
+			callback(www.bytes);
+		else
+			Debug.LogWarning("[WWWSingleton] " + url + ": " + www.error);
+	}
+
+	// -------------------------------------------------------------------------
+	// the downloaded image as a texture, or null when the download failed
 	public void RunRequestGetTexture(string url, EventHandlerWWWTexture callback)
 	{
 		StartCoroutine(GetTexture(url, callback));
