@@ -29,6 +29,24 @@ static class Play
 		Engine.Reset();
 	}
 
+	// The game's first scene, for a device of its own (so its own player on the server), signed out of Facebook.
+	public static void Start(string device)
+	{
+		Fresh();
+		Environment.SetEnvironmentVariable("DEVICE_ID", device);
+		FacebookAndroid.logout();
+		TextUtil.Instance.lang = new System.Collections.Generic.Dictionary<string, string>();
+		Scenes.Register();
+		Engine.LoadScene("Start");
+		Engine.Step(0.1f);
+		Engine.Step(0.1f);
+	}
+
+	public static void Click(string name)
+	{
+		Assert.True(View.Click(name), "no " + name + " to click");
+	}
+
 	public static void Until(Func<bool> done, float seconds = 10f)
 	{
 		Stopwatch clock = Stopwatch.StartNew();

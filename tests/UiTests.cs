@@ -13,6 +13,29 @@ public class UiTests
 	}
 
 	[Fact]
+	public void AButtonIsClickedOrHeld()
+	{
+		Play.Fresh();
+		GameObject ui = Make.Root("ui");
+		ClickSender button = Make.Sender(ui, "buy");
+		button.id_int = 3;
+		button.click_sender_event.id = "extra_cards";
+		Make.Wake(ui);
+		Engine.Step(0.1f);
+		List<string> heard = new List<string>();
+		button.MouseClick += cse => heard.Add("click " + cse.id + " " + cse.id_int + " " + cse.clicked_game_object.name);
+		button.MouseHold += cse => heard.Add("hold " + cse.id);
+
+		UICamera.Click(button.gameObject);
+		UICamera.Press(button.gameObject, true);
+		for (int i = 0; i < 25; i++)
+			Engine.Step(1f / 30f);
+		UICamera.Press(button.gameObject, false);
+
+		Assert.Equal(new[] { "click extra_cards 3 buy", "hold extra_cards" }, heard);
+	}
+
+	[Fact]
 	public void ATooltipShowsItsTextsAndItsCurrency()
 	{
 		Play.Fresh();

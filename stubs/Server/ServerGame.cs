@@ -121,7 +121,8 @@ public class ServerGame
 		}
 	}
 
-	Player Guest(string device)
+	// the guest of a device (tests reach a guest's record through it)
+	public Player Guest(string device)
 	{
 		string id;
 		if (!devices.TryGetValue(device, out id))

@@ -48,7 +48,7 @@ namespace UnityEngine
 		}
 
 		public static int frameCount { get; private set; }
-		public static bool quitRequested { get; internal set; }
+		public static bool quitRequested { get; set; }
 
 		// The Player registers a builder for each scene that Application.LoadLevel may name.
 		public static void RegisterScene(string name, Action builder) { scenes[name] = builder; }
@@ -337,7 +337,7 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					bool stub = t.Assembly == typeof(Engine).Assembly;
-					if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || (t == typeof(MonoBehaviour)))
+					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || (t == typeof(MonoBehaviour)))
 						continue;
 					if (!stub && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
 						continue;

@@ -38,8 +38,10 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null)
-				go.transform.root.gameObject.keepOnLoad = true;
+			if (go != null && go.transform.parent != null)
+				Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects: " + go.name);
+			else if (go != null)
+				go.keepOnLoad = true;
 		}
 
 		public static Object[] FindSceneObjectsOfType(Type type)

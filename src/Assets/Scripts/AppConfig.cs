@@ -153,8 +153,11 @@ public class AppConfig : MonoBehaviour
 	public bool timeConsoleEnabled;
 	public float stoppedMusic;
 
-	// set by the scenes
+	// the sounds, and what the scenes set
 	public AudioClip[] clips = new AudioClip[0];
+	public Login loginManager;
+	public PopUpsControllerBase popupsController;
+	public GiftsButtonManager giftsButton;
 
 	private static AppConfig _instance;
 

@@ -781,7 +781,7 @@ public class PreLevelPuzzle : MonoBehaviour
 		}		
 	}
 	
-	public void Play(ClickSenderEvent cse)
+	public void Play(ClickSenderEvent cse=null)
 	{
 		StartCoroutine(PlayDo(cse));
 	}

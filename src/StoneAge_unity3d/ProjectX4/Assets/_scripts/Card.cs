@@ -581,7 +581,7 @@ public class Card : MonoBehaviour
 	#endregion
 	
 	#region fade away
-	public void FadeAway(float delay)
+	public void FadeAway(float delay=0f)
 	{
 		if(_card_face_cs==null)
 		{
@@ -841,7 +841,7 @@ public class Card : MonoBehaviour
 	#endregion
 	
 	#region card disap
-	public void CardDisap(bool moveToTable, int score=0, bool jo=false)
+	public void CardDisap(bool moveToTable=false, int score=0, bool jo=false)
 	{
 		if(!killed)
 		{

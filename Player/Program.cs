@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+// The start: the Unity player's part. It registers the scenes' builders, builds "Start", then runs the frame loop in
+// real time and takes typed commands: click NAME, wait SECONDS, show, quit (end of input quits too).
+public static class Program
+{
+	const float Frame = 1f / 30f;
+
+	public static void Main()
+	{
+		Scenes.Register();
+		Engine.LoadScene("Start");
+		Thread input = new Thread(ReadInput) { IsBackground = true };
+		input.Start();
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!Engine.quitRequested)
+		{
+			string command;
+			lock (commands)
+				command = commands.Count > 0 && waitUntil <= Time.time ? commands.Dequeue() : null;
+			if (command != null)
+				Run(command);
+			Engine.Step(Frame);
+			int ahead = (int)(Time.time * 1000 - clock.ElapsedMilliseconds);
+			if (ahead > 0)
+				Thread.Sleep(ahead);
+		}
+	}
+
+	static Queue<string> commands = new Queue<string>();
+	static float waitUntil;
+
+	static void ReadInput()
+	{
+		string line;
+		while ((line = System.Console.ReadLine()) != null)
+			lock (commands)
+				commands.Enqueue(line.Trim());
+		lock (commands)
+			commands.Enqueue("quit");
+	}
+
+	static void Run(string command)
+	{
+		string[] parts = command.Split(new[] { ' ' }, 2);
+		string argument = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+		switch (parts[0])
+		{
+			case "click":
+				System.Console.WriteLine("> click " + argument + (View.Click(argument) ? string.Empty : ": no such object to click"));
+				break;
+			case "wait":
+				waitUntil = Time.time + float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture);
+				break;
+			case "show":
+				System.Console.WriteLine(View.Show());
+				break;
+			case "quit":
+				Engine.quitRequested = true;
+				break;
+			case "":
+				break;
+			default:
+				System.Console.WriteLine("> commands: click NAME, wait SECONDS, show, quit");
+				break;
+		}
+	}
+}

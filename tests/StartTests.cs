@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	static bool Shows(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go != null;
+	}
+
+	[Fact]
+	public void AFirstRunShowsTheRegisterBox()
+	{
+		Play.Start("first-run");
+		Assert.True(Shows("register"));
+		Assert.Contains("Play on Facebook", View.Show());
+		Assert.Contains("clickable: Play on Facebook, Play as Guest", View.Show());
+	}
+
+	[Fact]
+	public void AGuestIsInitialisedAndReachesTheMap()
+	{
+		Play.Start("guest-device");
+		Play.Click("Play as Guest");
+		Play.Until(() => Application.loadedLevelName == "MapScene");
+
+		Assert.Equal("guest", AppModel.Instance.user_type);
+		Assert.Equal(Play.Server.Game.Guest("guest-device").Id, PlayerModel.Instance.mobi_id);
+		Assert.Equal("Play", TextUtil.Instance.GetText("btn_play"));
+		Assert.True(AppModel.Instance.items_library.ContainsKey(AppConfig.BOOST_WIZARD));
+		Assert.True(AppConfig.Instance.POINTS_UNIT > 0);
+		Assert.True(AppConfig.Instance.TUTORIALS.Count > 0);
+		Assert.Equal(33, AppModel.Instance.levels_library.Count);
+		Assert.Equal(11, AppModel.Instance.areas_library[0].levels_library.Count);
+		Assert.True(PlayerModel.Instance.player.hi_scores.Count > 0);
+		Assert.Equal(PlayerModel.Instance.player.life_slots, PlayerModel.Instance.player.lives);
+		Assert.Contains(PlayerModel.Instance.player.user_id, PlayerModel.Instance.friends.Keys);
+	}
+
+	[Fact]
+	public void ANewPlayerGoesToTheFirstLevelAfterALifeIsTaken()
+	{
+		Play.Start("new-device");
+		ServerGame.Player onServer = Play.Server.Game.Guest("new-device");
+		onServer.Scores.Clear();
+		Play.Click("Play as Guest");
+		Play.Until(() => Application.loadedLevelName == "LevelScene");
+
+		Assert.Equal(1, LevelModel.Instance.current_level);
+		Assert.Equal(onServer.LifeSlots - 1, PlayerModel.Instance.player.lives);
+		Assert.Equal("puzzle", LevelModel.Instance.level.mode);
+	}
+
+	[Fact]
+	public void AFacebookPlayerSignsInAndIsResumedAtTheNextStart()
+	{
+		System.Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "200001");
+		Play.Start("fb-device");
+		Play.Click("Play on Facebook");
+		Play.Until(() => Application.loadedLevelName == "MapScene");
+		Assert.Equal("fb", AppModel.Instance.user_type);
+		Assert.Equal("200001", PlayerModel.Instance.player.user_id);
+
+		// the next start: the stored id signs the player in again, with no register box
+		Engine.Reset();
+		TextUtil.Instance.lang = new Dictionary<string, string>();
+		FacebookAndroid.logout();
+		Scenes.Register();
+		Engine.LoadScene("Start");
+		Engine.Step(0.1f);
+		Engine.Step(0.1f);
+		Assert.False(Shows("register"));
+		Play.Until(() => Application.loadedLevelName == "MapScene");
+		Assert.Equal("200001", PlayerModel.Instance.player.user_id);
+	}
+
+	[Fact]
+	public void AGuestWhoSignsInWithFacebookIsMerged()
+	{
+		System.Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "300001");
+		Play.Start("merge-device");
+		Play.Click("Play as Guest");
+		Play.Until(() => Application.loadedLevelName == "MapScene");
+		ServerGame.Player guest = Play.Server.Game.Guest("merge-device");
+		guest.Coins = 4321;
+
+		Engine.Reset();
+		TextUtil.Instance.lang = new Dictionary<string, string>();
+		Engine.LoadScene("Start");
+		Engine.Step(0.1f);
+		Engine.Step(0.1f);
+		Play.Click("Play on Facebook");
+		Play.Until(() => Application.loadedLevelName == "MapScene");
+
+		Assert.Equal("fb", AppModel.Instance.user_type);
+		Assert.Equal("300001", PlayerModel.Instance.player.user_id);
+		Assert.Equal(4321, PlayerModel.Instance.player.coins);
+	}
+
+	[Fact]
+	public void WithTheServerDownTheConnectionProblemShows()
+	{
+		Play.Start("down-device");
+		Play.Server.Stop();
+		try
+		{
+			Play.Click("Play as Guest");
+			Play.Until(() => Shows("connection_problem"));
+		}
+		finally
+		{
+			Play.Server.Start();
+		}
+		Assert.Contains("No connection to the server", View.Show());
+	}
+}
