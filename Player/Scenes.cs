@@ -8,5 +8,8 @@ public static class Scenes
 		Engine.RegisterScene("Start", StartScene.Build);
 		Engine.RegisterScene("MapScene", MapScene.Build);
 		Engine.RegisterScene("LevelScene", LevelScene.Build);
+		Engine.RegisterScene("Story", StoryScene.Build);
+		// the cross-promotion scene: none of the game's scripts is in it
+		Engine.RegisterScene("Promo", () => {});
 	}
 }

@@ -7,6 +7,7 @@ public static class StartScene
 	public static void Build()
 	{
 		GameObject ui = Make.Root("UI Root (2D)");
+		AppConfig.Instance.clips = Sounds;
 
 		PopUpsController popups = Make.Child<PopUpsController>(ui, "Pop ups panel");
 		popups.audioSource = popups.gameObject.AddComponent<AudioSource>();
@@ -47,6 +48,14 @@ public static class StartScene
 
 		Make.Wake(ui, commandGo);
 	}
+
+	// The game's sounds, which AppConfig holds (silent here).
+	static readonly AudioClip[] Sounds = System.Array.ConvertAll(new[] { "baloon", "booster-selection", "button-click", "buy", "chest",
+		"click-wrong-card", "cobweb", "deal-cards-one", "dragon", "dwarf", "elf", "event_action_add_cards_positive",
+		"event_action_flip_cards_negative_02", "event_action_flip_cards_positive_02", "event_action_remove_cards_negative",
+		"event_appear_negative_01", "event_appear_posotive_01", "goblin", "goldcard", "icebreak", "joker-use", "locationClick",
+		"locationUnlock", "match-card", "missed-move", "moss-cure", "sand-clear", "task-complete", "undo", "viking", "wax-cure",
+		"wildcard", "wizard", "wood-break", "wood-repair" }, name => new AudioClip { name = name });
 
 	// The waiting overlay: a dark background under a panel that fades.
 	public static WaitingManager Waiting(GameObject parent)

@@ -33,10 +33,16 @@ public static class View
 			if (label.enabled && label.alpha > 0f && !string.IsNullOrEmpty(label.text))
 				screen.AppendLine(Path(label.gameObject) + ": " + label.text.Replace("\n", " "));
 		}
+		// each name once, with how many there are when there are several
 		List<string> names = new List<string>();
+		Dictionary<string, int> counts = new Dictionary<string, int>();
 		foreach (GameObject go in Clickables())
-			names.Add(go.name);
-		screen.Append("clickable: " + string.Join(", ", names));
+		{
+			if (!counts.ContainsKey(go.name))
+				names.Add(go.name);
+			counts[go.name] = counts.ContainsKey(go.name) ? counts[go.name] + 1 : 1;
+		}
+		screen.Append("clickable: " + string.Join(", ", names.ConvertAll(n => counts[n] > 1 ? n + " (" + counts[n] + ")" : n)));
 		return screen.ToString();
 	}
 

@@ -84,4 +84,36 @@ static class Play
 			a.DenseArray.Add(item);
 		return a;
 	}
+
+	// A fresh player on this device (its server account kept), or the same one started anew, goes in as a guest
+	// (or on Facebook) through the Start scene, up to the map with its last level's node placed.
+	public static void ToMap(string device, bool fresh = true, bool facebook = false)
+	{
+		if (fresh)
+			Fresh();
+		else
+			Engine.Reset();
+		TextUtil.Instance.lang.Clear();	// a new start: the texts come with the game's init (else Login goes on by itself)
+		Scenes.Register();
+		PlayerPrefs.SetString("deviceUniqueIdentifier", device);
+		Engine.LoadScene("Start");
+		Until(() => View.Click(facebook ? "Play on Facebook" : "Play as Guest"));
+		Until(() => Application.loadedLevelName == "MapScene" && System.Array.Exists(UnityEngine.Object.FindSceneObjectsOfType(typeof(LevelPlaceholder)),
+			o => ((LevelPlaceholder)o).level_id == PlayerModel.Instance.player.max_level));
+	}
+
+	// A level started as the map starts it: the guest of this device (its levels open up to this one on the server)
+	// reaches the map, clicks the level's node, then Play in the pre-level popup; the level scene loads.
+	public static void ToLevel(string device, int level)
+	{
+		ServerGame.Player player = Server.Game.Guest(device);
+		player.MaxLevel = Math.Max(player.MaxLevel, level);
+		player.Areas = Math.Max(player.Areas, (level - 1) / 11 + 1);
+		ToMap(device);
+		Until(() => View.Click("Level " + level));
+		for (int i = 0; i < 30; i++)
+			Engine.Step(1f / 30f);
+		Until(() => View.Click("play"));
+		Until(() => Application.loadedLevelName == "LevelScene");
+	}
 }

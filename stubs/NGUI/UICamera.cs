@@ -1,12 +1,14 @@
 // Stand-in for NGUI, written from the game's calls: UICamera, the touch that the Player and the tests deliver.
-// NGUI sends OnPress(true), OnPress(false), then OnClick to the object under the touch; here the caller names
+// NGUI sends OnPress(true), OnPress(false), then OnClick (and OnDoubleClick for a quick second click) to the
+// object under the touch; here the caller names
 // the object. Only an active object whose collider (if it has one) is enabled receives the touch.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
 	public static Vector2 lastTouchPosition;
-	static GameObject mPressed;
+	static GameObject mPressed, mLastClicked;
+	static float mLastClickTime = -1f;
 
 	// A tap: press and release on target. False if target can't receive it (inactive, or its collider disabled).
 	public static bool Click(GameObject target)
@@ -37,7 +39,14 @@ public class UICamera : MonoBehaviour
 			return false;
 		target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		if (same && Receives(target))
+		{
 			target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+			// a second click on the same object within a quarter second is also a double click
+			if (mLastClicked == target && Time.time - mLastClickTime < 0.25f)
+				target.SendMessage("OnDoubleClick", null, SendMessageOptions.DontRequireReceiver);
+			mLastClicked = target;
+			mLastClickTime = Time.time;
+		}
 		return true;
 	}
 

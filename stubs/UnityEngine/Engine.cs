@@ -341,6 +341,11 @@ namespace UnityEngine
 						continue;
 					if (!stub && !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)
 						continue;
+					// Unity serializes no plain class that isn't [Serializable]: the copy keeps its own new one
+					Type ft = f.FieldType;
+					if (!stub && (ft.IsInterface || ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !ft.IsArray
+						&& !(ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && !ft.IsSerializable))
+						continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
 		}

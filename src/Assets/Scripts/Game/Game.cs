@@ -1537,7 +1537,7 @@ public class Game : MonoBehaviour {
 					//game over
 					if(!_game_over)
 					{
-						_table_with_cards_cs.CheckGameOver();
+						_game_over = _table_with_cards_cs.CheckGameOver();
 					}
 					if(_game_over)
 					{
