@@ -29,13 +29,17 @@ static class Play
 		Engine.Reset();
 	}
 
-	// The game's first scene, for a device of its own (so its own player on the server), signed out of Facebook.
-	public static void Start(string device)
+	// The game's first scene, for a device of its own (so its own player on the server), signed out of Facebook:
+	// a fresh player, or (fresh false) the same one started anew, its PlayerPrefs kept.
+	public static void Start(string device, bool fresh = true)
 	{
-		Fresh();
+		if (fresh)
+			Fresh();
+		else
+			Engine.Reset();
 		Environment.SetEnvironmentVariable("DEVICE_ID", device);
 		FacebookAndroid.logout();
-		TextUtil.Instance.lang = new System.Collections.Generic.Dictionary<string, string>();
+		TextUtil.Instance.lang.Clear();	// a new start: the texts come with the game's init (else Login goes on by itself)
 		Scenes.Register();
 		Engine.LoadScene("Start");
 		Engine.Step(0.1f);
@@ -89,14 +93,7 @@ static class Play
 	// (or on Facebook) through the Start scene, up to the map with its last level's node placed.
 	public static void ToMap(string device, bool fresh = true, bool facebook = false)
 	{
-		if (fresh)
-			Fresh();
-		else
-			Engine.Reset();
-		TextUtil.Instance.lang.Clear();	// a new start: the texts come with the game's init (else Login goes on by itself)
-		Scenes.Register();
-		PlayerPrefs.SetString("deviceUniqueIdentifier", device);
-		Engine.LoadScene("Start");
+		Start(device, fresh);
 		Until(() => View.Click(facebook ? "Play on Facebook" : "Play as Guest"));
 		Until(() => Application.loadedLevelName == "MapScene" && System.Array.Exists(UnityEngine.Object.FindSceneObjectsOfType(typeof(LevelPlaceholder)),
 			o => ((LevelPlaceholder)o).level_id == PlayerModel.Instance.player.max_level));

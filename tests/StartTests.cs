@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -64,13 +63,7 @@ public class StartTests
 		Assert.Equal("200001", PlayerModel.Instance.player.user_id);
 
 		// the next start: the stored id signs the player in again, with no register box
-		Engine.Reset();
-		TextUtil.Instance.lang = new Dictionary<string, string>();
-		FacebookAndroid.logout();
-		Scenes.Register();
-		Engine.LoadScene("Start");
-		Engine.Step(0.1f);
-		Engine.Step(0.1f);
+		Play.Start("fb-device", false);
 		Assert.False(Shows("register"));
 		Play.Until(() => Application.loadedLevelName == "MapScene");
 		Assert.Equal("200001", PlayerModel.Instance.player.user_id);
@@ -86,11 +79,7 @@ public class StartTests
 		ServerGame.Player guest = Play.Server.Game.Guest("merge-device");
 		guest.Coins = 4321;
 
-		Engine.Reset();
-		TextUtil.Instance.lang = new Dictionary<string, string>();
-		Engine.LoadScene("Start");
-		Engine.Step(0.1f);
-		Engine.Step(0.1f);
+		Play.Start("merge-device", false);
 		Play.Click("Play on Facebook");
 		Play.Until(() => Application.loadedLevelName == "MapScene");
 
