@@ -8,8 +8,8 @@ public static class LevelPanels
 		GameObject go = popups.gameObject;
 		GameObject problem = Panel(go, "connection_problem");
 		Make.Label(problem, "message", "No connection to the server. Please try again later.");
-		return new[] { Tutorial(go, card), TaskPanel(go), EndBooster(go), GameOver(go), Result(go, "completed"),
-			Result(go, "result"), Pause(go), Exit(go, game), MapPanels.Cash(go), WildCards(go, game, hud), problem };
+		return MapPanels.Concat(new[] { Tutorial(go, card), TaskPanel(go), EndBooster(go), GameOver(go), Result(go, "completed"),
+			Result(go, "result"), Pause(go), Exit(go, game), MapPanels.Cash(go), WildCards(go, game, hud), problem }, FriendPanels.InLevel(popups));
 	}
 
 	static GameObject Panel(GameObject popups, string name)

@@ -17,7 +17,16 @@ public static class MapPanels
 		popups.panels = new[] { phone.gameObject, tablet.gameObject, Permanent(popups.gameObject), Cash(popups.gameObject),
 			Plain(popups.gameObject, "coins", "Get coins"), Plain(popups.gameObject, "life", "Get lives"), Settings(popups.gameObject),
 			Message(popups.gameObject), Plain(popups.gameObject, "connection_problem", "No connection to the server. Please try again later.") };
+		popups.panels = Concat(popups.panels, ShopPanels.OnMap(popups), FriendPanels.OnMap(popups));
 		return popups;
+	}
+
+	public static GameObject[] Concat(params GameObject[][] parts)
+	{
+		System.Collections.Generic.List<GameObject> all = new System.Collections.Generic.List<GameObject>();
+		foreach (GameObject[] part in parts)
+			all.AddRange(part);
+		return all.ToArray();
 	}
 
 	// A panel whose content no script of the game fills: its title.
