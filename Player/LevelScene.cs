@@ -8,6 +8,7 @@ public static class LevelScene
 	public static void Build()
 	{
 		GameObject ui = Make.Root("UI Root (2D)");
+		MapScene.DebugConsole(ui);
 		GameObject card = LevelPrefabs.Card();
 		GameObject tooltip = MapPrefabs.Tooltip();
 

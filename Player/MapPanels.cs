@@ -17,7 +17,8 @@ public static class MapPanels
 		popups.panels = new[] { phone.gameObject, tablet.gameObject, Permanent(popups.gameObject), Cash(popups.gameObject),
 			Plain(popups.gameObject, "coins", "Get coins"), Plain(popups.gameObject, "life", "Get lives"), Settings(popups.gameObject),
 			Message(popups.gameObject), Plain(popups.gameObject, "connection_problem", "No connection to the server. Please try again later.") };
-		popups.panels = Concat(popups.panels, ShopPanels.OnMap(popups), FriendPanels.OnMap(popups));
+		popups.panels = Concat(popups.panels, new[] { Languages(popups.gameObject), TurnOff(popups.gameObject) },
+			ShopPanels.OnMap(popups), FriendPanels.OnMap(popups));
 		return popups;
 	}
 
@@ -202,6 +203,58 @@ public static class MapPanels
 			flag.title = Make.Label(flag.gameObject, "title");
 			settings.flags[i++] = flag;
 		}
+		// the older language selector: the current language's flag, and a button to the "language" panel
+		LanguageSelector selector = Make.Child<LanguageSelector>(go, "language_selector");
+		selector.pop_ups_controller_go = popups;
+		GameObject[] shown = Flags(selector.gameObject, false);
+		selector.germany_go = shown[0]; selector.greece_go = shown[1]; selector.us_go = shown[2]; selector.spain_go = shown[3];
+		selector.france_go = shown[4]; selector.italy_go = shown[5]; selector.norway_go = shown[6]; selector.belgium_go = shown[7];
+		selector.portugal_go = shown[8]; selector.sweden_go = shown[9]; selector.turkey_go = shown[10];
+		selector.change_lang_go = Make.Sender(selector.gameObject, "change_language").gameObject;
+		return go;
+	}
+
+	// The languages of LanguageSelector and LanguagesPanel, in their order: de, el, en, es, fr, it, nb, nl, pt, sv, tr.
+	static readonly string[] FlagLanguages = { "de", "el", "en", "es", "fr", "it", "nb", "nl", "pt", "sv", "tr" };
+
+	static GameObject[] Flags(GameObject parent, bool buttons)
+	{
+		GameObject[] flags = new GameObject[FlagLanguages.Length];
+		for (int i = 0; i < flags.Length; i++)
+		{
+			flags[i] = buttons ? Make.Sender(parent, "language_" + FlagLanguages[i]).gameObject : Make.Child(parent, "flag_" + FlagLanguages[i]);
+			Make.Sprite(flags[i], "flag", "flag_" + FlagLanguages[i]);
+		}
+		return flags;
+	}
+
+	// "language": a flag for each language; the choice is kept for the next start, and the selector shows it.
+	static GameObject Languages(GameObject popups)
+	{
+		GameObject go = Make.Child(popups, "language", false);
+		LanguagesPanel panel = go.AddComponent<LanguagesPanel>();
+		panel.language_selector_go = popups.transform.Find("settings/language_selector").gameObject;
+		GameObject[] flags = Flags(go, true);
+		panel.germany_go = flags[0]; panel.greece_go = flags[1]; panel.us_go = flags[2]; panel.spain_go = flags[3];
+		panel.france_go = flags[4]; panel.italy_go = flags[5]; panel.norway_go = flags[6]; panel.belgium_go = flags[7];
+		panel.portugal_go = flags[8]; panel.sweden_go = flags[9]; panel.turkey_go = flags[10];
+		return go;
+	}
+
+	// "turn_off": the message offered when the player leaves: quit, rate, like, write to support, more games.
+	static GameObject TurnOff(GameObject popups)
+	{
+		GameObject go = Make.Child(popups, "turn_off", false);
+		QuitButtonManager quit = Make.Button(go, "quit").AddComponent<QuitButtonManager>();
+		quit.label = Make.Label(quit.gameObject, "label");
+		RateButtonManager rate = Make.Button(go, "rate").AddComponent<RateButtonManager>();
+		rate.label = Make.Label(rate.gameObject, "label");
+		LikeButtonManager like = Make.Button(go, "like").AddComponent<LikeButtonManager>();
+		like.label = Make.Label(like.gameObject, "label");
+		ContactUsButtonManager contact = Make.Button(go, "contact").AddComponent<ContactUsButtonManager>();
+		contact.label = Make.Label(contact.gameObject, "label");
+		MoreGamesButtonManager more = Make.Button(go, "more_games").AddComponent<MoreGamesButtonManager>();
+		more.label = Make.Label(more.gameObject, "label");
 		return go;
 	}
 

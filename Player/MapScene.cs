@@ -8,6 +8,7 @@ public static class MapScene
 	public static void Build()
 	{
 		GameObject ui = Make.Root("UI Root (2D)");
+		DebugConsole(ui);
 		PopUpsController popups = MapPanels.Build(ui);
 		HUD hud = Hud(ui, popups.gameObject);
 
@@ -47,6 +48,10 @@ public static class MapScene
 		hud.music_btn_go = Toggle(hud.gameObject, "music");
 		hud.settings_btn_go = Make.Sender(hud.gameObject, "settings").gameObject;
 		hud.language_btn_go = Make.Sender(hud.gameObject, "language").gameObject;
+		FlagButtonManager flag = hud.language_btn_go.AddComponent<FlagButtonManager>();
+		flag.flagTexture = Make.Child<UITexture>(hud.language_btn_go, "flag");
+		flag.materials = System.Array.ConvertAll(new[] { "en", "de", "fr", "pt", "it", "el", "es", "tr", "sv", "nl", "nb" },
+			language => new Material(Shader.Find("Unlit/Transparent Colored")) { name = "flag_" + language });
 		GameObject tooltip = MapPrefabs.Tooltip();
 		hud.tooltip_pf = tooltip;
 		hud.tooltip_phones_pf = tooltip;
@@ -75,6 +80,13 @@ public static class MapScene
 		hud.leftButtons2 = Position(left2, -0.5f, 0.3f);
 		hud.fb_btn_go = Make.Sender(left2, "facebook").gameObject;
 		return hud;
+	}
+
+	// The in-game debug console on the UI root, and the corner that a double click switches it with.
+	public static void DebugConsole(GameObject ui)
+	{
+		ui.AddComponent<Console>().output = Make.Label(ui, "console");
+		Make.Button(ui, "console_switch").AddComponent<ConsoleSwitcher>();
 	}
 
 	// A HUD part placed on the screen when the HUD slides in (the HUD enables it).

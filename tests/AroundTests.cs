@@ -54,4 +54,122 @@ public class AroundTests
 		Assert.Null(GameObject.Find("simple_message"));
 		Assert.Equal(0, AppConfig.Instance.popupsController.ActivatedPopUps());
 	}
+
+	[Fact]
+	public void TheSettingsChangeTheLanguageAndTheGameRestartsInIt()
+	{
+		Play.ToMap("language-device");
+		Frames(40);
+		Assert.Equal("flag_en", GameObject.Find("HUD/language").GetComponent<FlagButtonManager>().flagTexture.material.name);
+		Play.Click("settings");
+		Frames(3);
+		Assert.Equal(Color.white, GameObject.Find("settings/flag_en/title").GetComponent<UILabel>().color);
+		Assert.Equal(Color.yellow, GameObject.Find("settings/flag_de/title").GetComponent<UILabel>().color);
+
+		// the older selector: the "language" panel keeps a choice for the next start
+		Play.Click("change_language");
+		Play.Click("language_fr");
+		Assert.Equal("fr", PlayerPrefs.GetString("s_t_lang" + AppConfig.Instance.app_version));
+		Assert.NotNull(GameObject.Find("language_selector/flag_fr"));
+		Assert.Null(GameObject.Find("Pop ups panel/language"));
+
+		string english = TextUtil.Instance.GetText("btn_play");
+		Play.Click("flag_de");
+		Play.Until(() => Application.loadedLevelName == "Start");
+		Play.Until(() => View.Click("Play as Guest"));
+		Play.Until(() => Application.loadedLevelName == "MapScene");
+		Frames(40);
+		Assert.Equal("de", TextUtil.Instance.current_language);
+		Assert.NotEqual(english, TextUtil.Instance.GetText("btn_play"));
+		Assert.Equal("flag_de", GameObject.Find("HUD/language").GetComponent<FlagButtonManager>().flagTexture.material.name);
+	}
+
+	[Fact]
+	public void TheTurnOffMessageLinksToThePageAndToMoreGames()
+	{
+		Play.ToMap("turn-off-device");
+		AppConfig.Instance.popupsController.ShowPanel("turn_off");
+		Frames(3);
+		Assert.Contains("turn_off/like/label: " + TextUtil.Instance.GetText("Promo.LikeUs"), View.Show());
+		System.IO.StringWriter log = new System.IO.StringWriter();
+		System.IO.TextWriter output = System.Console.Out;
+		System.Console.SetOut(log);
+		try
+		{
+			Play.Click("like");
+		}
+		finally
+		{
+			System.Console.SetOut(output);
+		}
+		Assert.Contains("OpenURL http://www.facebook.com/" + AppConfig.Instance.FACEBOOK_PAGE_ID, log.ToString());
+
+		Play.Click("more_games");
+		Assert.True(AppConfig.Instance.popupsController.waiting.isActive);
+		Play.Until(() => Application.loadedLevelName == "Promo");
+	}
+
+	[Fact]
+	public void TheSliderArrowsStepTheirScrollBarAndKeepSteppingWhileHeld()
+	{
+		Play.Fresh();
+		GameObject list = Make.Root("list");
+		UIScrollBar bar = Make.Child<UIScrollBar>(list, "scroll_bar");
+		SliderArrowButtonManager down = Make.Button(list, "down").AddComponent<SliderArrowButtonManager>();
+		down.scrollBar = bar;
+		down.direction = 1;
+		Make.Wake(list);
+		Engine.Step(0.1f);
+
+		UICamera.Click(down.gameObject);
+		Assert.Equal(0.1f, bar.scrollValue, 3);
+		UICamera.Press(down.gameObject, true);
+		for (int i = 0; i < 10; i++)
+			Engine.Step(0.1f);
+		UICamera.Press(down.gameObject, false);
+		float held = bar.scrollValue;
+		Assert.True(held >= 0.5f, "held: " + held);
+		Frames(20);
+		Assert.Equal(held, bar.scrollValue);
+	}
+
+	[Fact]
+	public void ADoubleClickSwitchesTheDebugConsoleAndItIsRemembered()
+	{
+		Play.ToMap("console-device");
+		Console console = GameObject.Find("UI Root (2D)").GetComponent<Console>();
+		Assert.False(console.enabled);
+		Play.Click("console_switch");
+		Play.Click("console_switch");
+		Assert.True(console.enabled);
+		Assert.Equal(1, PlayerPrefs.GetInt("console"));
+
+		Play.ToMap("console-device", false);
+		Assert.True(GameObject.Find("UI Root (2D)").GetComponent<Console>().enabled);
+		Play.Click("console_switch");
+		Play.Click("console_switch");
+		Assert.False(GameObject.Find("UI Root (2D)").GetComponent<Console>().enabled);
+		Assert.Equal(0, PlayerPrefs.GetInt("console"));
+	}
+
+	[Fact]
+	public void TheEditorExportWritesTheMapAsIntroReadsIt()
+	{
+		Play.ToMap("export-device");
+		Frames(10);
+		LevelsPlaceholdersSaver saver = new GameObject("saver").AddComponent<LevelsPlaceholdersSaver>();
+		saver.SaveLevels();
+		saver.SaveGates();
+		saver.SaveChests();
+
+		JSONObject levels = new JSONObject(File.ReadAllText(Path.Combine(Application.persistentDataPath, "levels.txt")));
+		LevelPlaceholder[] nodes = GameObject.Find("Levels Container").GetComponentsInChildren<LevelPlaceholder>();
+		Assert.Equal(nodes.Length, levels["levels"].list.Count);
+		Assert.Equal(Mathf.RoundToInt(nodes[1].transform.localPosition.y), (int)levels["levels"].list[1]["y"].n);
+		JSONObject chests = new JSONObject(File.ReadAllText(Path.Combine(Application.persistentDataPath, "chests.txt")));
+		Chest[] placed = GameObject.Find("Chests Container").GetComponentsInChildren<Chest>();
+		Assert.Equal(placed.Length, chests["chests"].list.Count);
+		Assert.Equal(Mathf.RoundToInt(placed[0].transform.localPosition.x), (int)chests["chests"].list[0]["x"].n);
+		Assert.Empty(new JSONObject(File.ReadAllText(Path.Combine(Application.persistentDataPath, "gates.txt")))["gates"].list);
+	}
 }

@@ -138,7 +138,7 @@ public class MapTests
 		Assert.Equal("level_disabled", Node(7).background.spriteName);
 		Assert.Equal("map-friend", PlayerModel.Instance.friendsToLevels[7].user_id);
 		Assert.Null(Find("Level 5/avatar(Clone)/gift"));
-		Assert.Equal("9/20", Text("Levels Container/Chest(Clone)/stars"));
+		Assert.Equal("9/20", Text("Chests Container/Chest(Clone)/stars"));
 
 		// level 5 won: the airship flies from it to level 6, which then shows
 		Won(5, 2);
@@ -237,7 +237,7 @@ public class MapTests
 		Win(user, 1, 9, 2);
 		Win(user, 10, 10, 1);
 		Play.ToMap("map-area");
-		Chest chest = Wait("Levels Container/Chest(Clone)").GetComponent<Chest>();
+		Chest chest = Wait("Chests Container/Chest(Clone)").GetComponent<Chest>();
 		Assert.Equal("19/20", chest.label_txt.text);
 		Assert.Equal("chest_closed", chest.sprite.spriteName);
 		Assert.Null(Node(12));
@@ -256,7 +256,7 @@ public class MapTests
 		Assert.Equal(12, ((Amf3Object)Init(user, "userData"))["maxLevel"]);
 
 		// the open chest throws 300 coins and 2 cash, which fly to the HUD
-		chest = Wait("Levels Container/Chest(Clone)").GetComponent<Chest>();
+		chest = Wait("Chests Container/Chest(Clone)").GetComponent<Chest>();
 		Assert.Equal("chest_opened", chest.sprite.spriteName);
 		Assert.Equal("20/20", chest.label_txt.text);
 		Play.Until(() => Find("Levels Container/coin(Clone)") != null && Find("Levels Container/cash(Clone)") != null);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
+using UnityEngine;
 
-public class TextUtil
+public class TextUtil : MonoBehaviour
 {
 	public string current_language = "en";
 	public string default_language = "en";
@@ -12,7 +13,12 @@ public class TextUtil
 	public static TextUtil Instance{
 		get{
 			if (_instance == null)
-				_instance = new TextUtil();
+			{
+				GameObject textUtilGameObject = new GameObject("TextUtil");
+				DontDestroyOnLoad(textUtilGameObject);
+				_instance = textUtilGameObject.AddComponent<TextUtil>();
+			}
+
 			return _instance;
 		}
 	}

@@ -966,7 +966,7 @@ public class Intro : MonoBehaviour
             {
                 if (AppModel.Instance.areas_library[iNum - 1].owned)
                 {
-                    GameObject chestLock = NGUITools.AddChild(levelsContainer.gameObject, chest_pf);
+                    GameObject chestLock = NGUITools.AddChild(chestsContainer.gameObject, chest_pf);
 
                     Vector3 diffPos = new Vector3((float)chest["x"].n, (float)chest["y"].n, 0) * mapMulty;
 
