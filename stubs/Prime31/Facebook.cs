@@ -120,7 +120,7 @@ namespace Prime31
 			Dictionary<string, object> person = new Dictionary<string, object> { { "id", id }, { "name", name } };
 			if (picture)
 			{
-				string url = FacebookAndroid.Setting("FACEBOOK_PICTURE_URL", "https://graph.facebook.com/{id}/picture").Replace("{id}", Uri.EscapeDataString(id));
+				string url = FacebookAndroid.Setting("FACEBOOK_PICTURE_URL", FacebookAndroid.Setting("GAME_SERVER_URL", "http://localhost:8099") + "/avatars/{id}.png").Replace("{id}", Uri.EscapeDataString(id));
 				person["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", url }, { "is_silhouette", false } } } };
 			}
 			return person;

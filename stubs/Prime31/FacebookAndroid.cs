@@ -1,7 +1,7 @@
 // Stand-in for Prime31's Facebook plugin for Android: plain sign-in of one local player, dialogs that complete.
 // Settings (environment): FACEBOOK_USER_ID and FACEBOOK_USER_NAME (the local player; "100001" and "Local Player" when unset),
 // FACEBOOK_FRIENDS and FACEBOOK_INVITABLE_FRIENDS (the player's friends who play and who may be invited: "id:Name,id:Name";
-// none when unset), FACEBOOK_PICTURE_URL (a friend's picture, "{id}" replaced; "https://graph.facebook.com/{id}/picture" when unset).
+// none when unset), FACEBOOK_PICTURE_URL (a friend's picture, "{id}" replaced; the game server stand-in's avatars when unset).
 // The session lives as long as the program. The events are raised during the call that causes them (every caller
 // subscribes before it calls); a handler's exception is logged, as Unity logs the plugin's messages.
 using System;

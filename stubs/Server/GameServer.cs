@@ -1,5 +1,6 @@
 // The game server's stand-in: HTTP on 127.0.0.1 (HttpListener). REST under /api, the AMF gateway at /amf/gateway.php,
-// blank images under /amf/resources/ and /avatars/, stats under /stats/. The answers come from ServerGame (the state and the rules).
+// blank images under /amf/resources/ and /avatars/, stats under /stats/, the Open Graph posts under /og/ (where the
+// setting WWW_REDIRECT sends them). The answers come from ServerGame (the state and the rules).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -110,7 +111,7 @@ public class GameServer
 				body = Placeholder;
 				type = "image/png";
 			}
-			else if (!path.StartsWith("/stats/"))
+			else if (!path.StartsWith("/stats/") && !path.StartsWith("/og/"))
 				throw new Refused(404, "no such path: " + path);
 		}
 		catch (Refused e)

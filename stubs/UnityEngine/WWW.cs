@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: WWW and WWWForm, over real HTTP (HttpClient). A coroutine that yields a WWW
-// resumes when it is done.
+// resumes when it is done. Setting: WWW_REDIRECT (below).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -47,7 +47,7 @@ namespace UnityEngine
 			HttpRequestMessage request;
 			try
 			{
-				request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, Redirect(url));
 			}
 			catch (Exception e)
 			{
@@ -79,6 +79,19 @@ namespace UnityEngine
 			{
 				_error = e.InnerException != null ? e.InnerException.Message : e.Message;
 			}
+		}
+
+		// Setting WWW_REDIRECT, "from=to,from=to": a URL that starts with a "from" goes to its "to" instead (the rest
+		// kept), so that the outside addresses the game names reach a stand-in on this machine.
+		static string Redirect(string url)
+		{
+			foreach (string rule in (Environment.GetEnvironmentVariable("WWW_REDIRECT") ?? string.Empty).Split(','))
+			{
+				int eq = rule.IndexOf('=');
+				if (eq > 0 && url.StartsWith(rule.Substring(0, eq), StringComparison.OrdinalIgnoreCase))
+					return rule.Substring(eq + 1) + url.Substring(eq);
+			}
+			return url;
 		}
 
 		public bool isDone { get { return task.IsCompleted; } }

@@ -78,6 +78,8 @@ public class FriendSlot : MonoBehaviour {
 		
 		ClickSender cs = this.gameObject.GetComponent<ClickSender>();
 		cs.is_locked = false;
+		cs.MouseClick -= SendLife;	// shown again (SetList at each OnEnable), the slot still acts once per click
+		cs.MouseClick -= InviteFriend;
 		cs.MouseClick += InviteFriend;
 		
 		UILabel lbl = up_txt_go.GetComponent<UILabel>();
@@ -104,6 +106,8 @@ public class FriendSlot : MonoBehaviour {
 		
 		ClickSender cs = this.gameObject.GetComponent<ClickSender>();
 		cs.is_locked = false;
+		cs.MouseClick -= InviteFriend;
+		cs.MouseClick -= SendLife;
 		cs.MouseClick += SendLife;
 		
 		UILabel lbl = up_txt_go.GetComponent<UILabel>();
