@@ -148,8 +148,10 @@ public class ServerGame
 		p.LifeSlots = newPlayer.GetProperty("lifeSlots").GetInt32();
 		p.LivesAt = Now;
 		p.UnlimitedUntil = Now + newPlayer.GetProperty("freeLives").GetInt32();
-		p.MaxLevel = p.CurrentLevel = newPlayer.GetProperty("maxLevel").GetInt32();
-		p.Areas = newPlayer.GetProperty("areas").GetInt32();
+		// GAME_SERVER_MAX_LEVEL: the level a new player has reached (the data file's when unset), in areas owned
+		int max;
+		p.MaxLevel = p.CurrentLevel = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_MAX_LEVEL"), out max) ? max : newPlayer.GetProperty("maxLevel").GetInt32();
+		p.Areas = Math.Max(newPlayer.GetProperty("areas").GetInt32(), AreaOf(p.MaxLevel));
 		foreach (string entry in newPlayer.GetProperty("highScores").GetString().Split(',', StringSplitOptions.RemoveEmptyEntries))
 			p.Scores.Add(entry.Split('-').Select(int.Parse).ToArray());
 		foreach (JsonProperty item in newPlayer.GetProperty("items").EnumerateObject())

@@ -55,9 +55,9 @@ public class BuyCash : MonoBehaviour {
 		
 		// prepare each one and add handler for it
 		// 6 - 7 - 8 - 9 - 10
-		string _product_cost = string.Empty;
 		for(int i = 0; i < _slots.Length; i++)
 		{
+			string _product_cost = string.Empty;
 			// get the cost
 			// 6 + 0 = 6 | 6 + 1 = 7
 			int productInt = (_product_start_index + i);

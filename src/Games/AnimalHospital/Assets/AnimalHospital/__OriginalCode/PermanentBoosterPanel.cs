@@ -68,6 +68,7 @@ public class PermanentBoosterPanel : MonoBehaviour
             btn = play_btn.GetComponent<ClickSender>();
 
             btn.SetLabel(TextUtil.Instance.GetText("btn_buyNow"));
+            btn.MouseClick -= Buy; // dressed again while open (a new level offers its boosters): one purchase a click
             btn.MouseClick += Buy;
         }
 

@@ -6,7 +6,7 @@ public class CashIcon : MonoBehaviour
 {
 	public UILabel label;
 
-	void Start()
+	void OnEnable()
 	{
 		PlayerModel.Instance.DataUpdate += this.UpdateCash;
 		this.UpdateCash();
