@@ -120,6 +120,8 @@ public static class LevelHud
 		cubby.show_btn = Make.Button(cubby.gameObject, "show_wild_cards");
 		cubby.wild_cards_container = Make.Child(cubby.gameObject, "cards");
 		hud.wild_cards_cubby = cubby;
+		// a blitz level hides what only puzzle levels use
+		go.AddComponent<HUDGameBlitz>().puzzle_only = new[] { hud.cure_1, hud.cure_2, hud.cure_3, cubby.gameObject };
 		return hud;
 	}
 

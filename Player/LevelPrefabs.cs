@@ -20,6 +20,7 @@ public static class LevelPrefabs
 		card.highlight = Make.Sprite(go, "highlight", "card_highlight");
 		card.highlight.enabled = false;
 		go.AddComponent<CardView>().face = Make.Label(go, "face");
+		go.AddComponent<MarksView>().marks = Make.Label(go, "marks");
 		card.card_face_cont_pf = Face();
 
 		GameObject goal = Make.Prefab("goal");
@@ -242,8 +243,9 @@ public static class LevelPrefabs
 }
 
 // The Player's view of a card, where nothing is drawn: a table card is named by its place on the table
-// ("card_12", for a typed click), the deck's cards "open_card" (the top one on slot 1) or "deck_card", the
-// player's wild cards by their rank ("wild_J"), and the rank of a face-up card shows on its label "face".
+// ("card_12", for a typed click), the deck's cards "open_card" (the top one on slot 1; "open_card_2" and
+// "open_card_3" on the blitz slots) or "deck_card", the player's wild cards by their rank ("wild_J"), and the rank
+// of a face-up card shows on its label "face" (with "key" on a blitz key card, face up or down).
 public class CardView : MonoBehaviour
 {
 	public UILabel face;
@@ -256,12 +258,13 @@ public class CardView : MonoBehaviour
 		Deck deck = transform.parent != null ? transform.parent.GetComponent<Deck>() : null;
 		CardFace cardFace = GetComponentInChildren<CardFace>();
 		if (card.table != null)
-			name = "card_" + card.id;
+			name = "card_" + System.Array.IndexOf(card.table._tcc_cs._cards, card);	// a blitz table gives its cards no id
 		else if (deck != null)
-			name = OnTop(deck.slot_1.transform) ? "open_card" : "deck_card";
+			name = OnTop(deck.slot_1.transform) ? "open_card" : OnTop(deck.slot_2.transform) ? "open_card_2" : OnTop(deck.slot_3.transform) ? "open_card_3" : "deck_card";
 		else if (cardFace != null && cardFace.wild.gameObject.activeSelf)
 			name = "wild_" + cardFace.getFace();
-		face.text = card.face_visible && cardFace != null ? cardFace.getFace() + (cardFace.wild.gameObject.activeSelf ? " wild" : "") : "";
+		string text = card.face_visible && cardFace != null ? cardFace.getFace() + (cardFace.wild.gameObject.activeSelf ? " wild" : "") : "";
+		face.text = card.Key ? (text + " key").Trim() : text;
 	}
 
 	// face up at the slot, above the other cards there
@@ -273,5 +276,41 @@ public class CardView : MonoBehaviour
 			if (other != card && other.face_visible && other.transform.localPosition == slot.localPosition && other.min_depth > card.min_depth)
 				return false;
 		return true;
+	}
+}
+
+// The Player's view of what lies on a card, in words on its label "marks": its obstacle ("wax", "sand", "ice",
+// "infected", "cobweb", "wood 3" with its planks left), "goal", the cure it carries ("wax cure"...), and the
+// incidental booster on it ("bonus: add cards", "danger: hide cards"...).
+public class MarksView : MonoBehaviour
+{
+	public UILabel marks;
+	Card card;
+
+	void LateUpdate()
+	{
+		if (card == null)
+			card = GetComponent<Card>();
+		CardWood wood = card.IsWoodMode() ? GetComponentInChildren<CardWood>() : null;
+		List<string> words = new List<string>();
+		foreach (KeyValuePair<string, bool> mark in new Dictionary<string, bool> { { "goal", card.Goal() },
+			{ "wax", GetComponentInChildren<Wax>() != null }, { "sand", GetComponentInChildren<Sand>() != null },
+			{ "ice", GetComponentInChildren<Ice>() != null }, { "infected", GetComponentInChildren<Infected>() != null },
+			{ "cobweb", card.Cobweb() }, { "wood " + (wood != null ? System.Array.FindAll(wood.woods, w => w.enabled).Length : 0), wood != null },
+			{ "wax cure", card.Wax_cure() }, { "sand cure", card.Sand_cure() }, { "ice cure", card.Ice_cure() },
+			{ "infection cure", card.Infected_cure() }, { Event(), card._ib_mode } })
+			if (mark.Value)
+				words.Add(mark.Key);
+		marks.text = string.Join(", ", words);
+	}
+
+	// the incidental booster's event, by the icon its controller shows
+	string Event()
+	{
+		IncidentalBoosterController ib = card.table != null ? card.table.i_b_controller_go.GetComponent<IncidentalBoosterController>() : null;
+		if (ib == null || !card._ib_mode)
+			return "event";
+		return ib.ib_positive_add_p.enabled ? "bonus: add cards" : ib.ib_positive_show_p.enabled ? "bonus: show cards" :
+			ib.ib_negative_remove_p.enabled ? "danger: remove cards" : "danger: hide cards";
 	}
 }

@@ -2,43 +2,12 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static OnLevel;
 
 // A puzzle level played in the Player's level scene, started from the map as a player does; the deal is random, so
 // a test deals itself the faces it needs (Card.ApplyFace) before it clicks.
 public class LevelTests
 {
-	static readonly string[] Ranks = { "A", "2", "3", "4", "5", "6", "7", "8", "9", "10", "J", "Q", "K" };
-
-	static Deck Deck { get { return GameObject.Find("Game/deck").GetComponent<Deck>(); } }
-	static TableWithCards Table { get { return GameObject.Find("Game/table").GetComponent<TableWithCards>(); } }
-	static string Open { get { return Deck.OpenCardsValues()[0]; } }
-	static int Score { get { return LevelModel.Instance.score; } }
-
-	static string Rank(string face, int by)
-	{
-		return Ranks[(Array.IndexOf(Ranks, face) + by + 13) % 13];
-	}
-
-	static bool Shown(string name)
-	{
-		return GameObject.Find(name) != null;
-	}
-
-	static string Text(string path)
-	{
-		return GameObject.Find(path).GetComponent<UILabel>().text;
-	}
-
-	static void Wait(float seconds)
-	{
-		for (float t = 0f; t < seconds; t += 1f / 30f)
-			Engine.Step(1f / 30f);
-	}
-
-	static void Click(string name)
-	{
-		Assert.True(View.Click(name), "no " + name + " to click");
-	}
 
 	// The level of the map, its popups played through, its cards dealt.
 	static void Start(string device, int level)
@@ -93,13 +62,13 @@ public class LevelTests
 		}
 
 		// the deck: its cards with the owned extra cards, the first one open; the tasks on the HUD
-		Play.Until(() => Deck.NumberOfRemainingCards() == level.cards_deck - 1 + 5);
+		Play.Until(() => TheDeck.NumberOfRemainingCards() == level.cards_deck - 1 + 5);
 		Assert.Equal(Open, Text("Game/deck/open_card/face"));
 		Assert.True(Shown("Game/Task_info/task_deck") && !Shown("Game/Task_info/task_streak"));
 		Click("play");
 		Play.Until(() => !LevelModel.Instance.is_paused && Table.Start_animation_finished);
 		Assert.Equal(level.tasks_values[level.tasks.IndexOf(1)].ToString(), Text("Game/Task_info/task_deck/value"));
-		Assert.True(Deck.deck_counter_go.activeSelf);
+		Assert.True(TheDeck.deck_counter_go.activeSelf);
 
 		// a level with a tutorial shows it first, then the tasks
 		Play.ToLevel("level-setup", 2);
@@ -152,8 +121,8 @@ public class LevelTests
 	{
 		Start("level-deck", 3);
 		PlayOne();
-		int left = Deck.NumberOfRemainingCards();
-		Deck._cards[left - 1].ApplyFace("K");
+		int left = TheDeck.NumberOfRemainingCards();
+		TheDeck._cards[left - 1].ApplyFace("K");
 		Click("deck");
 		Assert.Equal("K", Open);
 		Assert.Equal((left - 1).ToString(), Text("Game/deck/deck_counter/count"));
@@ -164,9 +133,9 @@ public class LevelTests
 		Click("joker");
 		foreach (Card card in Table._tcc_cs._cards)
 			card.ApplyFace("5");
-		foreach (Card card in Deck._cards)
+		foreach (Card card in TheDeck._cards)
 			card.ApplyFace("K");
-		while (Deck.NumberOfRemainingCards() > 0)
+		while (TheDeck.NumberOfRemainingCards() > 0)
 			Click("deck");
 		Play.Until(() => Shown("end_booster"));
 		Wait(0.5f);
@@ -193,7 +162,7 @@ public class LevelTests
 		Click("joker");
 		Play.Until(() => PlayerModel.Instance.player.cash == cash - price);
 		Assert.Equal(cash - price, OnServer("level-joker").Cash);
-		Assert.Equal(1, Deck.AvailableJokers());
+		Assert.Equal(1, TheDeck.AvailableJokers());
 		Click("joker");
 		Assert.Equal("JO", Open);
 	}
@@ -212,12 +181,12 @@ public class LevelTests
 			Assert.True(Table._tcc_cs._cards[id].Over_cards > 0);
 
 		// the free undo is used: the next one is bought on the server
-		int left = Deck.NumberOfRemainingCards();
+		int left = TheDeck.NumberOfRemainingCards();
 		int cash = OnServer("level-undo").Cash;
 		int price = AppModel.Instance.items_library[AppConfig.UNDO_MOVE].price;
 		Click("deck");
 		Click("undo");
-		Assert.Equal(left, Deck.NumberOfRemainingCards());
+		Assert.Equal(left, TheDeck.NumberOfRemainingCards());
 		Assert.Equal(open, Open);
 		Play.Until(() => PlayerModel.Instance.player.cash == cash - price);
 		Assert.Equal(cash - price, OnServer("level-undo").Cash);
@@ -226,7 +195,7 @@ public class LevelTests
 		PlayerModel.Instance.player.cash = 0;
 		Click("deck");
 		Click("undo");
-		Assert.Equal(left - 1, Deck.NumberOfRemainingCards());
+		Assert.Equal(left - 1, TheDeck.NumberOfRemainingCards());
 		Play.Until(() => Shown("cash"));
 		Assert.True(LevelModel.Instance.is_paused);
 	}
@@ -238,7 +207,7 @@ public class LevelTests
 		Start("level-win", 2);
 		while (!LevelModel.Instance.is_paused)
 			PlayOne();
-		int played = Score, left = Table.RemainingCards() + Deck.NumberOfRemainingCards();
+		int played = Score, left = Table.RemainingCards() + TheDeck.NumberOfRemainingCards();
 		Play.Until(() => Shown("completed"), 20f);
 		Wait(1f);
 
@@ -298,19 +267,19 @@ public class LevelTests
 		foreach (Card card in Table._tcc_cs._cards)
 			card.ApplyFace("5");
 		Click("joker");
-		while (Deck.NumberOfRemainingCards() > 0)
+		while (TheDeck.NumberOfRemainingCards() > 0)
 		{
-			Deck._cards[Deck.NumberOfRemainingCards() - 1].ApplyFace("K");
+			TheDeck._cards[TheDeck.NumberOfRemainingCards() - 1].ApplyFace("K");
 			Click("deck");
 		}
 		Play.Until(() => Shown("end_booster"));
 		Wait(0.5f);
 		Click("buy");
-		Play.Until(() => !LevelModel.Instance.is_paused && Deck.NumberOfRemainingCards() == AppConfig.END_EXTRA_CARDS_VALUE);
+		Play.Until(() => !LevelModel.Instance.is_paused && TheDeck.NumberOfRemainingCards() == AppConfig.END_EXTRA_CARDS_VALUE);
 		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.END_BOOST_EXTRA_CARDS].price, OnServer("level-end").Cash);
 		Assert.Equal(0, OnServer("level-end").Items.GetValueOrDefault(AppConfig.END_BOOST_EXTRA_CARDS));
 		Click("deck");
-		Assert.Equal(AppConfig.END_EXTRA_CARDS_VALUE - 1, Deck.NumberOfRemainingCards());
+		Assert.Equal(AppConfig.END_EXTRA_CARDS_VALUE - 1, TheDeck.NumberOfRemainingCards());
 
 		// out of time: more time is bought
 		Start("level-end", 19);
@@ -333,14 +302,14 @@ public class LevelTests
 		Click("pause");
 		Play.Until(() => Shown("game_paused"));
 		Assert.True(LevelModel.Instance.is_paused);
-		int left = Deck.NumberOfRemainingCards();
+		int left = TheDeck.NumberOfRemainingCards();
 		Click("deck");
-		Assert.Equal(left, Deck.NumberOfRemainingCards());
+		Assert.Equal(left, TheDeck.NumberOfRemainingCards());
 		Wait(0.5f);
 		Click("resume");
 		Assert.False(LevelModel.Instance.is_paused);
 		Click("deck");
-		Assert.Equal(left - 1, Deck.NumberOfRemainingCards());
+		Assert.Equal(left - 1, TheDeck.NumberOfRemainingCards());
 
 		// a wild card collected, then the level left: the card is not kept
 		PlayOne(Table._tcc_cs._cards[26]);
@@ -366,27 +335,27 @@ public class LevelTests
 		foreach (int by in new[] { 1, -1, 2, -2, 0, 6 })
 		{
 			card.ApplyFace(Rank(open, by));
-			Assert.Equal(by == 1 || by == -1 ? 1 : 0, Deck.CheckComparedCards(card));
+			Assert.Equal(by == 1 || by == -1 ? 1 : 0, TheDeck.CheckComparedCards(card));
 		}
 
 		// K and A are neighbours; each deal opens the pile's top card and counts one down
-		int left = Deck.NumberOfRemainingCards();
-		Deck._cards[left - 1].ApplyFace("K");
-		Deck._cards[left - 2].ApplyFace("3");
+		int left = TheDeck.NumberOfRemainingCards();
+		TheDeck._cards[left - 1].ApplyFace("K");
+		TheDeck._cards[left - 2].ApplyFace("3");
 		Click("deck");
 		card.ApplyFace("A");
-		Assert.Equal(1, Deck.CheckComparedCards(card));
+		Assert.Equal(1, TheDeck.CheckComparedCards(card));
 		Click("deck");
 		Assert.Equal("3", Open);
-		Assert.Equal(left - 2, Deck.NumberOfRemainingCards());
-		Assert.Equal(0, Deck.CheckComparedCards(card));
+		Assert.Equal(left - 2, TheDeck.NumberOfRemainingCards());
+		Assert.Equal(0, TheDeck.CheckComparedCards(card));
 
 		// the joker on the open slot takes any card
 		Click("joker");
 		foreach (string rank in Ranks)
 		{
 			card.ApplyFace(rank);
-			Assert.Equal(1, Deck.CheckComparedCards(card));
+			Assert.Equal(1, TheDeck.CheckComparedCards(card));
 		}
 	}
 }

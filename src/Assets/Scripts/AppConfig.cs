@@ -142,7 +142,9 @@ public class AppConfig : MonoBehaviour
 	public float ROW_DISTANCE = 30f;
 	public float MAX_CARDS_PER_ROW = 10f;
 	public float TABLE_HEIGHT = 160f;
-	public float BLITZ_LINES_FACTOR = 0.5f;
+	// a blitz column is up to this share longer or shorter than the average (kept small enough that the other
+	// columns of the levels never leave the last one empty or overrun the level's cards)
+	public float BLITZ_LINES_FACTOR = 0.25f;
 	public float fb_to_mobile_pixel_factor = 1f;
 	public float Start_single_card_animation_duration = 0.3f;
 	public float Start_table_animation_duration = 1.5f;

@@ -51,8 +51,12 @@ public class FerryFriendHelper : MonoBehaviour
 			return;
 		}
 
-		CardOperations card_op = new CardOperations();
-		deck.ExtraCards(card_op.generateRandomFaces(quantity), card_op.generateRandomColors(quantity));
+		// the level adds them as it adds a booster's cards (Game.AddBoosters): the deck's counter back, the
+		// end-level buttons away
+		GameEventArgs gea = new GameEventArgs();
+		gea.type = AppConfig.Instance.FRIEND_BOOST_EXTRA_CARDS;
+		gea.int_data = quantity;
+		AppModel.Instance.Updated(gea);
 		LevelModel.Instance.has_friend_helped = true;
 
 		if(cards_label != null)

@@ -1812,6 +1812,11 @@ public class Game : MonoBehaviour {
 			_level_time_cs.TaskTimeCompletedEv -= TaskTimeCompleted;
 			int ls = LevelSummary();
 			bool bs = CheckRealization();
+			if(LevelModel.Instance.level.mode == "blitz" && bs)
+			{
+				LevelModel.Instance.score = ls;
+				points.SetPoints(LevelModel.Instance.score.ToString());
+			}
 			
 			if(ferry_friend_go != null)
 			{

@@ -317,7 +317,7 @@ public class HUDGame : MonoBehaviour
 			if(is_deactivated == false)
 			{
 				if(AppModel.Instance.items_library != null && AppModel.Instance.items_library.ContainsKey(entry.Key))
-				if(PlayerModel.Instance.player.cash >= AppModel.Instance.items_library[entry.Key].price)
+				if(PlayerModel.Instance.player.cash >= AppModel.Instance.items_library[entry.Key].price || AppModel.Instance.items_library[entry.Key].quantity > 0)
 				{
 					entry.Value.Undisable();
 				}
@@ -600,7 +600,7 @@ public class HUDGame : MonoBehaviour
 			if(AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].quantity < 1
 				&& PlayerModel.Instance.player.cash <  AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].price)
 			{
-				TweenColor tc = TweenColor.Begin(cure_btns[c_count].gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(cure_btns[c_count].icon.gameObject, 0.01f, Color.gray);
 			}
 			
 			c_count ++; 
@@ -614,7 +614,7 @@ public class HUDGame : MonoBehaviour
 			if(AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_WAX].quantity < 1
 				&& PlayerModel.Instance.player.cash <  AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_WAX].price)
 			{
-				TweenColor tc = TweenColor.Begin(cure_btns[c_count].gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(cure_btns[c_count].icon.gameObject, 0.01f, Color.gray);
 			}
 			
 			c_count ++; 
@@ -628,7 +628,7 @@ public class HUDGame : MonoBehaviour
 			if(AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_WOOD].quantity < 1
 				&& PlayerModel.Instance.player.cash <  AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_WOOD].price)
 			{
-				TweenColor tc = TweenColor.Begin(cure_btns[c_count].gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(cure_btns[c_count].icon.gameObject, 0.01f, Color.gray);
 			}
 			
 			c_count ++; 
@@ -850,7 +850,7 @@ public class HUDGame : MonoBehaviour
 			game.ElfBooster();
 		}else if(booster_name == AppConfig.BOOST_VERTICAL_EXPLOSIVES)
 		{
-			OnDemandBooster od_b = wizard.GetComponent<OnDemandBooster>();
+			OnDemandBooster od_b = dwarf.GetComponent<OnDemandBooster>();
 			od_b.ShowAction();
 			
 			list = t_w_c.AddExplosivesHorizontal();
@@ -869,7 +869,7 @@ public class HUDGame : MonoBehaviour
 			_pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("viking"));
 		}else if(booster_name == AppConfig.BOOST_HORIZONTAL_EXPLOSIVES)
 		{
-			OnDemandBooster od_b = goblin.GetComponent<OnDemandBooster>();
+			OnDemandBooster od_b = elf.GetComponent<OnDemandBooster>();
 			od_b.ShowAction();
 			list = t_w_c.AddExplosivesVertical();
 			
