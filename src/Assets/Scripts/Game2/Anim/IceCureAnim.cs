@@ -4,35 +4,18 @@ using System.Collections.Generic;
 
 // The ice cracking over the table after an IceCure. When it is over, each still frozen card takes a cure step
 // (all its ice at once for a final cure), the cards freed leave the table's ice list, and it goes away.
-public class IceCureAnim : MonoBehaviour
+public class IceCureAnim : PlayOnceAnim
 {
 	public UISprite anim;
-	public UISpriteAnimation animAnim;
 
 	[HideInInspector]
 	public bool final_cure;
 	[HideInInspector]
 	public List<Card> ice_cards = new List<Card>();
 
-	private bool started;
-
-	void Start()
+	protected override void Finished()
 	{
-		animAnim.Reset(0);
-		started = true;
-	}
-
-	void Update()
-	{
-		if(started)
-		{
-			if(!animAnim.isPlaying)
-			{
-				started = false;
-				CureCards();
-				Destroy(gameObject);
-			}
-		}
+		CureCards();
 	}
 
 	private void CureCards()

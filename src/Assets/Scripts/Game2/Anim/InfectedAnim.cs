@@ -2,29 +2,12 @@ using UnityEngine;
 
 
 // The moss going away from a card, played once by Card.CureInfected; it goes away when done.
-public class InfectedAnim : MonoBehaviour
+public class InfectedAnim : PlayOnceAnim
 {
 	public UISprite animSprite;
-	public UISpriteAnimation animAnim;
 
-	private bool started;
-
-	void Start()
+	protected override void Begin()
 	{
 		animSprite.MakePixelPerfect();
-
-		animAnim.Reset(0);
-		started = true;
-	}
-
-	void Update()
-	{
-		if(started)
-		{
-			if(!animAnim.isPlaying)
-			{
-				Destroy(gameObject);
-			}
-		}
 	}
 }

@@ -4,38 +4,21 @@ using System.Collections.Generic;
 
 // The moss cure over one card (card_to_cure) or over the table (infected_cards, cure all). When it is over, each
 // card still infected is cured, and it goes away. TableWithCards has already taken the cards off its list.
-public class InfectedCureAnim : MonoBehaviour
+public class InfectedCureAnim : PlayOnceAnim
 {
 	public UISprite sprite;
-	public UISpriteAnimation animAnim;
 
 	[HideInInspector]
 	public Card card_to_cure;
 	[HideInInspector]
 	public List<Card> infected_cards = new List<Card>();
 
-	private bool started;
-
-	void Start()
+	protected override void Finished()
 	{
-		animAnim.Reset(0);
-		started = true;
-	}
-
-	void Update()
-	{
-		if(started)
+		CureCard(card_to_cure);
+		for(int i = 0; i < infected_cards.Count; i++)
 		{
-			if(!animAnim.isPlaying)
-			{
-				started = false;
-				CureCard(card_to_cure);
-				for(int i = 0; i < infected_cards.Count; i++)
-				{
-					CureCard(infected_cards[i]);
-				}
-				Destroy(gameObject);
-			}
+			CureCard(infected_cards[i]);
 		}
 	}
 

@@ -2,29 +2,12 @@ using UnityEngine;
 
 
 // The sand blowing off a card, played once by Card.CureSand; it goes away when done.
-public class SandAnim : MonoBehaviour
+public class SandAnim : PlayOnceAnim
 {
 	public UISprite animSprite;
-	public UISpriteAnimation animAnim;
 
-	private bool started;
-
-	void Start()
+	protected override void Begin()
 	{
 		animSprite.MakePixelPerfect();
-
-		animAnim.Reset(0);
-		started = true;
-	}
-
-	void Update()
-	{
-		if(started)
-		{
-			if(!animAnim.isPlaying)
-			{
-				Destroy(gameObject);
-			}
-		}
 	}
 }

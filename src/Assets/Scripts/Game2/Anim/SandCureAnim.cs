@@ -4,33 +4,16 @@ using System.Collections.Generic;
 
 // The sand storm over the table after a SandCure. When it is over, every sand card still covered is cured and
 // leaves the table's sand list, and it goes away.
-public class SandCureAnim : MonoBehaviour
+public class SandCureAnim : PlayOnceAnim
 {
 	public UISprite sprite;
-	public UISpriteAnimation animAnim;
 
 	[HideInInspector]
 	public List<Card> sand_cards = new List<Card>();
 
-	private bool started;
-
-	void Start()
+	protected override void Finished()
 	{
-		animAnim.Reset(0);
-		started = true;
-	}
-
-	void Update()
-	{
-		if(started)
-		{
-			if(!animAnim.isPlaying)
-			{
-				started = false;
-				CureCards();
-				Destroy(gameObject);
-			}
-		}
+		CureCards();
 	}
 
 	private void CureCards()
