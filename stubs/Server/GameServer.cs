@@ -40,12 +40,16 @@ public class GameServer
 
 	public void Start()
 	{
-		// localhost too (the game's default base URL names it), when this machine lets it be bound
-		try { Listen(BaseUrl + "/", "http://localhost:" + Port + "/"); }
-		catch (Exception)
+		// localhost too (the game's default base URL names it), when this machine lets it be bound; a port just
+		// closed (a restart) may take a moment to be free again
+		for (int attempt = 0; listener == null; attempt++)
 		{
-			listener.Close();
-			Listen(BaseUrl + "/");
+			try { Listen(BaseUrl + "/", "http://localhost:" + Port + "/"); }
+			catch (Exception)
+			{
+				try { Listen(BaseUrl + "/"); }
+				catch (HttpListenerException) when (attempt < 50) { Thread.Sleep(100); }
+			}
 		}
 		HttpListener accepting = listener;
 		loop = new Thread(() =>
@@ -64,10 +68,12 @@ public class GameServer
 
 	void Listen(params string[] prefixes)
 	{
-		listener = new HttpListener();
+		HttpListener candidate = new HttpListener();
 		foreach (string prefix in prefixes)
-			listener.Prefixes.Add(prefix);
-		listener.Start();
+			candidate.Prefixes.Add(prefix);
+		try { candidate.Start(); }
+		catch (Exception) { candidate.Close(); throw; }
+		listener = candidate;
 	}
 
 	public void Stop()
@@ -239,54 +245,8 @@ public class GameServer
 	}
 
 	// -------------------------------------------------------------------------
-	// A 64x64 grey PNG: every image the game downloads (backgrounds, story pictures, avatars).
-	static readonly byte[] Placeholder = Png(64, 64);
-
-	static byte[] Png(int width, int height)
-	{
-		MemoryStream pixels = new MemoryStream();
-		using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true))
-			for (int y = 0; y < height; y++)
-			{
-				zlib.WriteByte(0);
-				for (int x = 0; x < width * 3; x++)
-					zlib.WriteByte(0x80);
-			}
-		MemoryStream png = new MemoryStream();
-		png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
-		byte[] header = new byte[13];
-		BigEndian(header, 0, width);
-		BigEndian(header, 4, height);
-		header[8] = 8;
-		header[9] = 2;
-		Chunk(png, "IHDR", header);
-		Chunk(png, "IDAT", pixels.ToArray());
-		Chunk(png, "IEND", new byte[0]);
-		return png.ToArray();
-	}
-
-	static void Chunk(Stream png, string type, byte[] data)
-	{
-		byte[] bytes = new byte[12 + data.Length];
-		BigEndian(bytes, 0, data.Length);
-		Encoding.ASCII.GetBytes(type, 0, 4, bytes, 4);
-		data.CopyTo(bytes, 8);
-		uint crc = 0xFFFFFFFF;
-		for (int i = 4; i < 8 + data.Length; i++)
-		{
-			crc ^= bytes[i];
-			for (int k = 0; k < 8; k++)
-				crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-		}
-		BigEndian(bytes, 8 + data.Length, (int)~crc);
-		png.Write(bytes);
-	}
-
-	static void BigEndian(byte[] bytes, int at, int value)
-	{
-		for (int i = 0; i < 4; i++)
-			bytes[at + i] = (byte)(value >> (24 - 8 * i));
-	}
+	// A blank 64x64 PNG (the engine stand-in's): every image the game downloads (backgrounds, story pictures, avatars).
+	static readonly byte[] Placeholder = new UnityEngine.Texture2D(64, 64).EncodeToPNG();
 }
 
 // An answer the game treats as a failure: an HTTP error status.

@@ -344,7 +344,7 @@ namespace UnityEngine
 					// Unity serializes no plain class that isn't [Serializable]: the copy keeps its own new one
 					Type ft = f.FieldType;
 					if (!stub && (ft.IsInterface || ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && !ft.IsArray
-						&& !(ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && !ft.IsSerializable))
+						&& !(ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) && !ft.IsDefined(typeof(SerializableAttribute), false)))
 						continue;
 					f.SetValue(to, Remap(f.GetValue(from), map));
 				}
