@@ -34,7 +34,13 @@ static class Play
 	public static void Start(string device, bool fresh = true)
 	{
 		if (fresh)
+		{
 			Fresh();
+			// the levels are taken as current: else the game fetches them again 5 s after a first start
+			// (ApplicationInitCommand.DownloadLevels), and that call, landing in the middle of a test, resets the
+			// AMF header to whoever the player is by then
+			PlayerPrefs.SetString("levels_version", LevelsVersion);
+		}
 		else
 			Engine.Reset();
 		Environment.SetEnvironmentVariable("DEVICE_ID", device);
@@ -45,6 +51,9 @@ static class Play
 		Engine.Step(0.1f);
 		Engine.Step(0.1f);
 	}
+
+	static readonly string LevelsVersion = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")))
+		.RootElement.GetProperty("config").GetProperty("LEVELS_VERSION").GetString();
 
 	public static void Click(string name)
 	{

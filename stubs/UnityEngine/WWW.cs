@@ -55,6 +55,8 @@ namespace UnityEngine
 				task = Task.CompletedTask;
 				return;
 			}
+			// one connection a request, as a WWW: none is kept open to a server that may have gone since
+			request.Headers.ConnectionClose = true;
 			if (postData != null)
 				request.Content = new ByteArrayContent(postData);
 			if (headers != null)
