@@ -164,10 +164,7 @@ public static class LevelHud
 		overlay.joker = joker;
 		overlay.background = Make.Sprite(go, "background", "black");
 		overlay.arrow = Make.Sprite(go, "arrow", "tutorial_arrow").transform;
-		overlay.textPanel = Make.Child<TutorialTextPanelManager>(go, "text");
-		overlay.textPanel.background = Make.Sprite(overlay.textPanel.gameObject, "background", "tutorial_text_bg");
-		overlay.textPanel.title = Make.Label(overlay.textPanel.gameObject, "title");
-		overlay.textPanel.description = Make.Label(overlay.textPanel.gameObject, "description");
+		overlay.textPanel = MapPanels.TextPanel(go);
 		overlay.tutorialCircle = Make.Button(go, "circle", false).AddComponent<TutorialCircleManagerInLevel>();
 		overlay.tutorialCircle.panelManager = overlay;
 		overlay.tutorial1Boxes = Make.Child<TutorialBoxesManager>(go, "boxes", false);

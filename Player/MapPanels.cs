@@ -22,6 +22,16 @@ public static class MapPanels
 		return popups;
 	}
 
+	// A tutorial's text box (on the map's booster tutorial and the level's): its background, title and description.
+	public static TutorialTextPanelManager TextPanel(GameObject parent)
+	{
+		TutorialTextPanelManager text = Make.Child<TutorialTextPanelManager>(parent, "text");
+		text.background = Make.Sprite(text.gameObject, "background", "tutorial_text_bg");
+		text.title = Make.Label(text.gameObject, "title");
+		text.description = Make.Label(text.gameObject, "description");
+		return text;
+	}
+
 	public static GameObject[] Concat(params GameObject[][] parts)
 	{
 		System.Collections.Generic.List<GameObject> all = new System.Collections.Generic.List<GameObject>();
@@ -120,10 +130,7 @@ public static class MapPanels
 		tutorial.background = Make.Sprite(go, "background", "tutorial_dark");
 		tutorial.arrow = Make.Sprite(go, "arrow", "tutorial_arrow").transform;
 		tutorial.arrow.gameObject.SetActive(false);
-		tutorial.textPanel = Make.Child<TutorialTextPanelManager>(go, "text");
-		tutorial.textPanel.background = Make.Sprite(tutorial.textPanel.gameObject, "background", "tutorial_text_bg");
-		tutorial.textPanel.title = Make.Label(tutorial.textPanel.gameObject, "title");
-		tutorial.textPanel.description = Make.Label(tutorial.textPanel.gameObject, "description");
+		tutorial.textPanel = TextPanel(go);
 		tutorial.tutorialCircle = Make.Button(go, "tutorial_circle", false).AddComponent<TutorialCircleManager>();
 		tutorial.tutorialCircle.panelManager = tutorial;
 		Make.Sprite(tutorial.tutorialCircle.gameObject, "circle", "tutorial_circle");
