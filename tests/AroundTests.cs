@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // What the game offers around its levels: the story, the turn-off buttons, the messages, the console.
-public class AroundTests
+public class AroundTests : GameTest
 {
 	static void Frames(int count)
 	{

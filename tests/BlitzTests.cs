@@ -8,7 +8,7 @@ using static OnLevel;
 // A blitz level played in the Player's level scene, started from the map as a player does: columns of cards, key
 // cards that open the deck's other slots, a time line that follows the cleared rows down with a time bonus, the
 // level's timer, and the viking and dragon boosters. The deal is random: a test gives a card the face it needs.
-public class BlitzTests
+public class BlitzTests : GameTest
 {
 	static float Line { get { return Table._tcc_cs.time_line.transform.localPosition.y; } }
 	static LevelVO Level { get { return LevelModel.Instance.level; } }

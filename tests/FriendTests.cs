@@ -10,41 +10,32 @@ using Xunit;
 
 // Friends and Facebook, played as the local Facebook player (the sign-in stand-in) on a game server of its own, whose
 // other Facebook players are its friends there.
-public class FriendTests
+public class FriendTests : GameTest
 {
 	// Runs play as the Facebook player me, on a new server (its data changed first), with these Facebook friends and
 	// friends to invite ("id:Name,..."); their pictures come from that server. The dialogs' URLs are kept in dialogs.
 	// The WWW stand-in's redirect, if any, sends the posts to the game's fixed outside addresses to a local one.
 	static void AsFacebook(string me, string friends, string invitable, Action<JsonNode> change, Action<ServerGame> play, string redirect = null)
 	{
-		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-		change?.Invoke(data);
-		string file = Path.GetTempFileName(), url = AppConfig.SERVER_URL;
-		File.WriteAllText(file, data.ToJsonString());
-		GameServer server = new GameServer(0, file);
-		server.Start();
-		AppConfig.SERVER_URL = server.BaseUrl;
-		Dictionary<string, string> settings = new Dictionary<string, string> { { "FACEBOOK_USER_ID", me }, { "FACEBOOK_FRIENDS", friends },
-			{ "FACEBOOK_INVITABLE_FRIENDS", invitable }, { "FACEBOOK_PICTURE_URL", server.BaseUrl + "/avatars/{id}.png" }, { "WWW_REDIRECT", redirect } };
-		foreach (KeyValuePair<string, string> setting in settings)
-			Environment.SetEnvironmentVariable(setting.Key, setting.Value);
-		dialogs.Clear();
-		FacebookManager.dialogCompletedWithUrlEvent += dialogs.Add;
-		try
+		Play.OnServer(change, server =>
 		{
-			ClearRequests();
-			play(server.Game);
-		}
-		finally
-		{
-			FacebookManager.dialogCompletedWithUrlEvent -= dialogs.Add;
-			ClearRequests();
-			foreach (string key in settings.Keys)
-				Environment.SetEnvironmentVariable(key, null);
-			AppConfig.SERVER_URL = url;
-			server.Stop();
-			File.Delete(file);
-		}
+			Dictionary<string, string> settings = new Dictionary<string, string> { { "FACEBOOK_USER_ID", me }, { "FACEBOOK_FRIENDS", friends },
+				{ "FACEBOOK_INVITABLE_FRIENDS", invitable }, { "FACEBOOK_PICTURE_URL", server.BaseUrl + "/avatars/{id}.png" }, { "WWW_REDIRECT", redirect } };
+			foreach (KeyValuePair<string, string> setting in settings)
+				Environment.SetEnvironmentVariable(setting.Key, setting.Value);
+			dialogs.Clear();
+			FacebookManager.dialogCompletedWithUrlEvent += dialogs.Add;
+			try
+			{
+				ClearRequests();
+				play(server.Game);
+			}
+			finally
+			{
+				FacebookManager.dialogCompletedWithUrlEvent -= dialogs.Add;
+				ClearRequests();
+			}
+		});
 	}
 
 	static readonly List<string> dialogs = new List<string>();
@@ -113,9 +104,9 @@ public class FriendTests
 		AsFacebook("gift-me", "gift-ann:Ann Lee,gift-bob:Bob Stone", "", data => { data["config"]["gift_elf_cooldown"] = 3; data["config"]["gift_wizard_qty"] = 1; }, server =>
 		{
 			server.RestInit("gift-ann", "fb");
-			server.TimeShift = -100000;	// a wizard accepted long ago: no more of them
+			server.Now -= 100000;	// a wizard accepted long ago: no more of them
 			Call(server, "gift-me", "GiftsService.acceptGift", "wizard");
-			server.TimeShift = 0;
+			server.Now += 100000;
 			Call(server, "gift-me", "LiveService.removeLife");
 			Call(server, "gift-me", "LiveService.removeLife");
 			foreach (string gift in new[] { "gift-ann life", "gift-ann elf", "gift-bob elf", "gift-bob wizard" })
@@ -340,10 +331,11 @@ public class FriendTests
 			Play.Until(() => Application.loadedLevelName == "MapScene");
 			FacebookController.Instance.DoUnlockZoneCall(2);	// as the map does when the player claims area 2
 			Play.Until(() => { lock (posts) return posts.Count == 4; });
-			Assert.Equal(new[] { "/og/service_og_post.php/post_highscore token=local-token-og-me&user_id=og-me&score=" + score,
-				"/og/service_og_post.php/complete_level token=local-token-og-me&level_id=2&score=" + score + "&stars=" + stars,
+			// sent at once, they come in no promised order
+			Assert.Equal(new[] { "/og/service_og_post.php/complete_level token=local-token-og-me&level_id=2&score=" + score + "&stars=" + stars,
+				"/og/service_og_post.php/post_highscore token=local-token-og-me&user_id=og-me&score=" + score,
 				"/og/service_og_post.php/surpass_profile token=local-token-og-me&user_id=og-ann&level_id=2",
-				"/og/service_og_post.php/unlock_zone token=local-token-og-me&zone_id=2" }, posts);
+				"/og/service_og_post.php/unlock_zone token=local-token-og-me&zone_id=2" }, posts.OrderBy(post => post, StringComparer.Ordinal));
 		}, "https://www.cardgame.example/=" + local + "og/,https://graph.facebook.com/=" + local + "graph/");
 		listener.Close();
 	}

@@ -6,7 +6,7 @@ using static OnLevel;
 
 // A puzzle level played in the Player's level scene, started from the map as a player does; the deal is random, so
 // a test deals itself the faces it needs (Card.ApplyFace) before it clicks.
-public class LevelTests
+public class LevelTests : GameTest
 {
 
 	// The level of the map, its popups played through, its cards dealt.

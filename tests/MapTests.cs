@@ -7,35 +7,13 @@ using UnityEngine;
 using Xunit;
 
 // The map scene, reached through the Start scene as a player does, with the player's state made on the server.
-public class MapTests
+public class MapTests : GameTest
 {
 	// A guest of the server, by device id; its user id.
 	static string Guest(string device)
 	{
 		Dictionary<string, object> init = (Dictionary<string, object>)Play.Server.Game.RestInit(device, "mobi");
 		return (string)((Dictionary<string, object>)init["userData"])["userId"];
-	}
-
-	// The game on a server of its own, whose data (data.json) is changed first.
-	static void OnServer(System.Action<JsonNode> change, System.Action<GameServer> play)
-	{
-		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "data.json")));
-		change(data);
-		string file = Path.GetTempFileName(), url = AppConfig.SERVER_URL;
-		File.WriteAllText(file, data.ToJsonString());
-		GameServer server = new GameServer(0, file);
-		server.Start();
-		AppConfig.SERVER_URL = server.BaseUrl;
-		try
-		{
-			play(server);
-		}
-		finally
-		{
-			AppConfig.SERVER_URL = url;
-			server.Stop();
-			File.Delete(file);
-		}
 	}
 
 	static object Call(string user, string target, params object[] args) => Play.Server.Game.Call(target, user, user.StartsWith("m") ? "mobi" : "fb", args);
@@ -201,30 +179,30 @@ public class MapTests
 	{
 		string user = Guest("map-lives");
 		Call(user, "LiveService.removeLife");
-		Play.Server.Game.TimeShift += 1795;	// the next life comes in 5 s
+		Play.Server.Game.Now += 1795;	// the next life comes in 5 s
 		try
 		{
 			Play.ToMap("map-lives");
 			Assert.Equal("4", Text("HUD/lives"));
 			Assert.Equal("Next life in", Text("HUD/life_label"));
 			Play.Until(() => Text("HUD/life_time") == "0:03");
-			Play.Server.Game.TimeShift += 10;
+			Play.Server.Game.Now += 10;
 			Play.Until(() => Text("HUD/lives") == "5");
 			Assert.Equal("-", Text("HUD/life_time"));
 		}
 		finally
 		{
-			Play.Server.Game.TimeShift -= 1805;
+			Play.Server.Game.Now -= 1805;
 		}
 
 		// a server that gives new players 10 s of unlimited lives: the HUD shows their time left, then the lives
-		OnServer(data => data["newPlayer"]["freeLives"] = 10, unlimited =>
+		Play.OnServer(data => data["newPlayer"]["freeLives"] = 10, unlimited =>
 		{
 			Play.ToMap("map-unlimited");
 			Assert.Equal("Unlimited lives", Text("HUD/life_label"));
 			Assert.Null(Find("HUD/add_life"));
 			Play.Until(() => Text("HUD/life_time") == "00:05 left");
-			unlimited.Game.TimeShift += 10;
+			unlimited.Game.Now += 10;
 			Play.Until(() => Text("HUD/lives") == "5");
 			Assert.Equal("Next life in", Text("HUD/life_label"));
 		});
@@ -346,7 +324,7 @@ public class MapTests
 		Assert.Equal(2, (int)Lives(user));
 
 		// level 51's (extra time), on a server of 5 areas where the player starts at level 51
-		OnServer(data =>
+		Play.OnServer(data =>
 		{
 			JsonArray levels = data["levels"].AsArray(), areas = data["areas"].AsArray();
 			for (int n = 34; n <= 55; n++)

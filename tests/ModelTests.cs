@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Amf;
 using Xunit;
 
-public class ModelTests
+public class ModelTests : GameTest
 {
 	static Amf3Object User(string id, object maxLevel, string highScores)
 	{

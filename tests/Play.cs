@@ -1,12 +1,19 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json.Nodes;
 using Amf;
 using UnityEngine;
 using Xunit;
 
 // The engine is one static world: the tests take turns in it.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from the same state.
+public abstract class GameTest
+{
+	protected GameTest() { Play.Reset(); }
+}
 
 // Runs the game's code as the player does: a fresh world, then frames until something happens.
 static class Play
@@ -20,6 +27,46 @@ static class Play
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
+	}
+
+	// The server's clock in the tests: it moves only when a test moves it.
+	public static readonly double Clock = new DateTimeOffset(2026, 6, 1, 12, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds();
+
+	// Where each test starts, what an earlier one left behind is undone: the settings it changed, the game's static
+	// server URL and AMF header, the stand-ins' sign-in and purchases, the server's players and its clock.
+	public static void Reset()
+	{
+		foreach (string setting in new[] { "DEVICE_ID", "FACEBOOK_USER_ID", "FACEBOOK_USER_NAME", "FACEBOOK_FRIENDS", "FACEBOOK_INVITABLE_FRIENDS", "FACEBOOK_PICTURE_URL", "WWW_REDIRECT" })
+			Environment.SetEnvironmentVariable(setting, null);
+		AppConfig.SERVER_URL = Server.BaseUrl;
+		AMFRequest.addGlobalHeader(null, false, null);
+		FacebookAndroid.logout();
+		GoogleIAB.Reset();
+		Server.Game.Reset();
+		Server.Game.Now = Clock;
+	}
+
+	// The game on a server of its own, whose data (data.json) is changed first, on the tests' clock.
+	public static void OnServer(Action<JsonNode> change, Action<GameServer> play)
+	{
+		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
+		change?.Invoke(data);
+		string file = Path.GetTempFileName();
+		File.WriteAllText(file, data.ToJsonString());
+		GameServer server = new GameServer(0, file);
+		server.Game.Now = Clock;
+		server.Start();
+		AppConfig.SERVER_URL = server.BaseUrl;
+		try
+		{
+			play(server);
+		}
+		finally
+		{
+			AppConfig.SERVER_URL = Server.BaseUrl;
+			server.Stop();
+			File.Delete(file);
+		}
 	}
 
 	public static void Fresh()

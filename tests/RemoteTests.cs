@@ -5,7 +5,7 @@ using Amf;
 using UnityEngine;
 using Xunit;
 
-public class RemoteTests
+public class RemoteTests : GameTest
 {
 	[Fact]
 	public void AnAmfCallIsWrittenAndItsAnswerHandedOn()

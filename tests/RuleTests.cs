@@ -7,7 +7,7 @@ using static OnLevel;
 // The rules of a puzzle level played in the Player's level scene, reached from the map: obstacles and their cures,
 // the HUD's cure buttons and boosters, incidental boosters, wild cards, the boosters chosen before the level, the
 // friend helper and the tutorials. The deal is random: a test deals itself the faces it needs (Card.ApplyFace).
-public class RuleTests
+public class RuleTests : GameTest
 {
 
 	static ServerGame.Player OnServer(string device) => Play.Server.Game.Guest(device);

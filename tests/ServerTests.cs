@@ -3,7 +3,7 @@ using Amf;
 using UnityEngine;
 using Xunit;
 
-public class ServerTests
+public class ServerTests : GameTest
 {
 	// The guest init, as ApplicationInitCommand builds it.
 	static string GuestInitUrl(string device)

@@ -8,7 +8,7 @@ using Xunit;
 
 // The shop and the player's rewards, on the map: the cash packages with their store prices, buying cash through
 // Google billing (which answers unpaid, but when a test pays), the daily bonus and the permanent boosters.
-public class ShopTests
+public class ShopTests : GameTest
 {
 	static GameObject Find(string name) => GameObject.Find(name);
 
@@ -51,17 +51,13 @@ public class ShopTests
 	public void TheShopShowsThePackagesAtTheirStorePricesAndAnUnpaidPurchaseCreditsNothing()
 	{
 		// a server whose mobile packages are 7..10 (the store's 6..9): the shop's fifth slot (10) has none
-		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
-		JsonArray packages = new JsonArray();
-		foreach (int[] p in new[] { new[] { 2, 10 }, new[] { 7, 25 }, new[] { 8, 60 }, new[] { 9, 130 }, new[] { 10, 300 } })
-			packages.Add(new JsonObject { ["id"] = p[0].ToString(), ["title"] = "Cash", ["currency"] = p[1].ToString(), ["description"] = "cash" });
-		data["paymentPackages"] = packages;
-		string file = Path.GetTempFileName(), url = AppConfig.SERVER_URL;
-		File.WriteAllText(file, data.ToJsonString());
-		GameServer server = new GameServer(0, file);
-		server.Start();
-		AppConfig.SERVER_URL = server.BaseUrl;
-		try
+		Play.OnServer(data =>
+		{
+			JsonArray packages = new JsonArray();
+			foreach (int[] p in new[] { new[] { 2, 10 }, new[] { 7, 25 }, new[] { 8, 60 }, new[] { 9, 130 }, new[] { 10, 300 } })
+				packages.Add(new JsonObject { ["id"] = p[0].ToString(), ["title"] = "Cash", ["currency"] = p[1].ToString(), ["description"] = "cash" });
+			data["paymentPackages"] = packages;
+		}, server =>
 		{
 			Play.ToMap("shop-prices");
 			// the init asked billing for the packages' products, and kept their prices
@@ -85,13 +81,7 @@ public class ShopTests
 			Assert.Equal(20, Wallet(server, "shop-prices")[0]);
 			Click("cash/close");
 			Play.Until(() => Find("Pop ups panel/cash") == null);
-		}
-		finally
-		{
-			AppConfig.SERVER_URL = url;
-			server.Stop();
-			File.Delete(file);
-		}
+		});
 	}
 
 	[Fact]
@@ -175,8 +165,8 @@ public class ShopTests
 		Assert.Equal(new[] { "Coin Doubler", "30" }, new[] { Text("permanent_booster/name"), Text("permanent_booster/price") });
 		Click("permanent_booster/buy");
 		Play.Until(() => Text("bonus_daily/collect/total") == "170");
-		Play.Until(() => Wallet(Play.Server, "shop-bonus-1")[1] == 1170);
-		Assert.Equal(20, Wallet(Play.Server, "shop-bonus-1")[0]);
+		// the doubler's payment and its coins are two calls, in no promised order
+		Play.Until(() => Wallet(Play.Server, "shop-bonus-1").SequenceEqual(new[] { 20, 1170 }));
 		Assert.Equal(1, Play.Server.Game.Guest("shop-bonus-1").Items["coins_doubler"]);
 		Click("collect");
 		Play.Until(() => Text("HUD/coins") == "1170" && Text("HUD/cash") == "20");

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class StartTests
+public class StartTests : GameTest
 {
 	static bool Shows(string name)
 	{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-public class UiTests
+public class UiTests : GameTest
 {
 	static T Widget<T>(string name, GameObject parent = null) where T : Component
 	{

@@ -2,7 +2,7 @@
 // The store has every product asked for (price by its place in the query: "$0.99", "$1.99", ...) and the player owns
 // nothing; a purchase fails as cancelled by the user (response 1). A product already owned can't be bought again (response 7).
 // Test hook, for tests only: GoogleIAB.PayNextPurchase() makes the next purchase succeed; nothing else makes the
-// stand-in pay. What was paid is owned (and listed by queryInventory) until it is consumed.
+// stand-in pay (GoogleIAB.Reset() takes that back). What was paid is owned (and listed by queryInventory) until it is consumed.
 // The events are raised during the call that causes them (the game subscribes before it calls); a handler's exception
 // is logged, as Unity logs the plugin's messages, and doesn't reach the caller.
 using System;
@@ -21,6 +21,9 @@ public static class GoogleIAB
 
 	// For tests only: the next purchaseProduct of a product not owned is paid.
 	public static void PayNextPurchase() { payNext = true; }
+
+	// For tests only: nothing to be paid and nothing owned, as on a new device.
+	public static void Reset() { payNext = false; owned.Clear(); }
 
 	public static void init(string publicKey) { GoogleIABManager.Raise(GoogleIABManager.billingSupported); }
 

@@ -34,9 +34,13 @@ public class ServerGame
 	readonly Dictionary<string, string> devices = new Dictionary<string, string>();	// guest device id -> user id
 	int nextGuest = 100001;
 
-	// the clock, in seconds; tests may move it on (setting TimeShift)
-	public double TimeShift;
-	public double Now { get { return DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + TimeShift; } }
+	// the clock, in seconds: the real one until it is set (tests set it, then move it on)
+	double? clock;
+	public double Now
+	{
+		get { return clock ?? DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0; }
+		set { clock = value; }
+	}
 	// GAME_SERVER_DAILY_BONUS=1: every REST init offers the daily bonus
 	public bool DailyBonusAlways = Environment.GetEnvironmentVariable("GAME_SERVER_DAILY_BONUS") == "1";
 
@@ -124,15 +128,29 @@ public class ServerGame
 	// the guest of a device (tests reach a guest's record through it)
 	public Player Guest(string device)
 	{
-		string id;
-		if (!devices.TryGetValue(device, out id))
+		lock (players)
 		{
-			id = "m" + nextGuest++;
-			devices[device] = id;
+			string id;
+			if (!devices.TryGetValue(device, out id))
+			{
+				id = "m" + nextGuest++;
+				devices[device] = id;
+			}
+			Player p = Find(id, "mobi");
+			p.Device = device;
+			return p;
 		}
-		Player p = Find(id, "mobi");
-		p.Device = device;
-		return p;
+	}
+
+	// no players yet, as at the server's start (tests start each one so)
+	public void Reset()
+	{
+		lock (players)
+		{
+			players.Clear();
+			devices.Clear();
+			nextGuest = 100001;
+		}
 	}
 
 	Player Find(string id, string type)
