@@ -6,7 +6,8 @@ using System.Threading;
 using UnityEngine;
 
 // The start: the Unity player's part. It registers the scenes' builders, builds "Start", then runs the frame loop in
-// real time and takes typed commands: click NAME, wait SECONDS, show, quit (end of input quits too).
+// real time and takes typed commands: click NAME, press NAME, release NAME, back (the device's back key), type TEXT (on
+// the open keyboard), export (the editor's export of the map), wait SECONDS, show, quit (end of input quits too).
 public static class Program
 {
 	const float Frame = 1f / 30f;
@@ -57,6 +58,19 @@ public static class Program
 			case "wait":
 				waitUntil = Time.time + float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture);
 				break;
+			case "press":
+			case "release":
+				System.Console.WriteLine("> " + command + (View.Press(argument, parts[0] == "press") ? string.Empty : ": no such object to " + parts[0]));
+				break;
+			case "back":
+				Engine.PressKey(KeyCode.Escape);
+				break;
+			case "type":
+				System.Console.WriteLine("> " + command + (TouchScreenKeyboard.Type(argument) ? string.Empty : ": no keyboard is open"));
+				break;
+			case "export":
+				System.Console.WriteLine("> export: levels.txt, gates.txt and chests.txt written to " + EditorExport.Run());
+				break;
 			case "show":
 				System.Console.WriteLine(View.Show());
 				break;
@@ -66,7 +80,7 @@ public static class Program
 			case "":
 				break;
 			default:
-				System.Console.WriteLine("> commands: click NAME, wait SECONDS, show, quit");
+				System.Console.WriteLine("> commands: click NAME, press NAME, release NAME, back, type TEXT, export, wait SECONDS, show, quit");
 				break;
 		}
 	}

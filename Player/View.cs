@@ -18,10 +18,23 @@ public static class View
 	// Clicks the first clickable object of that name (or path's end: "Parent/Child").
 	public static bool Click(string name)
 	{
+		GameObject go = Find(name);
+		return go != null && UICamera.Click(go);
+	}
+
+	// Presses and holds it (pressed true), or lets it go.
+	public static bool Press(string name, bool pressed)
+	{
+		GameObject go = Find(name);
+		return go != null && UICamera.Press(go, pressed);
+	}
+
+	static GameObject Find(string name)
+	{
 		foreach (GameObject go in Clickables())
 			if (go.name == name || Path(go).EndsWith("/" + name))
-				return UICamera.Click(go);
-		return false;
+				return go;
+		return null;
 	}
 
 	public static string Show()

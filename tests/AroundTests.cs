@@ -88,7 +88,7 @@ public class AroundTests : GameTest
 	public void TheTurnOffMessageLinksToThePageAndToMoreGames()
 	{
 		Play.ToMap("turn-off-device");
-		AppConfig.Instance.popupsController.ShowPanel("turn_off");
+		Engine.PressKey(KeyCode.Escape);	// the device's back key
 		Frames(3);
 		Assert.Contains("turn_off/like/label: " + TextUtil.Instance.GetText("Promo.LikeUs"), View.Show());
 		System.IO.StringWriter log = new System.IO.StringWriter();
@@ -157,10 +157,7 @@ public class AroundTests : GameTest
 	{
 		Play.ToMap("export-device");
 		Frames(10);
-		LevelsPlaceholdersSaver saver = new GameObject("saver").AddComponent<LevelsPlaceholdersSaver>();
-		saver.SaveLevels();
-		saver.SaveGates();
-		saver.SaveChests();
+		EditorExport.Run();
 
 		JSONObject levels = new JSONObject(File.ReadAllText(Path.Combine(Application.persistentDataPath, "levels.txt")));
 		LevelPlaceholder[] nodes = GameObject.Find("Levels Container").GetComponentsInChildren<LevelPlaceholder>();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text.Json.Nodes;
+using Amf;
 using Prime31;
 using UnityEngine;
 using Xunit;
@@ -27,28 +28,16 @@ public class FriendTests : GameTest
 			FacebookManager.dialogCompletedWithUrlEvent += dialogs.Add;
 			try
 			{
-				ClearRequests();
 				play(server.Game);
 			}
 			finally
 			{
 				FacebookManager.dialogCompletedWithUrlEvent -= dialogs.Add;
-				ClearRequests();
 			}
 		});
 	}
 
 	static readonly List<string> dialogs = new List<string>();
-
-	// The requests sent to the local player so far are deleted, as a fresh world has none.
-	static void ClearRequests()
-	{
-		Play.Fresh();
-		FacebookAndroid.loginWithReadPermissions(null);
-		foreach (string id in Requests())
-			Facebook.instance.graphRequest("/" + id, HTTPVerb.POST, new Dictionary<string, object> { { "method", "delete" } }, null);
-		FacebookAndroid.logout();
-	}
 
 	// The ids of the requests Facebook has for the local player.
 	static List<string> Requests()
@@ -142,6 +131,31 @@ public class FriendTests : GameTest
 		});
 	}
 
+	[Fact]
+	public void AGiftSentByOnePlayerIsReceivedByTheOtherAtTheNextRun()
+	{
+		AsFacebook("a", "b:Bea", "", null, server =>
+		{
+			Play.ToMap("a-device", true, true);
+			Open("gifts");
+			Click("give_tab/send_elf");
+			Listed(1);
+			Click("invite/send");
+
+			Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "b");
+			Environment.SetEnvironmentVariable("FACEBOOK_FRIENDS", "a:Al");
+			Play.ToMap("b-device", true, true);
+			Open("gifts");
+			Click("gifts/received");
+			Play.Until(() => GiftsPanel.initedGifts != null && GiftsPanel.initedGifts.Count == 1);
+			Pass(0.5f);
+			Assert.Equal(new[] { "elf a: Accept the gift [Accept]" }, Slots());
+			UICamera.Click(GiftsPanel.initedGifts[0].accept_btn_go);
+			Play.Until(() => ((Amf3Array)((Amf3Object)Call(server, "b", "InitService.game"))["gifts"]).DenseArray
+				.Any(g => (string)((Amf3Object)g)["label"] == "elf" && (int)((Amf3Object)g)["quantity"] == 1));
+		});
+	}
+
 	static SelectFriendsDialog Invite => GameObject.Find("invite").GetComponent<SelectFriendsDialog>();
 
 	// The friends' boxes shown, each with its name, whether it is checked and whether its photo came.
@@ -177,9 +191,8 @@ public class FriendTests : GameTest
 			Click("give_tab/send_life");
 			Listed(3);
 			Click("invite/search");
-			TouchScreenKeyboard keyboard = (TouchScreenKeyboard)typeof(SelectFriendsDialog).GetField("keyboard",
-				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Invite);
-			keyboard.text = "A";
+			Pass(1f);
+			Assert.True(TouchScreenKeyboard.Type("A"));
 			Play.Until(() => Boxes().Length == 2);
 			Pass(1f);
 			Assert.Equal("A", Invite.searchText.text);

@@ -340,9 +340,8 @@ public class MapTests : GameTest
 				area["number"] = a;
 				areas.Add(area);
 			}
-			data["newPlayer"]["maxLevel"] = 51;
 			data["newPlayer"]["areas"] = 5;
-			data["newPlayer"]["highScores"] = string.Join(",", Enumerable.Repeat("1000-1", 50));
+			System.Environment.SetEnvironmentVariable("GAME_SERVER_MAX_LEVEL", "51");
 		}, server =>
 		{
 			Play.ToMap("map-51");

@@ -25,6 +25,7 @@ static class Play
 	{
 		string data = Path.Combine(Path.GetTempPath(), "solitaire-tests-" + Environment.ProcessId);
 		Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", data);
+		Environment.SetEnvironmentVariable("FACEBOOK_REQUESTS_PATH", data + "-requests");
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.BaseUrl);
 	}
@@ -33,14 +34,17 @@ static class Play
 	public static readonly double Clock = new DateTimeOffset(2026, 6, 1, 12, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds();
 
 	// Where each test starts, what an earlier one left behind is undone: the settings it changed, the game's static
-	// server URL and AMF header, the stand-ins' sign-in and purchases, the server's players and its clock.
+	// server URL and AMF header, the stand-ins' sign-in, app requests and purchases, the server's players and its clock.
 	public static void Reset()
 	{
 		foreach (string setting in new[] { "DEVICE_ID", "FACEBOOK_USER_ID", "FACEBOOK_USER_NAME", "FACEBOOK_FRIENDS", "FACEBOOK_INVITABLE_FRIENDS", "FACEBOOK_PICTURE_URL", "WWW_REDIRECT" })
 			Environment.SetEnvironmentVariable(setting, null);
+		Environment.SetEnvironmentVariable("GAME_SERVER_MAX_LEVEL", "2");	// the tests' new players have played level 1
 		AppConfig.SERVER_URL = Server.BaseUrl;
 		AMFRequest.addGlobalHeader(null, false, null);
 		FacebookAndroid.logout();
+		if (Directory.Exists(Environment.GetEnvironmentVariable("FACEBOOK_REQUESTS_PATH")))
+			Directory.Delete(Environment.GetEnvironmentVariable("FACEBOOK_REQUESTS_PATH"), true);
 		GoogleIAB.Reset();
 		Server.Game.Reset();
 		Server.Game.Now = Clock;

@@ -41,9 +41,9 @@ public class StartTests : GameTest
 	[Fact]
 	public void ANewPlayerGoesToTheFirstLevelAfterALifeIsTaken()
 	{
+		System.Environment.SetEnvironmentVariable("GAME_SERVER_MAX_LEVEL", null);	// the server's new player, as it comes
 		Play.Start("new-device");
 		ServerGame.Player onServer = Play.Server.Game.Guest("new-device");
-		onServer.Scores.Clear();
 		Play.Click("Play as Guest");
 		Play.Until(() => Application.loadedLevelName == "LevelScene");
 

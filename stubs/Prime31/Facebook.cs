@@ -5,9 +5,14 @@
 // {data: [{id, from, to, data}]} of the requests received; "{id}" with parameter method=delete → {success: true} and the
 // request is forgotten (an unknown id is an error); any other path → {data: []}.
 // An API version ("/v2.0/") and a query string are allowed in the path. Without a session the answer is an error.
+// The requests that FacebookAndroid's dialog sends are kept where their recipient's run reads them: a file each in the
+// folder of the setting FACEBOOK_REQUESTS_PATH ("facebook-requests" in the temporary folder when unset, so the Player
+// runs of one machine share it).
 // Test hook, for tests only: Facebook.ReceiveAppRequest(...) makes a friend's request (a gift) arrive for the local player.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -28,7 +33,6 @@ namespace Prime31
 	public class Facebook
 	{
 		static Facebook _instance;
-		static readonly List<string[]> received = new List<string[]>();
 
 		public static Facebook instance { get { return _instance ?? (_instance = new Facebook()); } }
 
@@ -36,9 +40,39 @@ namespace Prime31
 		// string, for a gift {"data":{"gift":"life","qty":"1"}}). me/apprequests lists it until it is deleted. Returns its id.
 		public static string ReceiveAppRequest(string fromId, string fromName, string data)
 		{
-			string id = FacebookAndroid.NextId();
-			received.Add(new[] { id, fromId, fromName, data });
+			return Send(FacebookAndroid.NextId(), fromId, fromName, FacebookAndroid.Setting("FACEBOOK_USER_ID", "100001"), data);
+		}
+
+		static string Store
+		{
+			get
+			{
+				string folder = FacebookAndroid.Setting("FACEBOOK_REQUESTS_PATH", Path.Combine(Path.GetTempPath(), "facebook-requests"));
+				Directory.CreateDirectory(folder);
+				return folder;
+			}
+		}
+
+		// A request to one recipient, kept as [id, from id, from name, to id, data]; its id is the request's and the recipient's.
+		internal static string Send(string request, string fromId, string fromName, string toId, string data)
+		{
+			string id = request + "_" + toId;
+			File.WriteAllText(Path.Combine(Store, id), JsonSerializer.Serialize(new[] { id, fromId, fromName, toId, data }));
 			return id;
+		}
+
+		// the local player's requests, the oldest first
+		static List<string[]> Received()
+		{
+			List<string[]> received = new List<string[]>();
+			foreach (string file in Directory.GetFiles(Store))
+			{
+				string[] r = JsonSerializer.Deserialize<string[]>(File.ReadAllText(file));
+				if (r[3] == FacebookAndroid.userId)
+					received.Add(r);
+			}
+			received.Sort((x, y) => string.CompareOrdinal(x[0], y[0]));
+			return received;
 		}
 
 		public void graphRequest(string graphPath, HTTPVerb httpMethod, Action<string, object> completionHandler)
@@ -86,8 +120,11 @@ namespace Prime31
 
 			if (method == "delete")
 			{
-				if (received.RemoveAll(r => r[0] == path) > 0)
+				if (Received().Exists(r => r[0] == path))
+				{
+					File.Delete(Path.Combine(Store, path));
 					return new Dictionary<string, object> { { "success", true } };
+				}
 				error = "(#803) Some of the aliases you requested do not exist: " + path;
 				return null;
 			}
@@ -106,12 +143,16 @@ namespace Prime31
 				foreach (KeyValuePair<string, string> friend in People(path == "me/friends" ? "FACEBOOK_FRIENDS" : "FACEBOOK_INVITABLE_FRIENDS"))
 					data.Add(Person(friend.Key, friend.Value, true));
 			else if (path == "me/apprequests")
-				foreach (string[] r in received)
-					data.Add(new Dictionary<string, object>
+				foreach (string[] r in Received())
+				{
+					Dictionary<string, object> request = new Dictionary<string, object>
 					{
-						{ "id", r[0] }, { "from", Person(r[1], r[2], false) },
-						{ "to", Person(FacebookAndroid.userId, FacebookAndroid.name, false) }, { "data", r[3] }
-					});
+						{ "id", r[0] }, { "from", Person(r[1], r[2], false) }, { "to", Person(FacebookAndroid.userId, FacebookAndroid.name, false) }
+					};
+					if (r[4] != null)
+						request["data"] = r[4];
+					data.Add(request);
+				}
 			return new Dictionary<string, object> { { "data", data } };
 		}
 

@@ -1,7 +1,8 @@
 // Stand-in for Prime31's Facebook plugin for Android: plain sign-in of one local player, dialogs that complete.
 // Settings (environment): FACEBOOK_USER_ID and FACEBOOK_USER_NAME (the local player; "100001" and "Local Player" when unset),
 // FACEBOOK_FRIENDS and FACEBOOK_INVITABLE_FRIENDS (the player's friends who play and who may be invited: "id:Name,id:Name";
-// none when unset), FACEBOOK_PICTURE_URL (a friend's picture, "{id}" replaced; the game server stand-in's avatars when unset).
+// none when unset), FACEBOOK_PICTURE_URL (a friend's picture, "{id}" replaced; the game server stand-in's avatars when unset),
+// FACEBOOK_REQUESTS_PATH (the folder of the app requests sent and received: see Facebook).
 // The session lives as long as the program. The events are raised during the call that causes them (every caller
 // subscribes before it calls); a handler's exception is logged, as Unity logs the plugin's messages.
 using System;
@@ -15,7 +16,7 @@ public static class FacebookAndroid
 {
 	static string user, userName;
 	static List<object> permissions = new List<object>();
-	static long lastId = 100000000000000;
+	static long lastId = DateTime.UtcNow.Ticks / 10;	// ids of this run, after those of earlier runs
 
 	internal static bool sessionOpen { get { return user != null; } }
 	internal static string userId { get { return user; } }
@@ -68,8 +69,9 @@ public static class FacebookAndroid
 		permissions = new List<object>();
 	}
 
-	// apprequests: sent to the friends in parameters["to"] (ids, comma-separated), the URL names the request and them;
-	// with no "to" nobody is chosen and nothing is sent. feed: posted, the URL names the post.
+	// apprequests: sent to the friends in parameters["to"] (ids, comma-separated) with parameters["data"], kept where
+	// their runs read them (Facebook's store); the URL names the request and them; with no "to" nobody is chosen and
+	// nothing is sent. feed: posted, the URL names the post.
 	public static void showDialog(string dialogType, Dictionary<string, string> parameters)
 	{
 		if (!sessionOpen)
@@ -77,15 +79,20 @@ public static class FacebookAndroid
 			FacebookManager.Raise(() => FacebookManager.dialogFailed(new P31Error("The session is not open")));
 			return;
 		}
-		string url = "fbconnect://success", to;
+		string url = "fbconnect://success", to, data;
 		if (dialogType == "apprequests" && parameters != null && parameters.TryGetValue("to", out to))
 		{
+			string request = NextId();
+			parameters.TryGetValue("data", out data);
 			List<string> recipients = new List<string>();
 			foreach (string id in to.Split(','))
 				if (id.Trim().Length > 0)
+				{
 					recipients.Add("to%5B" + recipients.Count + "%5D=" + Uri.EscapeDataString(id.Trim()));
+					Prime31.Facebook.Send(request, user, userName, id.Trim(), data);
+				}
 			if (recipients.Count > 0)
-				url += "?request=" + NextId() + "&" + string.Join("&", recipients);
+				url += "?request=" + request + "&" + string.Join("&", recipients);
 		}
 		else if (dialogType == "feed")
 			url += "?post_id=" + user + "_" + NextId();

@@ -166,12 +166,15 @@ public class ServerGame
 		p.LifeSlots = newPlayer.GetProperty("lifeSlots").GetInt32();
 		p.LivesAt = Now;
 		p.UnlimitedUntil = Now + newPlayer.GetProperty("freeLives").GetInt32();
-		// GAME_SERVER_MAX_LEVEL: the level a new player has reached (the data file's when unset), in areas owned
+		// GAME_SERVER_MAX_LEVEL: the level a new player has reached (the data file's when unset; 1 at least), in areas
+		// owned, the levels below it played (2500 points and a star each, where the data file has no score)
 		int max;
-		p.MaxLevel = p.CurrentLevel = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_MAX_LEVEL"), out max) ? max : newPlayer.GetProperty("maxLevel").GetInt32();
+		p.MaxLevel = p.CurrentLevel = Math.Max(1, int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_MAX_LEVEL"), out max) ? max : newPlayer.GetProperty("maxLevel").GetInt32());
 		p.Areas = Math.Max(newPlayer.GetProperty("areas").GetInt32(), AreaOf(p.MaxLevel));
 		foreach (string entry in newPlayer.GetProperty("highScores").GetString().Split(',', StringSplitOptions.RemoveEmptyEntries))
 			p.Scores.Add(entry.Split('-').Select(int.Parse).ToArray());
+		while (p.Scores.Count < p.MaxLevel - 1)
+			p.Scores.Add(new[] { 2500, 1 });
 		foreach (JsonProperty item in newPlayer.GetProperty("items").EnumerateObject())
 			p.Items[item.Name] = item.Value.GetInt32();
 		players[id] = p;

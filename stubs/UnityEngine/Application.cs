@@ -46,6 +46,15 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return time; } }
 	}
 
+	public enum KeyCode { Escape = 27 }
+
+	// The keys: none is down but the one that Engine.PressKey reports for a frame (Escape: the device's back key).
+	public static class Input
+	{
+		internal static KeyCode? down;
+		public static bool GetKeyDown(KeyCode key) { return down == key; }
+	}
+
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }

@@ -150,12 +150,25 @@ namespace UnityEngine
 	}
 
 	// The device's keyboard: this stand-in has none, so it closes at once with the text it was given.
+	// The device's keyboard: it stays open until Type puts the user's text in and closes it as done.
 	public class TouchScreenKeyboard
 	{
+		static TouchScreenKeyboard open;
 		public string text;
-		public bool done = true;
+		public bool done;
 		public bool wasCanceled;
-		public static TouchScreenKeyboard Open(string text) { return new TouchScreenKeyboard { text = text }; }
+		public static TouchScreenKeyboard Open(string text) { return open = new TouchScreenKeyboard { text = text }; }
+
+		// Not Unity's: the user types text on the open keyboard and is done. False when none is open.
+		public static bool Type(string text)
+		{
+			if (open == null)
+				return false;
+			open.text = text;
+			open.done = true;
+			open = null;
+			return true;
+		}
 	}
 }
 

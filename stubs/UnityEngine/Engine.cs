@@ -77,6 +77,9 @@ namespace UnityEngine
 
 		internal static void RequestScene(string name) { sceneToLoad = name; }
 
+		// The key goes down: Input.GetKeyDown reports it during the next frame.
+		public static void PressKey(KeyCode key) { Input.down = key; }
+
 		// One frame: Start, Update, Invoke, coroutines, LateUpdate, end of frame, destroys, then a requested scene load.
 		public static void Step(float deltaTime)
 		{
@@ -120,6 +123,7 @@ namespace UnityEngine
 					toDestroy.Remove(d);
 					DestroyNow(d.Key);
 				}
+			Input.down = null;
 			if (sceneToLoad != null)
 			{
 				string name = sceneToLoad;
@@ -138,6 +142,7 @@ namespace UnityEngine
 			invokes.Clear();
 			toDestroy.Clear();
 			sceneToLoad = null;
+			Input.down = null;
 			quitRequested = false;
 			Time.time = 0f;
 			PlayerPrefs.Reload();

@@ -5,6 +5,13 @@ public class PopUpsController : PopUpsControllerBase
 {
 	public PreLevelTutorialPanelManager tutorialPanel;
 
+	// the device's back key: the turn-off message (quit, rate, like, contact, more games)
+	void Update()
+	{
+		if (Input.GetKeyDown(KeyCode.Escape))
+			ShowPanel("turn_off");
+	}
+
 	protected override void Dress(GameObject panel, ClickSenderEvent cse, GameEventArgs gea)
 	{
 		base.Dress(panel, cse, gea);
