@@ -243,7 +243,7 @@ public static class LevelPrefabs
 }
 
 // The Player's view of a card, where nothing is drawn: a table card is named by its place on the table
-// ("card_12", for a typed click), the deck's cards "open_card" (the top one on slot 1; "open_card_2" and
+// ("card_12", for a typed click), the deck's cards "open_card" (the one it holds open on slot 1; "open_card_2" and
 // "open_card_3" on the blitz slots) or "deck_card", the player's wild cards by their rank ("wild_J"), and the rank
 // of a face-up card shows on its label "face" (with "key" on a blitz key card, face up or down).
 public class CardView : MonoBehaviour
@@ -260,22 +260,11 @@ public class CardView : MonoBehaviour
 		if (card.table != null)
 			name = "card_" + System.Array.IndexOf(card.table._tcc_cs._cards, card);	// a blitz table gives its cards no id
 		else if (deck != null)
-			name = OnTop(deck.slot_1.transform) ? "open_card" : OnTop(deck.slot_2.transform) ? "open_card_2" : OnTop(deck.slot_3.transform) ? "open_card_3" : "deck_card";
+			name = card == deck.OpenCard(0) ? "open_card" : card == deck.OpenCard(1) ? "open_card_2" : card == deck.OpenCard(2) ? "open_card_3" : "deck_card";
 		else if (cardFace != null && cardFace.wild.gameObject.activeSelf)
 			name = "wild_" + cardFace.getFace();
 		string text = card.face_visible && cardFace != null ? cardFace.getFace() + (cardFace.wild.gameObject.activeSelf ? " wild" : "") : "";
 		face.text = card.Key ? (text + " key").Trim() : text;
-	}
-
-	// face up at the slot, above the other cards there
-	bool OnTop(Transform slot)
-	{
-		if (!card.face_visible || transform.localPosition != slot.localPosition)
-			return false;
-		foreach (Card other in slot.parent.GetComponentsInChildren<Card>())
-			if (other != card && other.face_visible && other.transform.localPosition == slot.localPosition && other.min_depth > card.min_depth)
-				return false;
-		return true;
 	}
 }
 

@@ -241,6 +241,7 @@ public static class MapPanels
 		GameObject go = Make.Child(popups, "language", false);
 		LanguagesPanel panel = go.AddComponent<LanguagesPanel>();
 		panel.language_selector_go = popups.transform.Find("settings/language_selector").gameObject;
+		panel.language_selector_go.GetComponent<LanguageSelector>().languages_go = go;
 		GameObject[] flags = Flags(go, true);
 		panel.germany_go = flags[0]; panel.greece_go = flags[1]; panel.us_go = flags[2]; panel.spain_go = flags[3];
 		panel.france_go = flags[4]; panel.italy_go = flags[5]; panel.norway_go = flags[6]; panel.belgium_go = flags[7];

@@ -9,7 +9,6 @@ public static class Scenes
 		Engine.RegisterScene("MapScene", MapScene.Build);
 		Engine.RegisterScene("LevelScene", LevelScene.Build);
 		Engine.RegisterScene("Story", StoryScene.Build);
-		// the cross-promotion scene: none of the game's scripts is in it
-		Engine.RegisterScene("Promo", () => {});
+		Engine.RegisterScene("Promo", PromoScene.Build);
 	}
 }

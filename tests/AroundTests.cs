@@ -107,6 +107,8 @@ public class AroundTests : GameTest
 		Play.Click("more_games");
 		Assert.True(AppConfig.Instance.popupsController.waiting.isActive);
 		Play.Until(() => Application.loadedLevelName == "Promo");
+		Play.Click("back");	// the cross-promotion's stand-in goes back to the map
+		Play.Until(() => Application.loadedLevelName == "MapScene");
 	}
 
 	[Fact]
@@ -146,6 +148,7 @@ public class AroundTests : GameTest
 
 		Play.ToMap("console-device", false);
 		Assert.True(GameObject.Find("UI Root (2D)").GetComponent<Console>().enabled);
+		Assert.True(AppConfig.Instance.timeConsoleEnabled);
 		Play.Click("console_switch");
 		Play.Click("console_switch");
 		Assert.False(GameObject.Find("UI Root (2D)").GetComponent<Console>().enabled);

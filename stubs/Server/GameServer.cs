@@ -117,7 +117,9 @@ public class GameServer
 				body = Placeholder;
 				type = "image/png";
 			}
-			else if (!path.StartsWith("/stats/") && !path.StartsWith("/og/"))
+			else if (path.StartsWith("/stats/") || path.StartsWith("/og/"))
+				Console.WriteLine("[Server] " + path + " " + WebUtility.UrlDecode(Encoding.UTF8.GetString(input)));
+			else
 				throw new Refused(404, "no such path: " + path);
 		}
 		catch (Refused e)

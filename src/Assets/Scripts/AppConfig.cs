@@ -217,6 +217,8 @@ public class AppConfig : MonoBehaviour
 	// the debug console on "UI Root (2D)" is on when the player switched it on (ConsoleSwitcher)
 	public void Console()
 	{
+		if (PlayerPrefs.GetInt("console") == 1)
+			timeConsoleEnabled = true;
 		GameObject ui_root = GameObject.Find("UI Root (2D)");
 		if (ui_root != null && ui_root.GetComponent<global::Console>() != null)
 			ui_root.GetComponent<global::Console>().enabled = PlayerPrefs.GetInt("console") == 1;

@@ -835,13 +835,20 @@ public class Deck : MonoBehaviour
 	#endregion
 
 	#region events
-	private string OpenValue(int slot)
+	// a slot's open card (its top card), null while the slot is empty
+	public Card OpenCard(int slot)
 	{
 		if(slot < _slots.Count && _slots[slot].Count > 0)
 		{
-			return _slots[slot][_slots[slot].Count - 1].getFace();
+			return _slots[slot][_slots[slot].Count - 1];
 		}
-		return "";
+		return null;
+	}
+
+	private string OpenValue(int slot)
+	{
+		Card open = OpenCard(slot);
+		return open != null ? open.getFace() : "";
 	}
 
 	private void RaiseOpenCardReplaced()
