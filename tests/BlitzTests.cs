@@ -152,7 +152,7 @@ public class BlitzTests : GameTest
 		Play.Until(() => Shown("completed"), 20f);
 		Wait(1f);
 		Assert.Equal(Score.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("completed/results/success/score"));
-		Assert.Equal(new[] { Score, 3 }, Play.Server.Game.Guest("blitz-play").Scores[Level.number - 1]);
+		Play.Eventually(new[] { Score, 3 }, () => Play.Server.Game.Guest("blitz-play").Scores.ElementAtOrDefault(Level.number - 1));
 		Assert.True(Shown("completed/star_3"));
 	}
 
@@ -198,7 +198,7 @@ public class BlitzTests : GameTest
 		Assert.True(LevelModel.Instance.won);
 		int stars = LevelModel.Instance.stars;
 		Assert.True(stars >= 1 && Score >= Level.stars[stars - 1] && (stars == 3 || Score < Level.stars[stars]));
-		Assert.Equal(new[] { Score, stars }, Play.Server.Game.Guest("blitz-timer").Scores[Level.number - 1]);
+		Play.Eventually(new[] { Score, stars }, () => Play.Server.Game.Guest("blitz-timer").Scores.ElementAtOrDefault(Level.number - 1));
 		Assert.Equal(Score.ToString("#,0", System.Globalization.CultureInfo.InvariantCulture), Text("completed/results/success/score"));
 		Assert.True(Shown("completed/star_1"));
 		Assert.Equal(stars > 1, Shown("completed/star_2"));
@@ -232,7 +232,7 @@ public class BlitzTests : GameTest
 		glow = false;
 		Click("elf");
 		Play.Until(() => (glow |= Glows("elf")) && PlayerModel.Instance.player.cash == cash - price && standing.Any(c => c.killed));
-		Assert.Equal(cash - price, player.Cash);
+		Play.Eventually(cash - price, () => player.Cash);
 		List<Card> gone = standing.Where(c => c.killed).ToList();
 		Assert.Single(gone.Select(c => c.iks).Distinct());
 		Assert.True(Cards.Where(c => c.iks == gone[0].iks).All(c => c.killed));

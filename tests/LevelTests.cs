@@ -161,7 +161,7 @@ public class LevelTests : GameTest
 		int price = AppModel.Instance.items_library[AppConfig.BOOST_DECK_JOKER].price;
 		Click("joker");
 		Play.Until(() => PlayerModel.Instance.player.cash == cash - price);
-		Assert.Equal(cash - price, OnServer("level-joker").Cash);
+		Play.Eventually(cash - price, () => OnServer("level-joker").Cash);
 		Assert.Equal(1, TheDeck.AvailableJokers());
 		Click("joker");
 		Assert.Equal("JO", Open);
@@ -189,7 +189,7 @@ public class LevelTests : GameTest
 		Assert.Equal(left, TheDeck.NumberOfRemainingCards());
 		Assert.Equal(open, Open);
 		Play.Until(() => PlayerModel.Instance.player.cash == cash - price);
-		Assert.Equal(cash - price, OnServer("level-undo").Cash);
+		Play.Eventually(cash - price, () => OnServer("level-undo").Cash);
 
 		// without the cash: the cash shop
 		PlayerModel.Instance.player.cash = 0;
@@ -276,7 +276,7 @@ public class LevelTests : GameTest
 		Wait(0.5f);
 		Click("buy");
 		Play.Until(() => !LevelModel.Instance.is_paused && TheDeck.NumberOfRemainingCards() == AppConfig.END_EXTRA_CARDS_VALUE);
-		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.END_BOOST_EXTRA_CARDS].price, OnServer("level-end").Cash);
+		Play.Eventually(cash - AppModel.Instance.items_library[AppConfig.END_BOOST_EXTRA_CARDS].price, () => OnServer("level-end").Cash);
 		Assert.Equal(0, OnServer("level-end").Items.GetValueOrDefault(AppConfig.END_BOOST_EXTRA_CARDS));
 		Click("deck");
 		Assert.Equal(AppConfig.END_EXTRA_CARDS_VALUE - 1, TheDeck.NumberOfRemainingCards());
@@ -291,7 +291,7 @@ public class LevelTests : GameTest
 		Click("buy");
 		Play.Until(() => !LevelModel.Instance.is_paused);
 		Wait(0.5f);
-		Assert.Equal(cash - AppModel.Instance.items_library[AppConfig.END_BOOST_EXTRA_TIME].price, OnServer("level-end").Cash);
+		Play.Eventually(cash - AppModel.Instance.items_library[AppConfig.END_BOOST_EXTRA_TIME].price, () => OnServer("level-end").Cash);
 		Assert.Equal("1", Text("Game/level_time/tens"));
 	}
 

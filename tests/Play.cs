@@ -121,6 +121,25 @@ static class Play
 		}
 	}
 
+	// What the server keeps once the game's calls in flight have reached it (the game goes on without their answers):
+	// read until it is as expected, then asserted.
+	public static void Eventually<T>(T expected, Func<T> read, float seconds = 10f)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (true)
+		{
+			try
+			{
+				Assert.Equal(expected, read());
+				return;
+			}
+			catch (Xunit.Sdk.XunitException) when (clock.Elapsed.TotalSeconds < seconds)
+			{
+				Engine.Step(1f / 30f);
+			}
+		}
+	}
+
 	// An AMF answer as the game's server writes it: one body holding the content.
 	public static byte[] Answer(object content)
 	{

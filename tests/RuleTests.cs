@@ -159,7 +159,7 @@ public class RuleTests : GameTest
 		Play.Until(() => Cards[16].activated);
 		Wait(0.5f);
 		Assert.True(Table._tcc_cs.ice_cards.Count == 0 && Array.TrueForAll(Cards, c => c.GetComponentInChildren<Ice>() == null));
-		Assert.Equal(cash - 5, OnServer("rule-ice").Cash);
+		Play.Eventually(cash - 5, () => OnServer("rule-ice").Cash);
 		Assert.False(Shown("hud/cure_1"));
 	}
 
@@ -207,7 +207,7 @@ public class RuleTests : GameTest
 		// the goblin, paid on the server, turns every card face up
 		Click("goblin");
 		Play.Until(() => Array.TrueForAll(Cards, c => c.killed || c.face_visible));
-		Assert.Equal(new[] { 17, 17 }, new[] { player.Cash, PlayerModel.Instance.player.cash });
+		Play.Eventually(new[] { 17, 17 }, () => new[] { player.Cash, PlayerModel.Instance.player.cash });
 		Wait(2.5f);
 
 		// the elf, paid too, takes the card the player picks next, matching or not

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -167,7 +168,7 @@ public class ShopTests : GameTest
 		Play.Until(() => Text("bonus_daily/collect/total") == "170");
 		// the doubler's payment and its coins are two calls, in no promised order
 		Play.Until(() => Wallet(Play.Server, "shop-bonus-1").SequenceEqual(new[] { 20, 1170 }));
-		Assert.Equal(1, Play.Server.Game.Guest("shop-bonus-1").Items["coins_doubler"]);
+		Play.Eventually(1, () => Play.Server.Game.Guest("shop-bonus-1").Items.GetValueOrDefault("coins_doubler"));
 		Click("collect");
 		Play.Until(() => Text("HUD/coins") == "1170" && Text("HUD/cash") == "20");
 	}
@@ -205,8 +206,7 @@ public class ShopTests : GameTest
 		Assert.NotNull(Find("highlight_matched/dollar"));
 		Click("permanent_booster/buy");
 		Play.Until(() => Text("HUD/cash") == "20" && Find("highlight_matched/dollar") == null);
-		Pass(0.5f);
-		Assert.Equal(20, Wallet(Play.Server, "shop-permanent")[0]);
+		Play.Eventually(20, () => Wallet(Play.Server, "shop-permanent")[0]);
 		Assert.Equal(1, player.Items["highlight_matched"]);
 		Assert.Null(Find("Pop ups panel/permanent_booster"));
 	}
