@@ -180,20 +180,13 @@ public class MapTests : GameTest
 		string user = Guest("map-lives");
 		Call(user, "LiveService.removeLife");
 		Play.Server.Game.Now += 1795;	// the next life comes in 5 s
-		try
-		{
-			Play.ToMap("map-lives");
-			Assert.Equal("4", Text("HUD/lives"));
-			Assert.Equal("Next life in", Text("HUD/life_label"));
-			Play.Until(() => Text("HUD/life_time") == "0:03");
-			Play.Server.Game.Now += 10;
-			Play.Until(() => Text("HUD/lives") == "5");
-			Assert.Equal("-", Text("HUD/life_time"));
-		}
-		finally
-		{
-			Play.Server.Game.Now -= 1805;
-		}
+		Play.ToMap("map-lives");
+		Assert.Equal("4", Text("HUD/lives"));
+		Assert.Equal("Next life in", Text("HUD/life_label"));
+		Play.Until(() => Text("HUD/life_time") == "0:03");
+		Play.Server.Game.Now += 10;
+		Play.Until(() => Text("HUD/lives") == "5");
+		Assert.Equal("-", Text("HUD/life_time"));
 
 		// a server that gives new players 10 s of unlimited lives: the HUD shows their time left, then the lives
 		Play.OnServer(data => data["newPlayer"]["freeLives"] = 10, unlimited =>

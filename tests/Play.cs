@@ -43,8 +43,9 @@ static class Play
 		AppConfig.SERVER_URL = Server.BaseUrl;
 		AMFRequest.addGlobalHeader(null, false, null);
 		FacebookAndroid.logout();
-		if (Directory.Exists(Environment.GetEnvironmentVariable("FACEBOOK_REQUESTS_PATH")))
-			Directory.Delete(Environment.GetEnvironmentVariable("FACEBOOK_REQUESTS_PATH"), true);
+		string requests = Environment.GetEnvironmentVariable("FACEBOOK_REQUESTS_PATH");
+		if (Directory.Exists(requests))
+			Directory.Delete(requests, true);
 		GoogleIAB.Reset();
 		Server.Game.Reset();
 		Server.Game.Now = Clock;

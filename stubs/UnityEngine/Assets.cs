@@ -149,7 +149,6 @@ namespace UnityEngine
 		public Material material;
 	}
 
-	// The device's keyboard: this stand-in has none, so it closes at once with the text it was given.
 	// The device's keyboard: it stays open until Type puts the user's text in and closes it as done.
 	public class TouchScreenKeyboard
 	{
