@@ -56,7 +56,10 @@ public static class Program
 				System.Console.WriteLine("> click " + argument + (View.Click(argument) ? string.Empty : ": no such object to click"));
 				break;
 			case "wait":
-				waitUntil = Time.time + float.Parse(argument, System.Globalization.CultureInfo.InvariantCulture);
+				if (float.TryParse(argument, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float seconds))
+					waitUntil = Time.time + seconds;
+				else
+					System.Console.WriteLine("> " + command + ": not a number of seconds");
 				break;
 			case "press":
 			case "release":

@@ -17,9 +17,11 @@ public class TutorialBoxesManager : MonoBehaviour
 	public void EnableBoxRenderers()
 	{
 		box1.enabled = true;
+		box2.enabled = true;
 	}
 	public void DisableBoxRenderers()
 	{
 		box1.enabled = false;
+		box2.enabled = false;
 	}
 }
