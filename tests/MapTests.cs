@@ -133,10 +133,12 @@ public class MapTests : GameTest
 	{
 		string user = Guest("map-start");
 		Win(user, 1, 2, 2);
+		Play.Server.Game.Guest("map-start").Items["open_boost_slot"] = 1;
 		Play.ToMap("map-start");
 		int coins = PlayerModel.Instance.player.coins;
 
-		// the popup: level, stars, the boosters with their prices (no extra time: no time task); the one owned is taken
+		// the popup: level, stars, the boosters with their prices (no extra time: no time task); the one owned is taken,
+		// and three more fit (the fourth slot is open)
 		Click("Level 2");
 		PreLevelPuzzle panel = Wait("pre_level_puzzle_tablet").GetComponent<PreLevelPuzzle>();
 		Play.Until(() => !panel.booster_5.gameObject.activeSelf);
@@ -172,6 +174,95 @@ public class MapTests : GameTest
 		Click("Level 1");
 		Wait("Pop ups panel/life");
 		Assert.Null(Find("pre_level_puzzle_tablet"));
+	}
+
+	// On a tablet the owned booster and two chosen fill the open slots: a third chosen has no slot (the fourth is locked).
+	[Fact]
+	public void TheTabletsLockedFourthSlotTakesNoBooster()
+	{
+		Play.Server.Game.Guest("map-slots").Coins = 2000;
+		Play.ToMap("map-slots");
+		Click("Level 2");
+		PreLevelPuzzle panel = Wait("pre_level_puzzle_tablet").GetComponent<PreLevelPuzzle>();
+		Play.Until(() => !panel.booster_5.gameObject.activeSelf);
+		Click("booster_2");
+		Click("booster_3");
+		Click("booster_4");
+		Assert.Equal("1300", Text("HUD/coins"));
+		Assert.False(panel.slot_4.boosterIcon.enabled);
+	}
+
+	// A long press on a booster of the popup shows its tip, the release hides it.
+	[Fact]
+	public void ABoostersTipShowsWhileItIsHeld()
+	{
+		Play.ToMap("map-tip");
+		Click("Level 2");
+		Wait("pre_level_puzzle_tablet");
+		Pass(1f);
+		Assert.True(View.Press("booster_3", true));
+		Pass(1f);
+		Assert.NotNull(Find("booster_3/tooltip(Clone)"));
+		View.Press("booster_3", false);
+		Pass(0.1f);
+		Assert.Null(Find("booster_3/tooltip(Clone)"));
+		Assert.Null(Find("pre_level_puzzle_tablet/tooltip(Clone)"));
+	}
+
+	// Play without the server: the popup comes back from behind the wait, with the booster owned and the one chosen as
+	// they were; closing it gives back the coins.
+	[Fact]
+	public void AStartThatFailsGivesThePopupAndTheBoostersBack()
+	{
+		Play.OnServer(null, server =>
+		{
+			Play.ToMap("map-fail");
+			int coins = PlayerModel.Instance.player.coins;
+			Click("Level 2");
+			PreLevelPuzzle panel = Wait("pre_level_puzzle_tablet").GetComponent<PreLevelPuzzle>();
+			Pass(1f);
+			Click("booster_3");
+			server.Stop();	// the connection is lost
+			Click("play");
+			Wait("Pop ups panel/connection_problem");
+			Pass(1f);
+			Assert.False(panel.wManager.isActive);
+			Assert.Equal(0f, panel.transform.localPosition.y);
+			Assert.Equal(new[] { 1, 0 }, new[] { AppModel.Instance.items_library["extra_cards"].quantity, AppModel.Instance.items_library["save_card"].quantity });
+			Click("close");
+			Assert.Equal(coins.ToString(), Text("HUD/coins"));
+		});
+	}
+
+	// On a phone, the tutorial of level 5 takes its booster only, after level 6's popup (with a booster owned) was closed.
+	[Fact]
+	public void APhonesTutorialTakesNoBoosterOfAPopupClosedBefore()
+	{
+		ServerGame.Player player = Play.Server.Game.Guest("map-phone");
+		player.MaxLevel = 6;
+		System.Environment.SetEnvironmentVariable("SCREEN_HEIGHT", "640");
+		try
+		{
+			Play.ToMap("map-phone");
+			Click("Level 6");
+			Wait("pre_level_puzzle");
+			Pass(1f);
+			Click("close");
+			Click("Level 5");
+			Wait("tutorial_circle");
+			Pass(0.5f);
+			Click("tutorial_circle");
+			Wait("tutorial_box");
+			Pass(0.5f);
+			Click("tutorial_box");
+			Play.Until(() => Application.loadedLevelName == "LevelScene");
+			Assert.Equal(new[] { "wild_card" }, LevelModel.Instance.prelevel_boosters.ConvertAll(b => b.name).ToArray());
+			Assert.Equal(1, player.Items["extra_cards"]);
+		}
+		finally
+		{
+			System.Environment.SetEnvironmentVariable("SCREEN_HEIGHT", null);
+		}
 	}
 
 	[Fact]

@@ -179,9 +179,9 @@ public class RuleTests : GameTest
 		GameObject wizard = GameObject.Find("hud/wizard");
 		UICamera.Press(wizard, true);
 		Wait(0.8f);
-		UICamera.Press(wizard, false);
 		Assert.Equal(new[] { "Wizard", "3", "Changes the open card." }, new[] { Text("hud/wizard/tooltip(Clone)/title"),
 			Text("hud/wizard/tooltip(Clone)/price"), Text("hud/tooltip(Clone)/description") });
+		UICamera.Press(wizard, false);
 
 		// the wizard crosses the screen and shuffles the face-up cards
 		List<Card> up = Table._tcc_cs.VisibleCards();

@@ -24,7 +24,7 @@ public class UiTests : GameTest
 		Engine.Step(0.1f);
 		List<string> heard = new List<string>();
 		button.MouseClick += cse => heard.Add("click " + cse.id + " " + cse.id_int + " " + cse.clicked_game_object.name);
-		button.MouseHold += cse => heard.Add("hold " + cse.id);
+		button.MouseHold += cse => heard.Add("hold " + cse.id + (cse.action == "up" ? " up" : ""));
 
 		UICamera.Click(button.gameObject);
 		UICamera.Press(button.gameObject, true);
@@ -32,7 +32,7 @@ public class UiTests : GameTest
 			Engine.Step(1f / 30f);
 		UICamera.Press(button.gameObject, false);
 
-		Assert.Equal(new[] { "click extra_cards 3 buy", "hold extra_cards" }, heard);
+		Assert.Equal(new[] { "click extra_cards 3 buy", "hold extra_cards", "hold extra_cards up" }, heard);
 	}
 
 	[Fact]

@@ -575,6 +575,7 @@ public class PreLevelPuzzle : MonoBehaviour
 		}	
 		
 		_selected_boosters = new List<ItemVO>();			
+		_owned_boosters = new List<ItemVO>();
 		_booster_buttons = new List<BoosterSelector>();		
 		_name_to_id = new Dictionary<string, int>();
 		_booster_slots = new List<BoosterSlot>();		
@@ -679,7 +680,7 @@ public class PreLevelPuzzle : MonoBehaviour
 			_max_boosters = 4;
 		}
 		
-		if (AppConfig.Instance.screenHeight <= 800.0f && 
+		if (AppConfig.Instance.screenHeight < 800.0f && 
 			AppConfig.Instance.screenHeight != 768.0f) 
 		{
 			_max_boosters = 5;
@@ -774,6 +775,7 @@ public class PreLevelPuzzle : MonoBehaviour
 			ClickSender cs1 = _booster_buttons[i].GetComponent<ClickSender>();	
 			cs1.MouseClick -= SelectBooster;
 			cs1.MouseClick -= DeselectBooster;
+			cs1.MouseHold -= ShowTooltipBooster;
 			
 			BoosterSelector bs = _booster_buttons[i].GetComponent<BoosterSelector>();
 			bs.GrayMe(false);
@@ -783,6 +785,7 @@ public class PreLevelPuzzle : MonoBehaviour
 	
 	public void Play(ClickSenderEvent cse=null)
 	{
+		play_btn.GetComponent<ClickSender>().MouseClick -= Play;
 		StartCoroutine(PlayDo(cse));
 	}
 	
@@ -894,6 +897,23 @@ public class PreLevelPuzzle : MonoBehaviour
 	
 	void OnFail(object data)
 	{		
+		//not started: the boosters as before Play (the bought ones were not owned), the popup back
+		for (int i = 0; i < _owned_boosters.Count; i++) 
+		{
+			_owned_boosters[i].quantity++;
+		}
+		_owned_boosters.RemoveRange(_owned_boosters.Count - _selected_boosters.Count, _selected_boosters.Count);
+		if (!tutorialMode) {
+			for (int i = 0; i < _selected_boosters.Count; i++) 
+			{
+				_selected_boosters[i].quantity = 0;
+			}
+		}
+		
+		wManager.FadeOut();
+		transform.localPosition = new Vector3(0.0f,0.0f,-10.0f);
+		play_btn.GetComponent<ClickSender>().MouseClick += Play;
+		
 		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
 	}
 	
@@ -910,6 +930,9 @@ public class PreLevelPuzzle : MonoBehaviour
 	public void ShowTooltipBooster(ClickSenderEvent cse)
 	{
 		RemoveAllTooltips();
+		if (cse.action == "up") {
+			return;
+		}
 		
 		string name = string.Empty;
 		string label = "coins";

@@ -124,10 +124,12 @@ public class ClickSender : MonoBehaviour
 				this.MouseClick(this.click_sender_event);
 			}
 		} 
-		else if (this.MouseHold != null && !this._hold_sent)
+		else if (this.MouseHold != null && this._hold_sent)
 		{
+			string action = click_sender_event.action;
 			click_sender_event.action = "up";
 			this.MouseHold(this.click_sender_event);
+			click_sender_event.action = action;
 		}
 		this._pressed_time = 0;
 		_hold_sent = false;
