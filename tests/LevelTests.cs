@@ -168,6 +168,18 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
+	public void TheJokerButtonsCardHasItsRankWhereTheDecksJokerHasIt()
+	{
+		// the joker button's card is dealt its face, then its colour: its rank moves down once, as on the deck's joker
+		Start("level-joker-face", 3);
+		CardFace button = GameObject.Find("Game/deck/joker_container").GetComponentsInChildren<CardFace>(true)[0];
+		Click("joker");
+		CardFace open = TheDeck.OpenCard(0).GetComponentInChildren<CardFace>();
+		Assert.Equal(open.face_num_big.transform.localPosition, button.face_num_big.transform.localPosition);
+		Assert.Equal(open.num_front_bg.transform.localPosition, button.num_front_bg.transform.localPosition);
+	}
+
+	[Fact]
 	public void AMoveIsUndoneFreeThenForCashOrTheCashShopOpens()
 	{
 		Start("level-undo", 3);

@@ -278,6 +278,37 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void ADangerHidesAsManyFaceUpCoveredCardsAsItsStrength()
+	{
+		// a good incidental booster has turned as many covered cards face up as the bad one's strength turns face down
+		Start("rule-hide", 3);
+		int strength = LevelModel.Instance.level.i_b_strength[1];
+		Func<List<Card>> covered = () => Table._tcc_cs.VisibleCards().FindAll(c => !c.activated && c.Over_cards > 0);
+		Table.UncoverXCards(strength, Vector3.zero);
+		Wait(2f);
+		Assert.Equal(strength, covered().Count);
+		Table.HideXCards(strength, Vector3.zero);
+		Wait(2f);
+		Assert.Empty(covered());
+	}
+
+	[Fact]
+	public void AWildCardCoveredAgainByAnUndoneMoveIsLitWhenUncovered()
+	{
+		// level 9: the wild card under cards 26 and 27 is dimmed when an undo covers it again, and lit once it is free
+		Start("rule-wild-lit", 9);
+		Card wild = Cards[17];
+		CardFace face = wild.GetComponentsInChildren<CardFace>(true)[0];
+		PlayAll(26, 27);
+		Click("undo");
+		Wait(1f);
+		Assert.True(!wild.activated && face.wild.alpha < 1f);
+		PlayAll(27);
+		Assert.True(wild.activated);
+		Assert.Equal(new[] { 1f, 1f }, new[] { face.wild.alpha, face.num_front_bg.alpha });
+	}
+
+	[Fact]
 	public void AWildCardIsCollectedIntoTheCubbyAndPlayedFromThePicker()
 	{
 		// the player has a wild 5 from a level before; level 9 (the player's last) has two wild cards

@@ -65,6 +65,8 @@ public class CardFace : MonoBehaviour
 			face_num_small_right.alpha = 1.0f;
 			face_num_small_left.alpha = 1.0f;
 			face_num_big.alpha = 1.0f;
+			wild.alpha = 1.0f;
+			num_front_bg.alpha = 1.0f;
 		}
 	}
 	
@@ -128,10 +130,10 @@ public class CardFace : MonoBehaviour
 						jo_head.enabled = true;
 						jo_head.MakePixelPerfect();
 						jo_head.transform.localPosition = new Vector3(0, 22, 0) * AppConfig.Instance.dialogsMulty;
+						face_num_big.transform.localPosition += new Vector3(0, -10, 0) * AppConfig.Instance.dialogsMulty;
+						num_front_bg.transform.localPosition += new Vector3(0, -10, 0) * AppConfig.Instance.dialogsMulty;
 					}
 					
-					face_num_big.transform.localPosition += new Vector3(0, -10, 0) * AppConfig.Instance.dialogsMulty;
-					num_front_bg.transform.localPosition += new Vector3(0, -10, 0) * AppConfig.Instance.dialogsMulty;
 					num_front_bg.enabled = true;
 					num_front_bg.MakePixelPerfect();
 				}

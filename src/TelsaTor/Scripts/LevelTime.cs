@@ -32,6 +32,8 @@ public class LevelTime : MonoBehaviour {
 	private int _c_last_draw;
 	
 	private bool _update_timer;
+	
+	private bool _paused;
 
 	private int showAdditionalAnimation;
 	
@@ -156,10 +158,12 @@ public class LevelTime : MonoBehaviour {
 	}
 	
 	public void Pause(){
+		_paused = true;
 		_update_timer = false;
 	}
 
 	public void Resume(){
+		_paused = false;
 		if(showAdditionalAnimation < 1) {
 			_update_timer = true;
 		} else {
@@ -184,7 +188,7 @@ public class LevelTime : MonoBehaviour {
 		}
 		
 		DrawTime(end);
-		_update_timer = true;
+		_update_timer = !_paused;
 	}
 	
 	public void Show() {

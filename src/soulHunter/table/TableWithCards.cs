@@ -906,7 +906,7 @@ public class TableWithCards : MonoBehaviour
 
 		for (int i = 0 ; i < quantity ; i++)
 		{
-			if (i < visible_cards.Count)
+			if (visible_cards.Count > 0)
 			{
 				rn = Mathf.FloorToInt(UnityEngine.Random.Range(0 , visible_cards.Count));
 				clicked_card = visible_cards[rn];

@@ -1140,6 +1140,7 @@ public class HUDGame : MonoBehaviour
 		PlayerModel.Instance.DataUpdate -= PlayerDataUpdate;
 		AppModel.Instance.DataUpdate -= AppDataUpdate;
 		ChronoModel.Instance.Tick -= OnTickHandler;
+		LevelModel.Instance.DataUpdate -= LevelDataUpdated;
 		
 		wild_cards_cubby.WildCardUsed -= AddWildCardToSlot;
 		game.WildCollected -= WildCollected;

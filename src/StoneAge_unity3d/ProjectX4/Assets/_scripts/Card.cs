@@ -202,7 +202,7 @@ public class Card : MonoBehaviour
             _viewfinder_go = NGUITools.AddChild(gameObject, viewfinder_pf);
             _viewfinder_go.transform.localPosition += new Vector3(0f, 0f, -1f);
         }
-        else if (_viewfinder_go != null)
+        else if (!b && _viewfinder_go != null)
         {
             Destroy(_viewfinder_go);
             _viewfinder_go = null;
@@ -1197,14 +1197,14 @@ public class Card : MonoBehaviour
 	#region shake card
 	public void ShakeMe()
 	{
-		float rotate_angle = gameObject.transform.localPosition.z - 10;
+		float rotate_angle = rot - 10;
 		TweenRotation ti = TweenRotation.Begin(gameObject, 0.1f, Quaternion.Euler(0f, 0f, rotate_angle));
 		ti.onFinished += ShakeMe2;
 	}
 	
 	private void ShakeMe2(UITweener ui_tween)
 	{
-		float rotate_angle = gameObject.transform.localPosition.z + 20;
+		float rotate_angle = rot + 20;
 		
 		ui_tween.onFinished -= ShakeMe2;
 		TweenRotation ti = TweenRotation.Begin(gameObject, 0.2f, Quaternion.Euler(0f, 0f, rotate_angle));
@@ -1212,7 +1212,7 @@ public class Card : MonoBehaviour
 	}
 	private void ShakeMe3(UITweener ui_tween)
 	{
-		float rotate_angle = gameObject.transform.localPosition.z - 20;
+		float rotate_angle = rot - 20;
 		
 		ui_tween.onFinished -= ShakeMe3;
 		TweenRotation ti = TweenRotation.Begin(gameObject, 0.2f, Quaternion.Euler(0f, 0f, rotate_angle));
@@ -1220,7 +1220,7 @@ public class Card : MonoBehaviour
 	}
 	private void ShakeMe4(UITweener ui_tween)
 	{
-		float rotate_angle = gameObject.transform.localPosition.z + 15;
+		float rotate_angle = rot + 15;
 		
 		ui_tween.onFinished -= ShakeMe4;
 		TweenRotation ti = TweenRotation.Begin(gameObject, 0.1f, Quaternion.Euler(0f, 0f, rotate_angle));
