@@ -344,12 +344,18 @@ public class SelectFriendsDialog : MonoBehaviour
 		if (this.selectAllCheckbox.isChecked)
 		{
 			this.SelectAll(true);
-			this.sendButton.SetLabel(TextUtil.Instance.GetText("btn_sendToAll"));
+			if (this._gift_type != string.Empty && this._gift_type != "invite")
+				this.sendButton.SetLabel(TextUtil.Instance.GetText("btn_sendToAll"));
+			else
+				this.sendButton.SetLabel(TextUtil.Instance.GetText("btn_inviteAll"));
 		}
 		else
 		{
 			this.SelectAll(false);
-			this.sendButton.SetLabel(TextUtil.Instance.GetText("label_sendGift"));
+			if (this._gift_type != string.Empty && this._gift_type != "invite")
+				this.sendButton.SetLabel(TextUtil.Instance.GetText("label_sendGift"));
+			else
+				this.sendButton.SetLabel(TextUtil.Instance.GetText("label_invite"));
 		}
 	}
 	
@@ -392,6 +398,7 @@ public class SelectFriendsDialog : MonoBehaviour
 		{
 			if (this.keyboard != null)
 			{
+				this.keyboard.active = false;
 				this.keyboard = null;
 			}
 		}

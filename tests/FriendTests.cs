@@ -131,6 +131,62 @@ public class FriendTests : GameTest
 		});
 	}
 
+	// The gifts popup opened on its received tab, once its n slots are listed.
+	static void ShowReceived(int n)
+	{
+		Open("gifts");
+		Click("gifts/received");
+		Play.Until(() => GiftsPanel.initedGifts != null && GiftsPanel.initedGifts.Count == n);
+		Pass(0.5f);
+	}
+
+	[Fact]
+	public void AGiftTheServerRefusesStaysToAccept()
+	{
+		AsFacebook("refuse-me", "refuse-ann:Ann Lee", "", null, server =>
+		{
+			server.RestInit("refuse-ann", "fb");
+			Facebook.ReceiveAppRequest("refuse-ann", "Ann Lee", Gift("wizard"));
+			Play.ToMap("refuse-device", true, true);
+			ShowReceived(1);
+			// the player's other device has taken a wizard meanwhile: this one cools down, the server refuses it
+			Call(server, "refuse-me", "GiftsService.acceptGift", "wizard");
+			List<string> requests = Requests();
+			UICamera.Click(GiftsPanel.initedGifts[0].accept_btn_go);
+			WaitingManager waiting = GameObject.Find("Pop ups panel").GetComponent<PopUpsController>().waiting;
+			Play.Until(() => !waiting.isActive);
+			// not credited: still to accept, its request kept
+			Assert.False(PlayerModel.Instance.gifts_pending[0].accepted);
+			Assert.Equal(requests, Requests());
+		});
+	}
+
+	// The received gifts shown again, by the tabs: the same slots, as they were.
+	[Fact]
+	public void TheReceivedGiftsShownAgainKeepTheirSlots()
+	{
+		AsFacebook("again-me", "again-ann:Ann Lee", "", null, server =>
+		{
+			server.RestInit("again-ann", "fb");
+			Facebook.ReceiveAppRequest("again-ann", "Ann Lee", Gift("elf"));
+			Play.ToMap("again-device", true, true);
+			ShowReceived(1);
+			Vector3 arrow = GiftsPanel.initedGifts[0].arrow.transform.localScale;
+			Click("gifts/give");
+			Click("gifts/received");
+			Pass(0.5f);
+			Assert.Equal(arrow, GiftsPanel.initedGifts[0].arrow.transform.localScale);
+
+			// a gift that came since, the requests loaded again as at the start: listed after the others
+			Facebook.ReceiveAppRequest("again-ann", "Ann Lee", Gift("dwarf"));
+			FacebookController.Instance.GetActualGifts();
+			Play.Until(() => PlayerModel.Instance.gifts_pending.Count == 2);
+			Click("gifts/give");
+			Click("gifts/received");
+			Play.Until(() => GiftsPanel.initedGifts.Count == 2);
+		});
+	}
+
 	[Fact]
 	public void AGiftSentByOnePlayerIsReceivedByTheOtherAtTheNextRun()
 	{

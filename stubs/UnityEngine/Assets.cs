@@ -156,6 +156,7 @@ namespace UnityEngine
 		public string text;
 		public bool done;
 		public bool wasCanceled;
+		public bool active { get { return open == this; } set { if (!value && open == this) open = null; } }
 		public static TouchScreenKeyboard Open(string text) { return open = new TouchScreenKeyboard { text = text }; }
 
 		// Not Unity's: the user types text on the open keyboard and is done. False when none is open.

@@ -78,6 +78,7 @@ public class FriendSlot : MonoBehaviour {
 		
 		ClickSender cs = this.gameObject.GetComponent<ClickSender>();
 		cs.is_locked = false;
+		cs.gameObject.GetComponent<BoxCollider>().enabled = true;
 		cs.MouseClick -= SendLife;	// shown again (SetList at each OnEnable), the slot still acts once per click
 		cs.MouseClick -= InviteFriend;
 		cs.MouseClick += InviteFriend;

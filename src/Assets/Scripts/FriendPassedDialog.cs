@@ -121,11 +121,12 @@ public class FriendPassedDialog : MonoBehaviour
                 yield return loadingImage;
                 if (loadingImage.error == null)
                 {
-                    Debug.LogWarning("loadingImage.texture.width = " + loadingImage.texture.width);
-                    if (loadingImage.texture.width > 10 && loadingImage.texture.height > 10)
+                    Texture2D texture = loadingImage.texture;
+                    Debug.LogWarning("loadingImage.texture.width = " + texture.width);
+                    if (texture.width > 10 && texture.height > 10)
                     {
                         avatar.material = null;
-                        avatar.mainTexture = loadingImage.texture;
+                        avatar.mainTexture = texture;
                         avatar.shader = Shader.Find("Unlit/Transparent Colored");
                         avatar.mainTexture.wrapMode = TextureWrapMode.Clamp;
 						avatar.transform.localScale = new Vector3(avatarSize, avatarSize, 1) * AppConfig.Instance.dialogsMulty;

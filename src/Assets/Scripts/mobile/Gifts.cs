@@ -460,6 +460,7 @@ public class Gifts : MonoBehaviour
 		}
 
 		PlayerModel.Instance.gifts_pending[cse.id_int].accepted = true;
+		GiftVO gift = PlayerModel.Instance.gifts_pending[cse.id_int];
 
 		_pop_ups_controller.waiting.FadeInNoBack();
 
@@ -474,12 +475,13 @@ public class Gifts : MonoBehaviour
 		param_arr.DenseArray.Add(label);
 		
 		AMFRequest request = new AMFRequest(AppConfig.Instance.GIFTS_SERVICE, AppConfig.Instance.ACCEPT_GIFT_METHOD, param_arr);
+		request.successHandler += data => FacebookController.Instance.DeleteAppRequest(gift.request_id);
 		request.successHandler += OnSuccessGiftAccept;
+		request.failHandler += data => gift.accepted = false;
 		request.failHandler += OnFailGiftAccept;
 		
 		_remote_manager.Call(request);
 		
-		FacebookController.Instance.DeleteAppRequest(PlayerModel.Instance.gifts_pending[cse.id_int].request_id);
 		if (AppConfig.Instance.giftsButton != null) {
 			AppConfig.Instance.giftsButton.SetCount();
 		}
@@ -651,7 +653,7 @@ public class Gifts : MonoBehaviour
 				return true;
 			}
 		}
-		return false;
+		return initedGifts.Count != PlayerModel.Instance.gifts_pending.Count;
 	}
 
 

@@ -33,6 +33,7 @@ public class GiftSlot : MonoBehaviour {
     private string      _imageURL;
     private UITexture   ui_texture;
 	float avatarSize = 55f;
+    private bool        arrowInited = false;
 
     private void OnEnable() {
         StartCoroutine(InitIconSize());
@@ -49,7 +50,10 @@ public class GiftSlot : MonoBehaviour {
             icon.MakePixelPerfect();
             icon.transform.localScale *= 0.47f;
         }
-        arrow.transform.localScale *= 0.5f;
+        if (!arrowInited) {
+            arrow.transform.localScale *= 0.5f;
+            arrowInited = true;
+        }
 
         StartCoroutine(InitAvatar());
 
@@ -147,10 +151,11 @@ public class GiftSlot : MonoBehaviour {
             if (loadingImage != null) {
                 yield return loadingImage;
                 if (loadingImage.error == null) {
-                    Debug.LogWarning("loadingImage.texture.width = " + loadingImage.texture.width);
-                    if (loadingImage.texture.width > 10 && loadingImage.texture.height > 10) {
+                    Texture2D texture = loadingImage.texture;
+                    Debug.LogWarning("loadingImage.texture.width = " + texture.width);
+                    if (texture.width > 10 && texture.height > 10) {
                         avatar.material = null;
-                        avatar.mainTexture = loadingImage.texture;
+                        avatar.mainTexture = texture;
                         avatar.shader = Shader.Find("Unlit/Transparent Colored");
                         
                         avatar.mainTexture.wrapMode = TextureWrapMode.Clamp;

@@ -46,6 +46,7 @@ public class Avatar : MonoBehaviour {
     }
     private IEnumerator LoadImage() {
         if (!string.IsNullOrEmpty(_imageURL)) {
+            string url = _imageURL;
             WWW loadingImage = null;
             try {
                 loadingImage = new WWW(_imageURL);
@@ -60,7 +61,7 @@ public class Avatar : MonoBehaviour {
                     TextureLoadManager.TextureUnwrapper textureUnwrapper = textureLoadManager.CreateTextureUnwrapper(
                         loadingImage);
                     yield return StartCoroutine(textureUnwrapper.WaitForUnwrapCompletion());
-                    if (textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10) {
+                    if (url == _imageURL && textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10) {
                         ui_texture.material.mainTexture = textureUnwrapper.Texture;
                         int w = ui_texture.material.mainTexture.width;
                         int h = ui_texture.material.mainTexture.height;
