@@ -373,6 +373,24 @@ public class FriendTests : GameTest
 	}
 
 	[Fact]
+	public void AnInviteSlotShownAgainStillTogglesOnClick()
+	{
+		Play.Fresh();
+		GameObject dialog = Make.Root("invite");
+		ClickSender sender = Make.Sender(dialog, "slot");
+		FriendInviteSlot slot = sender.gameObject.AddComponent<FriendInviteSlot>();
+		slot.check_mark_go = Make.Child(sender.gameObject, "check", false);
+		Make.Wake(dialog);
+		Engine.Step(0.1f);
+
+		dialog.SetActive(false);	// the invite dialog closed and opened again
+		dialog.SetActive(true);
+		UICamera.Click(sender.gameObject);
+		Assert.True(slot.Is_selected);
+		Assert.True(slot.check_mark_go.activeSelf);
+	}
+
+	[Fact]
 	public void TheOpenGraphPostsReachTheStandInWithTheirData()
 	{
 		// the stand-in of graph.facebook.com and www.cardgame.example, on a free port: it keeps each post's path and form

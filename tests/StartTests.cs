@@ -1,3 +1,9 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Amf;
 using UnityEngine;
 using Xunit;
 
@@ -86,6 +92,40 @@ public class StartTests : GameTest
 		Assert.Equal("fb", AppModel.Instance.user_type);
 		Assert.Equal("300001", PlayerModel.Instance.player.user_id);
 		Assert.Equal(4321, PlayerModel.Instance.player.coins);
+	}
+
+	[Fact]
+	public void APlayerListedAmongTheFriendsIsStartedAndKeptOnce()
+	{
+		// the game's server may list the player among the friends: a relay of the stand-in's gateway adds the player there
+		string relay = "http://127.0.0.1:" + new GameServer(0).Port + "/";
+		HttpListener listener = new HttpListener { Prefixes = { relay } };
+		listener.Start();
+		Task.Run(async () =>
+		{
+			using HttpClient client = new HttpClient();
+			for (HttpListenerContext call; (call = listener.GetContext()) != null; call.Response.Close())
+			{
+				MemoryStream call_body = new MemoryStream();
+				call.Request.InputStream.CopyTo(call_body);
+				AMFResponse answer = new AMFResponse();
+				answer.readData(await (await client.PostAsync(Play.Server.GatewayUrl, new ByteArrayContent(call_body.ToArray()))).Content.ReadAsByteArrayAsync());
+				if (Resolver.Resolve(answer.body.Content, "friends") is Amf3Array friends)
+					friends.DenseArray.Add(Resolver.Resolve(answer.body.Content, "userData"));
+				byte[] bytes = Play.Answer(answer.body.Content);
+				call.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			}
+		});
+		Environment.SetEnvironmentVariable("WWW_REDIRECT", Play.Server.GatewayUrl + "=" + relay + "gateway");
+		try
+		{
+			Play.ToMap("self-device");
+		}
+		finally
+		{
+			listener.Close();
+		}
+		Assert.Same(PlayerModel.Instance.player, PlayerModel.Instance.friends[Play.Server.Game.Guest("self-device").Id]);
 	}
 
 	[Fact]

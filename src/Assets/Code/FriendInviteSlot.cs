@@ -15,7 +15,7 @@ public class FriendInviteSlot : MonoBehaviour {
 	
 	private UITexture ui_texture;
 	
-	private void Awake(){
+	private void OnEnable(){
 		ClickSender cs = this.gameObject.GetComponent<ClickSender>();
 		cs.MouseClick += SelectMe;
 	}

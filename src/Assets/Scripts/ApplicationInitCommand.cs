@@ -184,12 +184,15 @@ public class ApplicationInitCommand : MonoBehaviour {
 			_remote_manager_simple = gameObject.GetComponent<RemoteManagerSimple>();
 		}
 		_remote_manager_simple.url = url;
+		_remote_manager_simple.SuccesHandler -= OnMergeApiCallSuccess;
+		_remote_manager_simple.FailHandler -= OnInitApiCallFail;
 		_remote_manager_simple.SuccesHandler += OnMergeApiCallSuccess;
 		_remote_manager_simple.FailHandler += OnInitApiCallFail;
 		_remote_manager_simple.Call();
 	}
 
 	private void OnMergeApiCallSuccess(string data) {
+		_remote_manager_simple.SuccesHandler -= OnMergeApiCallSuccess;
 		JSONObject obj = new JSONObject(data);
 		if (obj.HasField ("userData") && obj ["userData"].type == JSONObject.Type.BOOL && obj ["userData"].b) {
 			PlayerPrefs.SetString ("s_t_type" + AppConfig.Instance.app_version, string.Empty);
@@ -487,7 +490,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 				}
 			}
 		}
-		PlayerModel.Instance.friends.Add(PlayerModel.Instance.player.user_id, PlayerModel.Instance.player);
+		PlayerModel.Instance.friends[PlayerModel.Instance.player.user_id] = PlayerModel.Instance.player;
 
 		Amf3Array lives = (Amf3Array)Resolver.Resolve(response, new string[]{"lives"});
 		if(lives != null) {

@@ -52,7 +52,9 @@ public class FriendsList : MonoBehaviour {
             }
         }
         if (!is_current_player) {
-            PlayerModel.Instance.player.hi_scores[current_level] = 0;
+            if (!PlayerModel.Instance.player.hi_scores.ContainsKey(current_level)) {
+                PlayerModel.Instance.player.hi_scores[current_level] = 0;
+            }
             pre_friends.Add(PlayerModel.Instance.player);
         }
         _friends = pre_friends.OrderBy(o => o.hi_scores[current_level]).ToList();//SORT BY HI OF CURRENT LEVEL

@@ -118,7 +118,7 @@ public class UserVO : BaseData
 		overall_score = (int)data["overallScore"];
 		max_level = (int)data["maxLevel"];		
 		hi_scores_stars = (string)data["highScores"];
-		var stars_str = hi_scores_stars.Split(',');
+		var stars_str = hi_scores_stars.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
 		string tmp = string.Empty;
 		for(int i = 0; i < stars_str.Length; i++)
 		{

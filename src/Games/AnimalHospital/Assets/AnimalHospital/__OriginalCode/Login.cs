@@ -110,7 +110,7 @@ public class Login : MonoBehaviour
         btn.SetLabel("Play as Guest", String.Empty);
         btn.MouseClick += RegisterAsGuest;
 
-        if (TextUtil.Instance.lang.Count > 0)
+        if (string.IsNullOrEmpty(PlayerModel.Instance.player.user_id) && TextUtil.Instance.lang.Count > 0)
         {
             if (FacebookAndroid.isSessionValid())
             {
