@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Amf;
+using UnityEngine;
 using Xunit;
 
 public class ModelTests : GameTest
@@ -66,6 +68,27 @@ public class ModelTests : GameTest
 		Assert.Equal(1700000000.5, gift.timestamp);
 
 		Assert.Throws<Exception>(() => new ItemVO().FillData("not amf"));
+	}
+
+	[Fact]
+	public void AUserWithNoHighScoresYetIsRead()
+	{
+		UserVO user = new UserVO();
+		user.FillData(User("u2", 1, ""));
+		Assert.Empty(user.hi_scores);
+	}
+
+	[Fact]
+	public void AMapAndALevelBackgroundDownloadedTogetherAreEachSavedUnderTheirName()
+	{
+		Play.ToMap("backgrounds-device");
+		string folder = Application.persistentDataPath;
+		string map = Path.Combine(folder, "MapBackgrounds_03_2015", retinaProAtlasController.realDeviceName, "map03.jpg");
+		string zone = Path.Combine(folder, "LevelsBackgrounds", retinaProAtlasController.realDeviceName, "zone-2.jpg");
+
+		AppModel.Instance.GetBackgroundIfNeeded();	// as the init does for a player past level 20
+		AppModel.Instance.GetLevelBackgroundIfNeeded(0, 2);	// as the result does at an area's end
+		Play.Until(() => File.Exists(map) && File.Exists(zone));
 	}
 
 	[Fact]

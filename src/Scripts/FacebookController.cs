@@ -235,7 +235,7 @@ public class FacebookController : MonoBehaviourGUI
 
     public void LoginWithPublisPermissions()
     {
-        if (!isPublishAllowed())
+        if (!isPublishAllowed() && !PlayerPrefs.HasKey("publishAsked"))
         { 
             askPublishPermissions = true;
 
@@ -244,7 +244,7 @@ public class FacebookController : MonoBehaviourGUI
             };
 
             FacebookAndroid.reauthorizeWithPublishPermissions(writePermissions, FacebookSessionDefaultAudience.Everyone);
-            PlayerPrefs.SetInt("publishAllowed", 1);
+            PlayerPrefs.SetInt("publishAsked", 1);
         }
     }
 

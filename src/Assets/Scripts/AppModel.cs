@@ -124,7 +124,7 @@ public class AppModel : MonoBehaviour
 				try
 				{
 					Debug.LogWarning("[AppModel] [GetBackgroundIfNeeded] load: " + bg);
-					WWWSingleton.Instance.RunRequestGetBytes(bg, new EventHandlerWWWBytes(SaveBytes));
+					WWWSingleton.Instance.RunRequestGetBytes(bg, SaveBytesAs(downloadSourceType, downloadSourceName));
 				}
 				catch(Exception ex)
 				{
@@ -190,7 +190,7 @@ public class AppModel : MonoBehaviour
 
 						try
 						{
-							WWWSingleton.Instance.RunRequestGetBytes(bg, new EventHandlerWWWBytes(SaveBytes));
+							WWWSingleton.Instance.RunRequestGetBytes(bg, SaveBytesAs(downloadSourceType, downloadSourceName));
 						}
 						catch(Exception ex)
 						{
@@ -219,7 +219,7 @@ public class AppModel : MonoBehaviour
 
 			try
 			{
-				WWWSingleton.Instance.RunRequestGetBytes(zbg, new EventHandlerWWWBytes(SaveBytes));
+				WWWSingleton.Instance.RunRequestGetBytes(zbg, SaveBytesAs(downloadSourceType, downloadSourceName));
 			}
 			catch(Exception ex)
 			{
@@ -228,6 +228,19 @@ public class AppModel : MonoBehaviour
 
 			return;
 		}
+	}
+
+	// -------------------------------------------------------------------------
+	// the bytes of a download saved under the folder and name it was asked for, whatever was asked for since
+	// -------------------------------------------------------------------------
+	private EventHandlerWWWBytes SaveBytesAs(string sourceType, string sourceName)
+	{
+		return delegate(byte[] bytes)
+		{
+			downloadSourceType = sourceType;
+			downloadSourceName = sourceName;
+			SaveBytes(bytes);
+		};
 	}
 
 	// -------------------------------------------------------------------------
@@ -467,6 +480,7 @@ public class AppModel : MonoBehaviour
 		targetURL = AppConfig.Instance.STATS_URL + method;
 		WWW www = new WWW(targetURL, sendData);
 		yield return www;
+		www.Dispose();
 	}
 
 	// -------------------------------------------------------------------------
@@ -549,11 +563,13 @@ public class AppModel : MonoBehaviour
 
 			InitPricingAndroid();
 		}
-
-		GoogleIABManager.billingSupportedEvent -= OnBillingSupported;
-		GoogleIABManager.billingNotSupportedEvent -= OnBillingNotSupported;
-		GoogleIABManager.queryInventorySucceededEvent -= OnQueryInventorySucceeded;
-		GoogleIABManager.queryInventoryFailedEvent -= OnQueryInventoryFailed;
+		else
+		{
+			GoogleIABManager.billingSupportedEvent -= OnBillingSupported;
+			GoogleIABManager.billingNotSupportedEvent -= OnBillingNotSupported;
+			GoogleIABManager.queryInventorySucceededEvent -= OnQueryInventorySucceeded;
+			GoogleIABManager.queryInventoryFailedEvent -= OnQueryInventoryFailed;
+		}
 	}
 	
 	// -------------------------------------------------------------------------
@@ -561,6 +577,7 @@ public class AppModel : MonoBehaviour
 	{
 		Debug.Log ("ApplicationInitCommand - OnQueryInventoryFailed: " + error);
 
+		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
 
 		if(_query_inventory_tries < 30)
 		{
@@ -568,13 +585,13 @@ public class AppModel : MonoBehaviour
 
 			InitPricingAndroid();
 		}
-
-		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
-
-		GoogleIABManager.billingSupportedEvent -= OnBillingSupported;
-		GoogleIABManager.billingNotSupportedEvent -= OnBillingNotSupported;
-		GoogleIABManager.queryInventorySucceededEvent -= OnQueryInventorySucceeded;
-		GoogleIABManager.queryInventoryFailedEvent -= OnQueryInventoryFailed;
+		else
+		{
+			GoogleIABManager.billingSupportedEvent -= OnBillingSupported;
+			GoogleIABManager.billingNotSupportedEvent -= OnBillingNotSupported;
+			GoogleIABManager.queryInventorySucceededEvent -= OnQueryInventorySucceeded;
+			GoogleIABManager.queryInventoryFailedEvent -= OnQueryInventoryFailed;
+		}
 	}
 	
 	// -------------------------------------------------------------------------

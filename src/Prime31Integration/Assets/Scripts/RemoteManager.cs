@@ -36,6 +36,7 @@ public class RemoteManager : MonoBehaviour {
 				} else {
 						request.parseResponse (caller.bytes, null);
 				}
+		caller.Dispose ();
 		gameObject.SendMessage ("OnRemoteComplete", null, SendMessageOptions.DontRequireReceiver);
 
 	}
