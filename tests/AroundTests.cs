@@ -36,6 +36,19 @@ public class AroundTests : GameTest
 	}
 
 	[Fact]
+	public void AStoryPictureDownloadedIsToldOnce()
+	{
+		Play.ToMap("story-told");
+		Application.LoadLevel("Story");
+		Play.Until(() => GameObject.Find("Story/image") != null);
+		int told = 0;
+		GameObject.Find("Story/image").GetComponent<StoryImg>().ImgDownloaded += gea => told++;
+		Play.Until(() => File.Exists(Path.Combine(Application.persistentDataPath, "story_1.png")));
+		Frames(3);
+		Assert.Equal(1, told);
+	}
+
+	[Fact]
 	public void ThePopupsShowAMessageByNameAndItClosesAgain()
 	{
 		// the last level of the last area is played: no area left to claim, new levels are coming

@@ -433,6 +433,42 @@ public class MapTests : GameTest
 		});
 	}
 
+	// The map scrolled to show that slice of its background, and a moment later (as its checks are) told of it.
+	static void ScrollTo(Intro map, int slice)
+	{
+		map.transform.localPosition = new Vector3(0f, (slice - 1) * map.map_tex_height - map.mapPositionCorrector, 0f);
+		map.UpdateSlices();
+		Pass(0.6f);
+	}
+
+	static UITexture[] Slices() => Find("Map panel/map").GetComponentsInChildren<UITexture>();
+
+	[Fact]
+	public void TheMapLetsGoOfTheBackgroundSlicesItScrollsAwayFrom()
+	{
+		// slices 3..11 not stored yet (a new player): scrolled near them and far away again
+		Play.ToMap("map-slices");
+		Intro map = Find("Map panel").GetComponent<Intro>();
+		Play.Until(() => map.mapInited);
+		ScrollTo(map, 4);
+		ScrollTo(map, 10);
+		Assert.Empty(Slices());
+
+		// past level 20 they are stored: a slice scrolled away from lets go of its picture
+		string user = Guest("map-slices-stored");
+		Win(user, 1, 11, 1);
+		Call(user, "StoreService.claimArea", 2);
+		Win(user, 12, 20, 1);
+		Play.ToMap("map-slices-stored");
+		map = Find("Map panel").GetComponent<Intro>();
+		Play.Until(() => map.mapInited);
+		ScrollTo(map, 4);
+		Material material = Slices().Single(t => t.transform.localPosition.z == 4f).material;
+		Texture picture = material.mainTexture;
+		ScrollTo(map, 10);
+		Assert.False(material || picture);
+	}
+
 	[Fact]
 	public void PastLevel20TheMapBackgroundsAreStoredBeforeTheMap()
 	{

@@ -492,6 +492,7 @@ public class HUD : MonoBehaviour {
 		if (ChronoModel.Instance.unlimited_lifes_time < 0) {
 			_life_label_txt.text = TextUtil.Instance.GetText("text_nextLifeIn");
 			_life_txt.text = string.Empty + PlayerModel.Instance.player.lives;
+			NGUITools.SetActive(add_life, true);
 		} else {
 			_life_label_txt.text = TextUtil.Instance.GetText("text_unlimitedLives");
 			_life_txt.text = string.Empty;

@@ -305,7 +305,15 @@ public class Intro : MonoBehaviour
                         {
                             if (_map_backgrounds.ContainsKey(i))
                             {
-                                Destroy(_map_backgrounds[i].gameObject);
+                                if (_map_backgrounds[i] != null)
+                                {
+                                    if (i != 1 && i != 2)
+                                    {
+                                        Destroy(_map_backgrounds[i].material.mainTexture);
+                                    }
+                                    Destroy(_map_backgrounds[i].material);
+                                    Destroy(_map_backgrounds[i].gameObject);
+                                }
                                 _map_backgrounds.Remove(i);
                             }
                         }
@@ -597,7 +605,10 @@ public class Intro : MonoBehaviour
             if (iNum == (PlayerModel.Instance.player.max_level - 1))
             {
                 // Делаем предыдущий новым уровнем нормальным
-                _levels[iNum].LookNormal();
+                if (_levels.ContainsKey(iNum))
+                {
+                    _levels[iNum].LookNormal();
+                }
             }
             else if (iNum == PlayerModel.Instance.player.max_level)
             {
@@ -749,7 +760,7 @@ public class Intro : MonoBehaviour
         yield return new WaitForSeconds(1);
 
         // Add friends avatars now
-        for (int i = PlayerModel.Instance.player.max_level + 1; i < levelsJSON["levels"].list.Count; i++)
+        for (int i = PlayerModel.Instance.player.max_level + 1; i <= levelsJSON["levels"].list.Count; i++)
         {
             if (PlayerModel.Instance.friendsToLevels.ContainsKey(i))
             {

@@ -36,6 +36,11 @@ public class StoryImg : MonoBehaviour
         string path = Application.persistentDataPath;
         string fileName = Path.Combine(path, _file_name + ".png");
 
+        if (ui_texture.material != null)
+        {
+            Destroy(ui_texture.material.mainTexture);
+            Destroy(ui_texture.material);
+        }
         ui_texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
         ui_texture.transform.localPosition = new Vector3(0f, 0f, 2f);
         ui_texture.transform.localScale = new Vector3(_width, _height, 0f);
@@ -91,7 +96,6 @@ public class StoryImg : MonoBehaviour
                         float minSide = Mathf.Min(w, h);
                         
                         SaveOnDevice();
-                        OnImgCompleted();
                         
                     }
                 }
