@@ -182,6 +182,8 @@ public class RuleTests : GameTest
 		Assert.Equal(new[] { "Wizard", "3", "Changes the open card." }, new[] { Text("hud/wizard/tooltip(Clone)/title"),
 			Text("hud/wizard/tooltip(Clone)/price"), Text("hud/tooltip(Clone)/description") });
 		UICamera.Press(wizard, false);
+		Wait(0.1f);
+		Assert.Null(GameObject.Find("hud/tooltip(Clone)"));
 
 		// the wizard crosses the screen and shuffles the face-up cards
 		List<Card> up = Table._tcc_cs.VisibleCards();

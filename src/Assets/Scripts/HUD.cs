@@ -388,6 +388,9 @@ public class HUD : MonoBehaviour {
 	
 	public void ShowTooltipBooster(ClickSenderEvent cse){
 		RemoveAllTooltips();
+		if (cse.action == "up") {
+			return;
+		}
 		
 		string name = string.Empty;
 		string currency = "cash";

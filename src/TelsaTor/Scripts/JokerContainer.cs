@@ -151,6 +151,9 @@ public class JokerContainer : MonoBehaviour {
 	
 	private void JokerHold(ClickSenderEvent cse) {		
 		this.RemoveAllTooltips();
+		if (cse.action == "up") {
+			return;
+		}
 		
 		string _tooltip_name = string.Empty;
 		string _item_type = "cash";

@@ -1171,6 +1171,10 @@ public class HUDGame : MonoBehaviour
 	public void ShowTooltipBooster(ClickSenderEvent cse)
 	{	
 		RemoveAllTooltips();
+		if (cse.action == "up")
+		{
+			return;
+		}
 		
 		string name = string.Empty;
 		string type = "cash";

@@ -66,6 +66,7 @@ public class StoryImg : MonoBehaviour
     
     private IEnumerator LoadImage()
     {
+        string imageURL = _imageURL;
         if (!string.IsNullOrEmpty(_imageURL))
         {
             WWW loadingImage = null;
@@ -87,7 +88,7 @@ public class StoryImg : MonoBehaviour
                     TextureLoadManager.TextureUnwrapper textureUnwrapper = textureLoadManager.CreateTextureUnwrapper(loadingImage);
                     yield return StartCoroutine(textureUnwrapper.WaitForUnwrapCompletion());
                     
-                    if (textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10)
+                    if (textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10 && imageURL == _imageURL)	// else a later page was asked for: not saved under its name
                     {
                         ui_texture.material.mainTexture = textureUnwrapper.Texture;
                         int w = ui_texture.material.mainTexture.width;
