@@ -237,4 +237,41 @@ public class BlitzTests : GameTest
 		Assert.Single(gone.Select(c => c.iks).Distinct());
 		Assert.True(Cards.Where(c => c.iks == gone[0].iks).All(c => c.killed));
 	}
+
+	[Fact]
+	public void TheBlitzTablesColumnGetterPicksEveryLiveColumn()
+	{
+		// the blitz table of TableWithCardsBlitz, built as its BuildMe builds it, with the level's faces
+		Start("blitz-columns", 16);
+		TableCardsContainerBlitz container = new GameObject("blitz_cards").AddComponent<TableCardsContainerBlitz>();
+		container.time_line_go = new GameObject("time_line");
+		container.time_line_go.AddComponent<TimeLine>();
+		TableWithCardsBlitz blitz = new GameObject("blitz_table").AddComponent<TableWithCardsBlitz>();
+		blitz.table_cards_container = container.gameObject;
+		blitz.card_cont_pf = Table.card_cont_pf;
+		blitz.hud_game = new GameObject("blitz_hud");
+		blitz.BuildMe(Cards.Select(c => c.getFace()).ToArray());
+
+		// the column for the dragon, at random: each one comes up
+		HashSet<Card> tops = new HashSet<Card>();
+		for (int i = 0; i < 100; i++)
+			tops.Add(blitz.AddExplosivesVertical()[0]);
+		Assert.Equal(Level.lines, tops.Count);
+	}
+
+	[Fact]
+	public void AMatchLaidOnTheSecondSlotIsTheOneUndone()
+	{
+		// the second slot opened (as a key card opens it), a table card laid on it as Game lays a match, then undone
+		Start("blitz-undo", 16);
+		TheDeck.OpenSlot();
+		List<string> open = TheDeck.OpenCardsValues();
+		Card card = Playable()[0];
+		card.ApplyFace(Rank(open[1], 1));
+		TheDeck.Moves_history.Add("table");
+		TheDeck.AddAndMoveCardToSlot(card, card.transform.localPosition, 2, Table.max_depth + 100);
+		Assert.Equal(card.getFace(), TheDeck.OpenCardsValues()[1]);
+		TheDeck.UndoMove();
+		Assert.Equal(open, TheDeck.OpenCardsValues());
+	}
 }

@@ -114,6 +114,12 @@ public class LevelTests : GameTest
 		Assert.Equal(task.ToString(), Text("Game/series_counter/streak"));
 		Assert.True(GameObject.Find("Game/series_counter/bar").GetComponent<UISlider>().sliderValue > 0f);
 		Assert.True(Shown("Game/Task_info/task_streak/done"));
+
+		// a deal ends the streak: the next card scores as the first one did
+		Click("deck");
+		before = Score;
+		PlayOne();
+		Assert.Equal(once, Score - before);
 	}
 
 	[Fact]
@@ -237,6 +243,20 @@ public class LevelTests : GameTest
 		Assert.Equal(stars == 3, Shown("completed/star_3"));
 		Assert.Equal("Clear all goal cards", Text("completed/tasks/task_1/description").Trim());
 		Assert.True(GameObject.Find("completed/tasks/task_1/done").GetComponent<UISprite>().enabled);
+	}
+
+	[Fact]
+	public void ALevelWhoseTasksAreDoneEndsAtExactlyItsFirstStarsScore()
+	{
+		// level 3: its tasks are done from the start; the second card brings the score to the first star's
+		Start("level-star", 3);
+		int before = Score;
+		PlayOne();
+		LevelModel.Instance.level.stars[0] = Score + (Score - before);
+		PlayOne();
+		Assert.True(LevelModel.Instance.is_paused);
+		Play.Until(() => Shown("completed"), 20f);
+		Assert.True(LevelModel.Instance.won);
 	}
 
 	[Fact]

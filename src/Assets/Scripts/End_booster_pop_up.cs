@@ -224,9 +224,9 @@ public class EndBoosterPopUp : MonoBehaviour
 			}else{
     			cs.MouseClick -= OnEndClickHandler;
 			}
-		
-			cs = close_btn_go.GetComponent<ClickSender>();
-    		cs.MouseClick -= OnResumeClickHandler;
 		}
+		
+		cs = close_btn_go.GetComponent<ClickSender>();
+    	cs.MouseClick -= OnResumeClickHandler;
 	}
 }

@@ -10,7 +10,8 @@ using System.Collections.Generic;
 // come in the pile (ExtraCards) or onto the open slot (StartWithJoker), there is no joker container.
 // Moves_history: one entry a move that changed the open slot, newest last, read back by UndoMove:
 //   "deck 1", "deck 1 2 3"  cards dealt from the pile onto those slots (numbered from 1)
-//   "table"                 a matched table card laid on slot 1 (Game adds it before AddAndMoveCardToSlot)
+//   "table", "table 2"      a matched table card laid on slot 1, or on that slot (Game adds "table" before
+//                           AddAndMoveCardToSlot, which adds the slot when it is not slot 1)
 //   "double 1", "double"    a copy of the open card laid on it (a cobweb card's first hit), or nothing to copy
 //   "joker"                 a joker from the joker container laid on slot 1
 //   "wild"                  a wild card from the player's collection laid on slot 1
@@ -320,6 +321,10 @@ public class Deck : MonoBehaviour
 			return;
 		}
 		int slot = Mathf.Clamp(compareResult, 1, Mathf.Min(_opened_slots, _slots.Count)) - 1;
+		if(slot > 0 && _moves_history.Count > 0 && _moves_history[_moves_history.Count - 1] == "table")
+		{
+			_moves_history[_moves_history.Count - 1] += " " + (slot + 1);
+		}
 		Card moved = CreateCard(c.getFace(), c.getColor(), target);
 		moved.transform.localRotation = c.transform.localRotation;
 		moved.ShowFace(true, true);
@@ -556,7 +561,7 @@ public class Deck : MonoBehaviour
 		case "double":
 			if(parts[0] == "table" || parts.Length > 1)
 			{
-				RemoveCard(TakeFromSlot(0));
+				RemoveCard(TakeFromSlot(parts.Length > 1 ? int.Parse(parts[1]) - 1 : 0));
 			}
 			break;
 		case "joker":

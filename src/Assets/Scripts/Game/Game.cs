@@ -1657,7 +1657,7 @@ public class Game : MonoBehaviour {
 	
 	private void AllTasksCompleted()
 	{
-		if(LevelModel.Instance.score > LevelModel.Instance.level.stars[0])
+		if(LevelModel.Instance.score >= LevelModel.Instance.level.stars[0])
 		{
 			GameOver();
 		}
@@ -2189,7 +2189,7 @@ public class Game : MonoBehaviour {
 
 		if(e.points_type == "table")
 		{
-			if(_series_counter_cs.max_streak > AppConfig.Instance.STREAK_MULTIPLIER_BORDER)
+			if(_series_counter_cs.streak > AppConfig.Instance.STREAK_MULTIPLIER_BORDER)
 			{
 				points_to_show = e.points_to_add * _points_multiplier * 10f;
 			}

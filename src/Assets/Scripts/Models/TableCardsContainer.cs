@@ -619,7 +619,7 @@ public class TableCardsContainer : MonoBehaviour
 		{
 			Vector2 line = _lines_borders[i];
 			
-			for (int c = Mathf.FloorToInt(line.x); c < Mathf.FloorToInt(line.y); c ++)
+			for (int c = Mathf.FloorToInt(line.x); c < Mathf.FloorToInt(line.y + 1); c ++)
 			{
 				if (!_cards[c].killed)
 				{
@@ -632,7 +632,7 @@ public class TableCardsContainer : MonoBehaviour
 		int active_line = line_id;
 
 		if (line_id == -1)
-			active_line = Mathf.FloorToInt((float)Random.Range(0, lines_ids.Count - 1));
+			active_line = Mathf.FloorToInt((float)Random.Range(0, lines_ids.Count));
 		
 		Vector2 l = lines_ids[active_line];
 

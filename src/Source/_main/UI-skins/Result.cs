@@ -244,7 +244,7 @@ public class Result : MonoBehaviour
 					if (!failTaskSent)
 					{
 						failTaskSent = true;
-						AppModel.Instance.SendStats_post_level_fail(lost_reasons[i], LevelModel.Instance.current_level);
+						AppModel.Instance.SendStats_post_level_fail(lost_reasons[LevelModel.Instance.level.tasks[i]], LevelModel.Instance.current_level);
 					}
 				}
 				
