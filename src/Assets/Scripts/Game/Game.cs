@@ -2224,6 +2224,10 @@ public class Game : MonoBehaviour {
 	void UndoMoveHold(ClickSenderEvent cse)
 	{
 		RemoveAllTooltips();
+		if (cse.action == "up")
+		{
+			return;
+		}
 		
 		string lab = string.Empty;
 		string cur = "cash";
