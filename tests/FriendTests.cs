@@ -101,10 +101,7 @@ public class FriendTests : GameTest
 			foreach (string gift in new[] { "gift-ann life", "gift-ann elf", "gift-bob elf", "gift-bob wizard" })
 				Facebook.ReceiveAppRequest(gift.Split(' ')[0], gift.StartsWith("gift-ann") ? "Ann Lee" : "Bob Stone", Gift(gift.Split(' ')[1]));
 			Play.ToMap("gift-device", true, true);
-			Open("gifts");
-			Click("gifts/received");
-			Play.Until(() => GiftsPanel.initedGifts != null && GiftsPanel.initedGifts.Count == 4);
-			Pass(0.5f);
+			ShowReceived(4);
 			Assert.Equal(new[] { "life gift-ann: Accept the gift [Accept]", "elf gift-ann: Accept the gift [Accept]",
 				"elf gift-bob: Accept the gift [Accept]", "wizard gift-bob: You have the most you can [Accept]" }, Slots());
 
@@ -201,10 +198,7 @@ public class FriendTests : GameTest
 			Environment.SetEnvironmentVariable("FACEBOOK_USER_ID", "b");
 			Environment.SetEnvironmentVariable("FACEBOOK_FRIENDS", "a:Al");
 			Play.ToMap("b-device", true, true);
-			Open("gifts");
-			Click("gifts/received");
-			Play.Until(() => GiftsPanel.initedGifts != null && GiftsPanel.initedGifts.Count == 1);
-			Pass(0.5f);
+			ShowReceived(1);
 			Assert.Equal(new[] { "elf a: Accept the gift [Accept]" }, Slots());
 			UICamera.Click(GiftsPanel.initedGifts[0].accept_btn_go);
 			Play.Until(() => ((Amf3Array)((Amf3Object)Call(server, "b", "InitService.game"))["gifts"]).DenseArray
