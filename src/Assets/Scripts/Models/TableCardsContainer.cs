@@ -17,7 +17,7 @@ public class TableCardsContainer : MonoBehaviour
 	public List<int> wood_cards;
 
 	private GameObject _card_cont_pf;
-	private GameObject _c1;
+	private GameObject _card_go;
 	private int _cards_quantity;
 
 	[HideInInspector]
@@ -127,9 +127,9 @@ public class TableCardsContainer : MonoBehaviour
 
 			for (int card_index = 0; card_index < cards_in_line; card_index ++)
 			{
-				_c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-				_c1.transform.localPosition = start_pos;
-				card = _c1.GetComponent<Card>();
+				_card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+				_card_go.transform.localPosition = start_pos;
+				card = _card_go.GetComponent<Card>();
 				card.killed = false;
 				card.iks = _left_margin * AppConfig.Instance.dialogsMulty + _card_x_shift * (i - LevelModel.Instance.level.lines*0.5f)*AppConfig.Instance.dialogsMulty;
 				card.igrek = row_height - dy*((((float)cards_in_line - (float)card_index))*AppConfig.Instance.dialogsMulty);
@@ -161,9 +161,9 @@ public class TableCardsContainer : MonoBehaviour
 					card.childs_ids = new List<int>();
 				}
 				
-				if (_c1.transform.localPosition.y < _top_y_card)
+				if (_card_go.transform.localPosition.y < _top_y_card)
 				{
-					_top_y_card = _c1.transform.localPosition.y;
+					_top_y_card = _card_go.transform.localPosition.y;
 				}
 
 				card.SetDepth(sum*block_depth + min_depth);
@@ -188,10 +188,10 @@ public class TableCardsContainer : MonoBehaviour
 		for (int card_index = 0; card_index < cards_in_line; card_index ++)
 		{
 			
-			_c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-			_c1.transform.localPosition = start_pos;
+			_card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+			_card_go.transform.localPosition = start_pos;
 			
-			card = _c1.GetComponent<Card>();
+			card = _card_go.GetComponent<Card>();
 			card.AddCardFace(cards_values[sum]);
 			card.killed = false;
 			card.iks = _left_margin * AppConfig.Instance.dialogsMulty + _card_x_shift * ((LevelModel.Instance.level.lines*0.5f - 1))*AppConfig.Instance.dialogsMulty;
@@ -225,9 +225,9 @@ public class TableCardsContainer : MonoBehaviour
 				card.childs_ids = new List<int>();
 			}
 			
-			if (_c1.transform.localPosition.y < _top_y_card)
+			if (_card_go.transform.localPosition.y < _top_y_card)
 			{
-				_top_y_card = _c1.transform.localPosition.y;
+				_top_y_card = _card_go.transform.localPosition.y;
 			}
 			
 			card.SetDepth(sum*block_depth + min_depth);
@@ -254,9 +254,9 @@ public class TableCardsContainer : MonoBehaviour
 		int cards_quantity = 0;
 
 		int index = Mathf.FloorToInt((float)Random.Range(0, lines_coefs.Count));
-		int tmp = index;
+		int picked_index = index;
 		index = lines_coefs[index];
-		lines_coefs.RemoveAt(tmp);
+		lines_coefs.RemoveAt(picked_index);
 
 		for (int i = 0; i < index; i++)
 		{
@@ -271,9 +271,9 @@ public class TableCardsContainer : MonoBehaviour
 		cards_quantity = 0;
 		index = Mathf.FloorToInt((float)Random.Range(0, lines_coefs.Count));
 
-		tmp = index;
+		picked_index = index;
 		index = lines_coefs[index];
-		lines_coefs.RemoveAt(tmp);
+		lines_coefs.RemoveAt(picked_index);
 
 		for (int i = 0; i < index; i++)
 		{
@@ -325,10 +325,10 @@ public class TableCardsContainer : MonoBehaviour
 		{
 			bool is_wild = true;
 			CardProperties card_properties = cards[i];
-			_c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-			_c1.transform.localPosition = new Vector3(x, y, 0f);
-			_c1.transform.localRotation = Quaternion.Euler(0f, 0f, -card_properties.rot);
-			card = _c1.GetComponent<Card>();
+			_card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+			_card_go.transform.localPosition = new Vector3(x, y, 0f);
+			_card_go.transform.localRotation = Quaternion.Euler(0f, 0f, -card_properties.rot);
+			card = _card_go.GetComponent<Card>();
 			card.killed = false;
 			card.iks = (20f * AppConfig.Instance.dialogsMulty) + Mathf.Round (card_properties.iks * AppConfig.Instance.fb_to_mobile_pixel_factor);
 			card.igrek = -20f*AppConfig.Instance.dialogsMulty + Mathf.Round (card_properties.igrek * AppConfig.Instance.fb_to_mobile_pixel_factor*0.93f);
@@ -468,8 +468,8 @@ public class TableCardsContainer : MonoBehaviour
 			
 			for (int j = 0; j < card.childs_ids.Count; j ++)
 			{
-				Card card2 = _cards[card.childs_ids[j]];
-				card2.AddCoveringCard();
+				Card covered_card = _cards[card.childs_ids[j]];
+				covered_card.AddCoveringCard();
 			}
 		}
 		
@@ -505,7 +505,7 @@ public class TableCardsContainer : MonoBehaviour
 	
 	public bool CheckGameOver()
 	{
-		bool b = true;
+		bool all_killed = true;
 		Card card;
 		
 		for (int i = 0; i < _cards.Length; i ++)
@@ -514,7 +514,7 @@ public class TableCardsContainer : MonoBehaviour
 			
 			if (!card.killed)
 			{
-				b = false;
+				all_killed = false;
 			}
 		}
 
@@ -555,7 +555,7 @@ public class TableCardsContainer : MonoBehaviour
 			}
 		}
 		
-		return b;
+		return all_killed;
 	}
 	
 	public int RemainingCards()
@@ -646,7 +646,7 @@ public class TableCardsContainer : MonoBehaviour
 
 	public bool CheckTimeLine()
 	{
-		bool b = true;
+		bool move_line = true;
 		Card card;
 		
 		for (int i = 0; i < _cards.Length; i ++)
@@ -659,17 +659,17 @@ public class TableCardsContainer : MonoBehaviour
 
 				if (go.transform.localPosition.y + AppConfig.Instance.card_height * AppConfig.Instance.dialogsMulty * 0.5f > this.time_line.gameObject.transform.localPosition.y)
 				{
-					b = false;
+					move_line = false;
 				}
 			}
 		}
 		
-		if (b)
+		if (move_line)
 		{
 			this.time_line.MoveMe();
 		}
 
-		return b;
+		return move_line;
 	}
 	
 	public Card[] Cards()

@@ -11,7 +11,7 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 	private float _left_margin = 15f;
 
 	private GameObject _card_cont_pf;
-	private GameObject _c1;
+	private GameObject _card_go;
 	private int _cards_quantity;
 
 	private Card[] _cards;
@@ -112,9 +112,9 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 			
 			for (int card_index = 0; card_index < cards_in_line; card_index ++)
 			{
-				_c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-				_c1.transform.localPosition = start_pos;
-				card = _c1.GetComponent<Card>();
+				_card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+				_card_go.transform.localPosition = start_pos;
+				card = _card_go.GetComponent<Card>();
 				card.killed = false;
 				card.iks = _card_x_shift * i + _left_margin;
 				card.igrek = TOP_Y - AppConfig.Instance.ROW_DISTANCE*(((float)cards_in_line - (float)card_index));
@@ -144,9 +144,9 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 					card.childs_ids = new List<int>();
 				}
 				
-				if (_c1.transform.localPosition.y < _top_y_card)
+				if (_card_go.transform.localPosition.y < _top_y_card)
 				{
-					_top_y_card = _c1.transform.localPosition.y;
+					_top_y_card = _card_go.transform.localPosition.y;
 				}
 				
 				card.SetDepth(sum*block_depth + min_depth);
@@ -169,10 +169,10 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 		for (int card_index = 0; card_index < cards_in_line; card_index ++)
 		{
 			
-			_c1 = NGUITools.AddChild(gameObject, _card_cont_pf);
-			_c1.transform.localPosition = start_pos;
+			_card_go = NGUITools.AddChild(gameObject, _card_cont_pf);
+			_card_go.transform.localPosition = start_pos;
 			
-			card = _c1.GetComponent<Card>();
+			card = _card_go.GetComponent<Card>();
 			card.AddCardFace(cards_values[sum]);
 			card.killed = false;
 			card.iks = _card_x_shift * (LevelModel.Instance.level.lines - 1) + _left_margin;
@@ -204,9 +204,9 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 				card.childs_ids = new List<int>();
 			}
 			
-			if (_c1.transform.localPosition.y < _top_y_card)
+			if (_card_go.transform.localPosition.y < _top_y_card)
 			{
-				_top_y_card = _c1.transform.localPosition.y;
+				_top_y_card = _card_go.transform.localPosition.y;
 			}
 			
 			card.SetDepth(sum*block_depth + min_depth);
@@ -231,9 +231,9 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 		int cards_quantity = 0;
 		
 		int index = Mathf.FloorToInt((float)Random.Range(0, lines_coefs.Count));
-		int tmp = index;
+		int picked_index = index;
 		index = lines_coefs[index];
-		lines_coefs.RemoveAt(tmp);
+		lines_coefs.RemoveAt(picked_index);
 		
 		for (int i = 0; i < index; i++)
 		{
@@ -247,9 +247,9 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 		cards_quantity = 0;
 		
 		index = Mathf.FloorToInt((float)Random.Range(0, lines_coefs.Count));
-		tmp = index;
+		picked_index = index;
 		index = lines_coefs[index];
-		lines_coefs.RemoveAt(tmp);
+		lines_coefs.RemoveAt(picked_index);
 		
 		for (int i = 0; i < index; i++)
 		{
@@ -267,7 +267,7 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 	
 	public bool CheckGameOver()
 	{
-		bool b = true;
+		bool all_killed = true;
 		Card card;
 		
 		for (int i = 0; i < _cards.Length; i ++)
@@ -276,11 +276,11 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 			
 			if (!card.killed)
 			{
-				b = false;
+				all_killed = false;
 			}
 		}
 		
-		return b;
+		return all_killed;
 	}
 	
 	public int RemainingCards()
@@ -361,7 +361,7 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 	
 	public bool CheckTimeLine()
 	{
-		bool b = true;
+		bool move_line = true;
 		Card card;
 		
 		for (int i = 0; i < _cards.Length; i ++)
@@ -374,17 +374,17 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 				
 				if (go.transform.localPosition.y + AppConfig.Instance.card_height/2f > time_line_go.transform.localPosition.y)
 				{
-					b = false;
+					move_line = false;
 				}
 			}
 		}
 		
-		if (b)
+		if (move_line)
 		{
 			_time_line.MoveMe();
 		}
 		
-		return b;
+		return move_line;
 	}
 
 
