@@ -53,24 +53,24 @@ public class TaskInfo : MonoBehaviour
 		for(int i = 0;i<LevelModel.Instance.level.tasks.Count;i++)
 		{
 			task_progress[LevelModel.Instance.level.tasks[i]] = 1;
-			int b_id = LevelModel.Instance.level.tasks[i];
-			ti = _task_icons[b_id].GetComponent<TaskIcon>();
+			int task_id = LevelModel.Instance.level.tasks[i];
+			ti = _task_icons[task_id].GetComponent<TaskIcon>();
 			ti.Normal();
 			
 			ti.LabelValue("" + LevelModel.Instance.level.tasks_values[i]);
 			ti.HideIcon();
-			_task_icons[b_id].transform.localPosition = new Vector3(0 , -i*95*AppConfig.Instance.dialogsMulty, 0);
-			_task_hints[b_id].transform.localPosition = new Vector3(-180*AppConfig.Instance.dialogsMulty , -i*95*AppConfig.Instance.dialogsMulty, 0);
+			_task_icons[task_id].transform.localPosition = new Vector3(0 , -i*95*AppConfig.Instance.dialogsMulty, 0);
+			_task_hints[task_id].transform.localPosition = new Vector3(-180*AppConfig.Instance.dialogsMulty , -i*95*AppConfig.Instance.dialogsMulty, 0);
 			
 			string[] label_params = {LevelModel.Instance.level.tasks_values[i].ToString()};
 			string task_hint_label = TextUtil.Instance.GetText("task_"+LevelModel.Instance.level.tasks[i], label_params);
-			TaskHint task_hint = _task_hints[b_id].GetComponent<TaskHint>();
+			TaskHint task_hint = _task_hints[task_id].GetComponent<TaskHint>();
 			task_hint.SetLabel(task_hint_label);
 			
 			pos.y += 90*AppConfig.Instance.dialogsMulty;
 			
 			ClickSender click_sender = ti.GetComponent<ClickSender>();
-			click_sender.click_sender_event.id_int = b_id;
+			click_sender.click_sender_event.id_int = task_id;
 			click_sender.MouseClick += ShowHint;
 		}
 		
@@ -141,8 +141,7 @@ public class TaskInfo : MonoBehaviour
 	{	
 		if(task_progress[task_id] != 0)
 		{
-			int id = task_id;
-			TaskIcon ti = _task_icons[id].GetComponent<TaskIcon>();
+			TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
 			ti.Completed();
 			
 			GameObject pup_controller_game = GameObject.Find("Pop Ups Controller");
@@ -180,8 +179,7 @@ public class TaskInfo : MonoBehaviour
 	{	
 		if(task_progress[task_id] != 2)
 		{
-			int id = task_id;
-			TaskIcon ti = _task_icons[id].GetComponent<TaskIcon>();
+			TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
 			ti.Failed();
 		}
 		
@@ -192,8 +190,7 @@ public class TaskInfo : MonoBehaviour
 	{	
 		if(task_progress[task_id] != 1)
 		{
-			int id = task_id;
-			TaskIcon ti = _task_icons[id].GetComponent<TaskIcon>();
+			TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
 			ti.Normal();
 		}
 		
@@ -202,8 +199,7 @@ public class TaskInfo : MonoBehaviour
 	
 	public void UpdateDescription(int task_id, string description)
 	{
-		int id = task_id;
-		TaskIcon ti = _task_icons[id].GetComponent<TaskIcon>();
+		TaskIcon ti = _task_icons[task_id].GetComponent<TaskIcon>();
 		ti.LabelValue(description);
 	}
 }
