@@ -413,13 +413,13 @@ public class Game : MonoBehaviour {
 		{
 			Card ib_card = _table_with_cards_cs.i_b_controller_go.GetComponent<IncidentalBoosterController>().I_b_card;
 			
-			int qu = 2;
+			int quantity = 2;
 			if(LevelModel.Instance.level.i_b_strength != null && LevelModel.Instance.level.i_b_strength.Length > 1)
 			{
-				qu = LevelModel.Instance.level.i_b_strength[1];
+				quantity = LevelModel.Instance.level.i_b_strength[1];
 			}
 			
-			_table_with_cards_cs.HideXCards(qu, ib_card.transform.localPosition);
+			_table_with_cards_cs.HideXCards(quantity, ib_card.transform.localPosition);
 			if(_pop_ups_controller_cs.Audio_Source != null)
 			{
 				_pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("event_action_flip_cards_negative_02"));
@@ -637,15 +637,15 @@ public class Game : MonoBehaviour {
 		NGUITools.SetActive(c.gameObject, false);
 		
 		
-		AddPointsEventArgs ev_data_3 = new AddPointsEventArgs();
-		ev_data_3.points_to_add = AppConfig.Instance.POINTS_UNIT;
+		AddPointsEventArgs ev_data = new AddPointsEventArgs();
+		ev_data.points_to_add = AppConfig.Instance.POINTS_UNIT;
 		if(LevelModel.Instance.level.mode == "blitz")
 		{
-			ev_data_3.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
+			ev_data.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
 		}
-		ev_data_3.selected_card = c;
-		ev_data_3.points_type = "table";
-		AddPoints(ev_data_3);
+		ev_data.selected_card = c;
+		ev_data.points_type = "table";
+		AddPoints(ev_data);
 		
 		_game_over = _table_with_cards_cs.CheckGameOver();
 		if(_game_over)
@@ -727,11 +727,11 @@ public class Game : MonoBehaviour {
 			}
 		}
 		
-		AddPointsEventArgs ev_data_2 = new AddPointsEventArgs();
-		ev_data_2.points_to_add = AppConfig.Instance.POINTS_UNIT;
-		ev_data_2.selected_card = c;
-		ev_data_2.points_type = "table";
-		AddPoints(ev_data_2);
+		AddPointsEventArgs ev_data = new AddPointsEventArgs();
+		ev_data.points_to_add = AppConfig.Instance.POINTS_UNIT;
+		ev_data.selected_card = c;
+		ev_data.points_type = "table";
+		AddPoints(ev_data);
 		
 		_game_over = _table_with_cards_cs.CheckGameOver();
 		if(_game_over)
@@ -1071,23 +1071,23 @@ public class Game : MonoBehaviour {
 	
 	private void StreakTaskCompleted()
 	{
-		bool b = _series_counter_cs.bonus_mode;
+		bool completed = _series_counter_cs.bonus_mode;
 		if(LevelModel.Instance.level.mode == "blitz")
 		{
-			b = false;
+			completed = false;
 			if(PlayerModel.Instance.player.max_level == PlayerModel.Instance.player.current_level)
 			{
 				if(PlayerModel.Instance.player.stars.ContainsKey(PlayerModel.Instance.player.current_level-1))
 				{
-					b = false;
+					completed = false;
 				}
 				else
 				{
-					b = true;
+					completed = true;
 				}
 			}	
 		}
-		if(b)
+		if(completed)
 		{
 			_task_info_cs.TaskCompleted(4);//streak
 		}
@@ -1263,8 +1263,8 @@ public class Game : MonoBehaviour {
 			}
 			
 			Vector3 target_position = c.transform.localPosition - new Vector3(75f*AppConfig.Instance.dialogsMulty, - Screen.height * 0.5f *AppConfig.Instance.pixelSize + 55f * AppConfig.Instance.dialogsMulty, 0f);
-			int mindp = _table_with_cards_cs.max_depth+100;
-			_deck_cs.AddAndMoveCardToSlot(c, target_position, compare_result, mindp);
+			int min_depth = _table_with_cards_cs.max_depth+100;
+			_deck_cs.AddAndMoveCardToSlot(c, target_position, compare_result, min_depth);
 			
 			if(c.Key && _deck_cs.NumberOfRemainingCards() > 0)
 			{
@@ -1511,22 +1511,22 @@ public class Game : MonoBehaviour {
 					}
 					
 					
-					AddPointsEventArgs ev_data_2 = new AddPointsEventArgs();
-					ev_data_2.points_to_add = AppConfig.Instance.POINTS_UNIT;
+					AddPointsEventArgs ev_data = new AddPointsEventArgs();
+					ev_data.points_to_add = AppConfig.Instance.POINTS_UNIT;
 					if(LevelModel.Instance.level.mode == "blitz")
 					{
-						ev_data_2.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
+						ev_data.points_to_add = AppConfig.Instance.POINTS_UNIT * 1.5f;
 					}
-					ev_data_2.selected_card = c;
-					ev_data_2.points_type = "table";
-					AddPoints(ev_data_2);
+					ev_data.selected_card = c;
+					ev_data.points_type = "table";
+					AddPoints(ev_data);
 		
 					c.CardMatchAnim();
 					
 					Vector3 target_position = c.transform.localPosition - new Vector3(75f*AppConfig.Instance.dialogsMulty, - Screen.height * 0.5f *AppConfig.Instance.pixelSize + 55f * AppConfig.Instance.dialogsMulty, 0f);
-					int mindp = _table_with_cards_cs.max_depth+100;
+					int min_depth = _table_with_cards_cs.max_depth+100;
 
-					_deck_cs.AddAndMoveCardToSlot(c, target_position, mindp);
+					_deck_cs.AddAndMoveCardToSlot(c, target_position, min_depth);
 					if(c.Key)
 					{
 						_deck_cs.OpenSlot();
@@ -1665,24 +1665,24 @@ public class Game : MonoBehaviour {
 	
 	private void TimeFinished()
 	{
-		int ls;
+		int final_score;
 		if(LevelModel.Instance.level.mode == "blitz")
 		{
 			if(!LevelModel.Instance.is_paused)
 			{
 				LevelModel.Instance.time_finished = true;
 				
-				ls = LevelSummary();
-				bool bs = CheckRealization();
+				final_score = LevelSummary();
+				bool success = CheckRealization();
 				
-				if(bs)
+				if(success)
 				{
-					LevelModel.Instance.score = ls;
+					LevelModel.Instance.score = final_score;
 					points.SetPoints(LevelModel.Instance.score.ToString());
 				}
 				
 				LevelModel.Instance.PauseLevel(true);
-				FinPanel(bs);
+				FinPanel(success);
 			}
 		}
 		else
@@ -1693,12 +1693,12 @@ public class Game : MonoBehaviour {
 			{
 				LevelModel.Instance.time_finished = true;
 				
-				ls = LevelSummary();
-				bool bs = CheckRealization();
+				final_score = LevelSummary();
+				bool success = CheckRealization();
 				
-				if(bs)
+				if(success)
 				{
-					LevelModel.Instance.score = ls;
+					LevelModel.Instance.score = final_score;
 					points.SetPoints(LevelModel.Instance.score.ToString());
 				}
 				
@@ -1707,7 +1707,7 @@ public class Game : MonoBehaviour {
 	            ev_d.panel_id = "end_booster";
 		        ev_d.type = AppConfig.END_BOOST_EXTRA_TIME;
 		        ev_d.resume = false;
-		        ev_d.game_succes = bs;
+		        ev_d.game_succes = success;
 		        _pop_ups_controller_cs.ShowPanel(ev_d);
 		        
 		        RemoveAllTutorialViews();
@@ -1735,8 +1735,8 @@ public class Game : MonoBehaviour {
 			{
 				NGUITools.SetActive(ib_controller.gameObject, false);
 			}
-			int ls = LevelSummary();
-			bool bs = CheckRealization();
+			int final_score = LevelSummary();
+			bool success = CheckRealization();
 			
 			if(ferry_friend_go != null)
 			{
@@ -1761,7 +1761,7 @@ public class Game : MonoBehaviour {
 		            ev_d.panel_id = "end_booster";
 			        ev_d.type = AppConfig.END_BOOST_EXTRA_CARDS;
 			        ev_d.resume = false;
-			        ev_d.game_succes = bs;
+			        ev_d.game_succes = success;
 			        _pop_ups_controller_cs.ShowPanel(ev_d);
 			        
 			        RemoveAllTutorialViews();
@@ -1772,13 +1772,13 @@ public class Game : MonoBehaviour {
 				colliderBlocker.enabled = true;
 				colliderBlocker.size = new Vector3(Screen.width, Screen.height*2, 2f);
 				
-				if(LevelModel.Instance.level.mode == "puzzle" && bs)
+				if(LevelModel.Instance.level.mode == "puzzle" && success)
 				{
 		            StartCoroutine(FinTableAnimation());
 				}
 				else
 				{
-					FinPanel(bs);
+					FinPanel(success);
 				}	
 			}
 		}
@@ -1810,11 +1810,11 @@ public class Game : MonoBehaviour {
 			LevelModel.Instance.time_finished = false;
 			_level_time_cs.TimeFinishedEv -= TimeFinished;
 			_level_time_cs.TaskTimeCompletedEv -= TaskTimeCompleted;
-			int ls = LevelSummary();
-			bool bs = CheckRealization();
-			if(LevelModel.Instance.level.mode == "blitz" && bs)
+			int final_score = LevelSummary();
+			bool success = CheckRealization();
+			if(LevelModel.Instance.level.mode == "blitz" && success)
 			{
-				LevelModel.Instance.score = ls;
+				LevelModel.Instance.score = final_score;
 				points.SetPoints(LevelModel.Instance.score.ToString());
 			}
 			
@@ -1823,13 +1823,13 @@ public class Game : MonoBehaviour {
 				Destroy(ferry_friend_go);
 			}
 			
-			if(LevelModel.Instance.level.mode == "puzzle" && bs)
+			if(LevelModel.Instance.level.mode == "puzzle" && success)
 			{
 	            StartCoroutine(FinTableAnimation());
 			}
 			else
 			{
-				FinPanel(bs);
+				FinPanel(success);
 			}
 		}
 	}
@@ -1845,8 +1845,8 @@ public class Game : MonoBehaviour {
 			{//no joker - game over
 				RemoveAllTutorialViews();
 				
-				int ls = LevelSummary();
-				bool bs = CheckRealization();
+				int final_score = LevelSummary();
+				bool success = CheckRealization();
 				
 	            LevelModel.Instance.PauseLevel(true);
 
@@ -1964,49 +1964,49 @@ public class Game : MonoBehaviour {
 		LevelModel.Instance.max_streak = _series_counter_cs.max_streak;
 		
 		//score calc
-		int ls = LevelModel.Instance.score;
+		int final_score = LevelModel.Instance.score;
 
 		if(LevelModel.Instance.level.mode == "blitz" && _table_with_cards_cs.RemainingCards() == 0)
 		{
-			ls += AppConfig.Instance.PERFECT_GAME_BONUS;
+			final_score += AppConfig.Instance.PERFECT_GAME_BONUS;
 		}
 		else if(LevelModel.Instance.level.mode == "puzzle")
 		{
-			ls += _table_with_cards_cs.RemainingCards() * AppConfig.Instance.POINTS_UNIT;
-				ls += _deck_cs.NumberOfRemainingCards() * AppConfig.Instance.POINTS_UNIT;
+			final_score += _table_with_cards_cs.RemainingCards() * AppConfig.Instance.POINTS_UNIT;
+				final_score += _deck_cs.NumberOfRemainingCards() * AppConfig.Instance.POINTS_UNIT;
 
 			
 			
-			ls += _deck_cs.AvailableJokers() * AppConfig.Instance.JOKER_BONUS;
+			final_score += _deck_cs.AvailableJokers() * AppConfig.Instance.JOKER_BONUS;
 			
-	        ls += _series_counter_cs.max_streak * AppConfig.Instance.LONGEST_STREAK_CARD_BONUS;
+	        final_score += _series_counter_cs.max_streak * AppConfig.Instance.LONGEST_STREAK_CARD_BONUS;
 		}
 
 		
-		return (ls);
+		return (final_score);
 	}
 		
 	private int ReturnScore()
 	{
-		int ls = LevelModel.Instance.score;
+		int final_score = LevelModel.Instance.score;
 
 		if(LevelModel.Instance.level.mode == "blitz" && _table_with_cards_cs.RemainingCards() == 0)
 		{
-			ls += AppConfig.Instance.PERFECT_GAME_BONUS;
+			final_score += AppConfig.Instance.PERFECT_GAME_BONUS;
 		}
 		else if(LevelModel.Instance.level.mode == "puzzle")
 		{
-			ls += _table_with_cards_cs.RemainingCards() * AppConfig.Instance.POINTS_UNIT;
-				ls += _deck_cs.NumberOfRemainingCards() * AppConfig.Instance.POINTS_UNIT;
+			final_score += _table_with_cards_cs.RemainingCards() * AppConfig.Instance.POINTS_UNIT;
+				final_score += _deck_cs.NumberOfRemainingCards() * AppConfig.Instance.POINTS_UNIT;
 
 			
 			
-			ls += _deck_cs.AvailableJokers() * AppConfig.Instance.JOKER_BONUS;
+			final_score += _deck_cs.AvailableJokers() * AppConfig.Instance.JOKER_BONUS;
 			
-	        ls += _series_counter_cs.max_streak * AppConfig.Instance.LONGEST_STREAK_CARD_BONUS;
+	        final_score += _series_counter_cs.max_streak * AppConfig.Instance.LONGEST_STREAK_CARD_BONUS;
 		}
 
-		return (ls);
+		return (final_score);
 	}
 
 	private bool CheckRealization()
@@ -2142,9 +2142,9 @@ public class Game : MonoBehaviour {
 		LevelModel.Instance.wc_to_save = new List<string>();
 		for(int i = 0; i < _collected_wild_cards.Count; i++)
 		{
-			string cn = _collected_wild_cards[i];
-			int win = cardOperations.IntForFace(cn) - 1;
-			ItemVO ib_item = AppModel.Instance.items_library[AppConfig.WILD_CARDS[win]];
+			string face = _collected_wild_cards[i];
+			int wild_index = cardOperations.IntForFace(face) - 1;
+			ItemVO ib_item = AppModel.Instance.items_library[AppConfig.WILD_CARDS[wild_index]];
 			LevelModel.Instance.wc_to_save.Add(ib_item.name);
 		}
 	}
@@ -2153,9 +2153,9 @@ public class Game : MonoBehaviour {
 	{
 		for(int i = 0; i < _collected_wild_cards.Count; i++)
 		{
-			string cn = _collected_wild_cards[i];
-			int win = cardOperations.IntForFace(cn) - 1;
-			ItemVO ib_item = AppModel.Instance.items_library[AppConfig.WILD_CARDS[win]];
+			string face = _collected_wild_cards[i];
+			int wild_index = cardOperations.IntForFace(face) - 1;
+			ItemVO ib_item = AppModel.Instance.items_library[AppConfig.WILD_CARDS[wild_index]];
 			ib_item.quantity = 0;
 		}
 	}
@@ -2166,9 +2166,9 @@ public class Game : MonoBehaviour {
 		{
 			for(int i = 0; i < _collected_wild_cards.Count; i++)
 			{
-				string cn = _collected_wild_cards[i];
-				int win = cardOperations.IntForFace(cn) - 1;
-				ItemVO ib_item = AppModel.Instance.items_library[AppConfig.WILD_CARDS[win]];
+				string face = _collected_wild_cards[i];
+				int wild_index = cardOperations.IntForFace(face) - 1;
+				ItemVO ib_item = AppModel.Instance.items_library[AppConfig.WILD_CARDS[wild_index]];
 				ib_item.quantity = 1;
 			}
 		}
