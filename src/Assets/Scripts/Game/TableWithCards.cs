@@ -323,8 +323,8 @@ public class TableWithCards : MonoBehaviour
 	public void AddCoveringCard(int card_id)
 	{
 		Card temp_card = _tcc_cs.GetCard(card_id);
-		int cc = temp_card.AddCoveringCard();
-		if (cc > 0)
+		int covering_cards = temp_card.AddCoveringCard();
+		if (covering_cards > 0)
 		{
 			temp_card.ShowFace(false , false);
 		}
@@ -815,9 +815,9 @@ public class TableWithCards : MonoBehaviour
 	{
 		List<Card> cards = _tcc_cs.VisibleCards();
 		List<MainCardProperties> mcp = new List<MainCardProperties>();
-		Card cc;
-		int rr;
-		MainCardProperties reset;
+		Card card;
+		int index;
+		MainCardProperties properties;
 
 		for (int i = 0 ; i < cards.Count ; i++)
 		{
@@ -826,11 +826,11 @@ public class TableWithCards : MonoBehaviour
 
 		for (int i = 0 ; i < cards.Count ; i++)
 		{
-			cc = cards[i];
-			rr = Mathf.FloorToInt(UnityEngine.Random.Range(0 , mcp.Count ));
-			reset = mcp[rr];
-			cc.SetMainProperties(reset);
-			mcp.RemoveAt(rr);
+			card = cards[i];
+			index = Mathf.FloorToInt(UnityEngine.Random.Range(0 , mcp.Count ));
+			properties = mcp[index];
+			card.SetMainProperties(properties);
+			mcp.RemoveAt(index);
 		}
 	}
 
@@ -848,8 +848,8 @@ public class TableWithCards : MonoBehaviour
 	public void UncoverXCards(int quantity , Vector3 start_position)
 	{
 		List<Card> hidden_cards = _tcc_cs.HiddenCards();
-		int rn;
-		Card clicked_card;
+		int random_index;
+		Card picked_card;
 
 		if (quantity > hidden_cards.Count)
 		{
@@ -858,16 +858,16 @@ public class TableWithCards : MonoBehaviour
 
 		for (int i = 0 ; i < quantity ; i++)
 		{
-			rn = Mathf.FloorToInt(UnityEngine.Random.Range(0 , hidden_cards.Count));
-			clicked_card = hidden_cards[rn];
+			random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0 , hidden_cards.Count));
+			picked_card = hidden_cards[random_index];
 			GameObject frame = NGUITools.AddChild(this.gameObject , show_cards_pf);
 			start_position.z = -10;
 			frame.transform.localPosition = start_position;
 			TweenContainer frame_tween = frame.GetComponent<TweenContainer>();
-			frame_tween.needed_card = clicked_card;
+			frame_tween.needed_card = picked_card;
 			frame_tween.needed_bool = true;
-			TweenPosition.Begin(frame , 0.7f , clicked_card.transform.localPosition).onFinished += MoveAnimCompleted;
-			hidden_cards.RemoveAt(rn);
+			TweenPosition.Begin(frame , 0.7f , picked_card.transform.localPosition).onFinished += MoveAnimCompleted;
+			hidden_cards.RemoveAt(random_index);
 		}
 	}
 
@@ -892,13 +892,13 @@ public class TableWithCards : MonoBehaviour
 	public void HideXCards(int quantity , Vector3 start_position)
 	{
 		List<Card> visible_cards = _tcc_cs.VisibleCards();
-		int rn;
-		Card clicked_card;
+		int random_index;
+		Card picked_card;
 
 		for (int i = visible_cards.Count - 1 ; i >= 0 ; i--)
 		{
-			clicked_card = visible_cards[i];
-			if (clicked_card.activated || clicked_card.Over_cards < 1)
+			picked_card = visible_cards[i];
+			if (picked_card.activated || picked_card.Over_cards < 1)
 			{
 				visible_cards.RemoveAt(i);
 			}
@@ -908,42 +908,42 @@ public class TableWithCards : MonoBehaviour
 		{
 			if (visible_cards.Count > 0)
 			{
-				rn = Mathf.FloorToInt(UnityEngine.Random.Range(0 , visible_cards.Count));
-				clicked_card = visible_cards[rn];
+				random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0 , visible_cards.Count));
+				picked_card = visible_cards[random_index];
 				GameObject frame = NGUITools.AddChild(this.gameObject , show_cards_pf);
 				start_position.z = -10;
 				frame.transform.localPosition = start_position;
 				TweenContainer frame_tween = frame.GetComponent<TweenContainer>();
-				frame_tween.needed_card = clicked_card;
+				frame_tween.needed_card = picked_card;
 				frame_tween.needed_bool = false;
-				TweenPosition.Begin(frame , 0.7f , clicked_card.transform.localPosition).onFinished += MoveAnimCompleted;
-				visible_cards.RemoveAt(rn);
+				TweenPosition.Begin(frame , 0.7f , picked_card.transform.localPosition).onFinished += MoveAnimCompleted;
+				visible_cards.RemoveAt(random_index);
 			}		
 		}
 	}
 
 	public Card[] StrikeCards(int quantity)
 	{
-		Card[] cds = _tcc_cs.Cards();
+		Card[] cards = _tcc_cs.Cards();
 		Card temp_card;
-		List<Card> ac = new List<Card>();
+		List<Card> active_cards = new List<Card>();
 
-		for (int i = 0 ; i < cds.Length ; i++)
+		for (int i = 0 ; i < cards.Length ; i++)
 		{
-			temp_card = cds[i];
+			temp_card = cards[i];
 			if (!temp_card.killed)
 			{
 				if (temp_card.activated)
 				{
-					ac.Add(temp_card);
+					active_cards.Add(temp_card);
 				}
 			}
 		}
 
-		int rn , final_quantity;
-		if (quantity > ac.Count)
+		int random_index , final_quantity;
+		if (quantity > active_cards.Count)
 		{
-			final_quantity = ac.Count;
+			final_quantity = active_cards.Count;
 		}
 		else
 		{
@@ -954,11 +954,11 @@ public class TableWithCards : MonoBehaviour
 
 		for (int i = 0 ; i < final_quantity ; i++)
 		{
-			rn = Mathf.FloorToInt(UnityEngine.Random.Range(0 , ac.Count));
-			temp_card = ac[rn];
+			random_index = Mathf.FloorToInt(UnityEngine.Random.Range(0 , active_cards.Count));
+			temp_card = active_cards[random_index];
 			temp_card.FallDown(2.3f);
 			result_list[i] = temp_card;
-			ac.RemoveAt(rn);
+			active_cards.RemoveAt(random_index);
 		}
 
 		return result_list;
@@ -1201,26 +1201,26 @@ public class TableWithCards : MonoBehaviour
 
 	public List <Card> AddExplosivesHorizontal()
 	{
-		Card[] cds = _tcc_cs.Cards();
+		Card[] cards = _tcc_cs.Cards();
 		Card temp_card;
-		List<Card> ac = new List<Card>();
+		List<Card> active_cards = new List<Card>();
 
-		for (int i = 0 ; i < cds.Length ; i++)
+		for (int i = 0 ; i < cards.Length ; i++)
 		{
-			temp_card = cds[i];
+			temp_card = cards[i];
 			if (!temp_card.killed)
 			{
 				if (temp_card.activated)
 				{
-					ac.Add(temp_card);
+					active_cards.Add(temp_card);
 				}
 			}
 		}
 		List<Card> explosives = new List<Card> ();
 
-		for (int i = 0; i < ac.Count; i++)
+		for (int i = 0; i < active_cards.Count; i++)
 		{
-			temp_card = ac[i];
+			temp_card = active_cards[i];
 			explosives.Add (temp_card);
 		}
 		return explosives;
