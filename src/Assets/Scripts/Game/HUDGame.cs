@@ -456,85 +456,85 @@ public class HUDGame : MonoBehaviour
 	{
 		if(LevelModel.Instance.level.mode == "puzzle")
 		{
-			OnDemandBooster why = wizard.GetComponent<OnDemandBooster>();
-			why.ItemName = AppConfig.BOOST_WIZARD;
-			why.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].quantity);
+			OnDemandBooster wizard_booster = wizard.GetComponent<OnDemandBooster>();
+			wizard_booster.ItemName = AppConfig.BOOST_WIZARD;
+			wizard_booster.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].quantity);
 			
 	        if (AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].quantity < 1 && PlayerModel.Instance.player.cash <  AppModel.Instance.items_library[AppConfig.BOOST_WIZARD].price) 
 	        {
-	        	TweenColor tc = TweenColor.Begin(why.icon.gameObject, 0.01f, Color.gray);
+	        	TweenColor tc = TweenColor.Begin(wizard_booster.icon.gameObject, 0.01f, Color.gray);
 			}else{
-				TweenColor tc = TweenColor.Begin(why.icon.gameObject, 0.01f, Color.white);
+				TweenColor tc = TweenColor.Begin(wizard_booster.icon.gameObject, 0.01f, Color.white);
 			}
 			
-			OnDemandBooster gob = goblin.GetComponent<OnDemandBooster>();
-			gob.ItemName = AppConfig.BOOST_GOBLIN;
-			gob.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_GOBLIN].quantity);
+			OnDemandBooster goblin_booster = goblin.GetComponent<OnDemandBooster>();
+			goblin_booster.ItemName = AppConfig.BOOST_GOBLIN;
+			goblin_booster.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_GOBLIN].quantity);
 
 			if (AppModel.Instance.items_library[AppConfig.BOOST_GOBLIN].quantity < 1 && PlayerModel.Instance.player.cash < AppModel.Instance.items_library[AppConfig.BOOST_GOBLIN].price) 
 			{
-				TweenColor tc = TweenColor.Begin(gob.icon.gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(goblin_booster.icon.gameObject, 0.01f, Color.gray);
 			}else{
-				TweenColor tc = TweenColor.Begin(gob.icon.gameObject, 0.01f, Color.white);
+				TweenColor tc = TweenColor.Begin(goblin_booster.icon.gameObject, 0.01f, Color.white);
 			}
 			
-			OnDemandBooster dow = dwarf.GetComponent<OnDemandBooster>();
-			dow.ItemName = AppConfig.BOOST_DWARF;		
-			dow.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_DWARF].quantity);
+			OnDemandBooster dwarf_booster = dwarf.GetComponent<OnDemandBooster>();
+			dwarf_booster.ItemName = AppConfig.BOOST_DWARF;		
+			dwarf_booster.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_DWARF].quantity);
 
 			if (AppModel.Instance.items_library[AppConfig.BOOST_DWARF].quantity < 1 && PlayerModel.Instance.player.cash < AppModel.Instance.items_library[AppConfig.BOOST_DWARF].price) 
 			{
-				TweenColor tc = TweenColor.Begin(dow.icon.gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(dwarf_booster.icon.gameObject, 0.01f, Color.gray);
 			}else{
-				TweenColor tc = TweenColor.Begin(dow.icon.gameObject, 0.01f, Color.white);
+				TweenColor tc = TweenColor.Begin(dwarf_booster.icon.gameObject, 0.01f, Color.white);
 			}
 			
-			OnDemandBooster eff = elf.GetComponent<OnDemandBooster>();
-			eff.ItemName = AppConfig.BOOST_ELF;	
-			eff.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_ELF].quantity);
+			OnDemandBooster elf_booster = elf.GetComponent<OnDemandBooster>();
+			elf_booster.ItemName = AppConfig.BOOST_ELF;	
+			elf_booster.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_ELF].quantity);
 			
 			if (AppModel.Instance.items_library[AppConfig.BOOST_ELF].quantity < 1 && PlayerModel.Instance.player.cash < AppModel.Instance.items_library[AppConfig.BOOST_ELF].price) 
 			{
-				TweenColor tc = TweenColor.Begin(eff.icon.gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(elf_booster.icon.gameObject, 0.01f, Color.gray);
 			}else{
-				TweenColor tc = TweenColor.Begin(eff.icon.gameObject, 0.01f, Color.white);
+				TweenColor tc = TweenColor.Begin(elf_booster.icon.gameObject, 0.01f, Color.white);
 			}
 		}else{
-			OnDemandBooster dow = dwarf.GetComponent<OnDemandBooster>();
-			dow.ItemName = AppConfig.BOOST_VERTICAL_EXPLOSIVES;		
-			dow.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_VERTICAL_EXPLOSIVES].quantity);
+			OnDemandBooster dwarf_booster = dwarf.GetComponent<OnDemandBooster>();
+			dwarf_booster.ItemName = AppConfig.BOOST_VERTICAL_EXPLOSIVES;		
+			dwarf_booster.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_VERTICAL_EXPLOSIVES].quantity);
 			
 			if (AppModel.Instance.items_library[AppConfig.BOOST_VERTICAL_EXPLOSIVES].quantity < 1 && PlayerModel.Instance.player.cash < AppModel.Instance.items_library[AppConfig.BOOST_VERTICAL_EXPLOSIVES].price) 
 			{
-				TweenColor tc = TweenColor.Begin(dow.icon.gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(dwarf_booster.icon.gameObject, 0.01f, Color.gray);
 			}else{
-				TweenColor tc = TweenColor.Begin(dow.icon.gameObject, 0.01f, Color.white);
+				TweenColor tc = TweenColor.Begin(dwarf_booster.icon.gameObject, 0.01f, Color.white);
 			}
 			
-			OnDemandBooster eff = elf.GetComponent<OnDemandBooster>();
-			eff.ItemName = AppConfig.BOOST_HORIZONTAL_EXPLOSIVES;	
-			eff.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_HORIZONTAL_EXPLOSIVES].quantity);
+			OnDemandBooster elf_booster = elf.GetComponent<OnDemandBooster>();
+			elf_booster.ItemName = AppConfig.BOOST_HORIZONTAL_EXPLOSIVES;	
+			elf_booster.Quantity_field.ShowQuantity(AppModel.Instance.items_library[AppConfig.BOOST_HORIZONTAL_EXPLOSIVES].quantity);
 			
 			if (AppModel.Instance.items_library[AppConfig.BOOST_HORIZONTAL_EXPLOSIVES].quantity < 1 && PlayerModel.Instance.player.cash < AppModel.Instance.items_library[AppConfig.BOOST_HORIZONTAL_EXPLOSIVES].price) 
 			{
-				TweenColor tc = TweenColor.Begin(eff.icon.gameObject, 0.01f, Color.gray);
+				TweenColor tc = TweenColor.Begin(elf_booster.icon.gameObject, 0.01f, Color.gray);
 			}else{
-				TweenColor tc = TweenColor.Begin(eff.icon.gameObject, 0.01f, Color.white);
+				TweenColor tc = TweenColor.Begin(elf_booster.icon.gameObject, 0.01f, Color.white);
 			}
 			
-			OnDemandBooster why = wizard.GetComponent<OnDemandBooster>();
-			why.ItemName = "booster_locked";
-			why.Quantity_field.ShowQuantity(0);
+			OnDemandBooster wizard_booster = wizard.GetComponent<OnDemandBooster>();
+			wizard_booster.ItemName = "booster_locked";
+			wizard_booster.Quantity_field.ShowQuantity(0);
 
-			OnDemandBooster gob = goblin.GetComponent<OnDemandBooster>();
-			gob.ItemName = "booster_locked";		
-			gob.Quantity_field.ShowQuantity(0);
+			OnDemandBooster goblin_booster = goblin.GetComponent<OnDemandBooster>();
+			goblin_booster.ItemName = "booster_locked";		
+			goblin_booster.Quantity_field.ShowQuantity(0);
 		}
 		
 		CheckCureBoostersActual();
 	}
 	
-	public void SetCures(int c, int i, int p, int s, int w, int wood)
+	public void SetCures(int cobweb, int ice, int infected, int sand, int wax, int wood)
 	{
 		_cures = new Dictionary<string,CureBtn>();
 		
@@ -550,7 +550,7 @@ public class HUDGame : MonoBehaviour
 		cure_btns.Add(btn_2);
 		cure_btns.Add(btn_3);
 
-		if(c > 0 && c_count < 3)
+		if(cobweb > 0 && c_count < 3)
 		{
 			cure_btns[c_count].ActivateCure(AppConfig.BOOST_CURE_ALL_COBEWEB);
 			_cures.Add(AppConfig.BOOST_CURE_ALL_COBEWEB, cure_btns[c_count]);
@@ -564,7 +564,7 @@ public class HUDGame : MonoBehaviour
 			c_count ++; 
 		}
 		
-		if(i > 0 && c_count < 3)
+		if(ice > 0 && c_count < 3)
 		{
 			cure_btns[c_count].ActivateCure(AppConfig.BOOST_CURE_ALL_FROZEN);
 			_cures.Add(AppConfig.BOOST_CURE_ALL_FROZEN, cure_btns[c_count]);
@@ -578,7 +578,7 @@ public class HUDGame : MonoBehaviour
 			c_count ++; 
 		}
 		
-		if(p > 0 && c_count < 3)
+		if(infected > 0 && c_count < 3)
 		{
 			cure_btns[c_count].ActivateCure(AppConfig.BOOST_CURE_ALL_INFECTED);
 			_cures.Add(AppConfig.BOOST_CURE_ALL_INFECTED, cure_btns[c_count]);
@@ -592,7 +592,7 @@ public class HUDGame : MonoBehaviour
 			c_count ++; 
 		}
 
-		if(s > 0 && c_count < 3)
+		if(sand > 0 && c_count < 3)
 		{
 			cure_btns[c_count].ActivateCure(AppConfig.BOOST_CURE_ALL_SAND);
 			_cures.Add(AppConfig.BOOST_CURE_ALL_SAND, cure_btns[c_count]);
@@ -606,7 +606,7 @@ public class HUDGame : MonoBehaviour
 			c_count ++; 
 		}
 
-		if(w > 0 && c_count < 3)
+		if(wax > 0 && c_count < 3)
 		{
 			cure_btns[c_count].ActivateCure(AppConfig.BOOST_CURE_ALL_WAX);
 			_cures.Add(AppConfig.BOOST_CURE_ALL_WAX, cure_btns[c_count]);
@@ -791,7 +791,7 @@ public class HUDGame : MonoBehaviour
 	
 	private void BoosterActionCore(string booster_name)
 	{
-		int vk_sp_count = 1;
+		int cards_left = 1;
 		TableWithCards t_w_c = table_with_cards.GetComponent<TableWithCards>();
 		
 		List<Card> list;
@@ -833,17 +833,17 @@ public class HUDGame : MonoBehaviour
 
 			Card[] cards = t_w_c.StrikeCards(2);
 			
-			for(int b=0; b<cards.Length; b++)
+			for(int i=0; i<cards.Length; i++)
 			{
 				GameObject dwarf_extra = NGUITools.AddChild(this.gameObject, dwarf_anim_pf);
-				Vector3 coord = game.table_with_cards.transform.localPosition + (cards[b]).gameObject.transform.localPosition;
+				Vector3 coord = game.table_with_cards.transform.localPosition + (cards[i]).gameObject.transform.localPosition;
 				coord.x += (AppConfig.Instance.card_width / 3) * AppConfig.Instance.pixelSize;
 				coord.y += 120 * AppConfig.Instance.dialogsMulty;
 				coord.z = -2;
 				dwarf_extra.transform.localPosition = coord;
 				dwarf_extra.transform.localScale = dwarf_extra.transform.localScale * 2;
 				
-				game.KillCard(cards[b], true);
+				game.KillCard(cards[i], true);
 			}
 		}else if(booster_name == AppConfig.BOOST_ELF)
 		{
@@ -895,17 +895,17 @@ public class HUDGame : MonoBehaviour
 		{
 			_pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("wax-cure"));
 
-			vk_sp_count = 1;
+			cards_left = 1;
 			
-			while(vk_sp_count > 0)
+			while(cards_left > 0)
 			{
 				try
 				{
-					vk_sp_count = t_w_c.CureWax();
+					cards_left = t_w_c.CureWax();
 				}
 				catch(System.Exception e)
 				{
-					vk_sp_count = 0;
+					cards_left = 0;
 					
 					AppModel.Instance.SendStats_error("HUDGame", "[HUDGame] [BoosterActionCore] error [" + e.Message + "]");	
 				}
@@ -946,7 +946,7 @@ public class HUDGame : MonoBehaviour
 		{	
 			_pop_ups_controller_cs.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("moss-cure"));
 			
-			vk_sp_count = 1;
+			cards_left = 1;
 			
 			t_w_c.CureAllInfected();
 			
@@ -1180,7 +1180,7 @@ public class HUDGame : MonoBehaviour
 		string type = "cash";
 		string price = string.Empty;
 		string description = string.Empty;
-		float cof = 0f;
+		float offset = 0f;
 		float _scale = 60;
 		
 		
@@ -1202,7 +1202,7 @@ public class HUDGame : MonoBehaviour
 		
 		if(cse.id == AppConfig.BOOST_WIZARD)
 		{
-			cof += 100 * AppConfig.Instance.dialogsMulty;
+			offset += 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_change_open_card");
 			description = TextUtil.Instance.GetText("info_change_open_card");
 		}
@@ -1227,7 +1227,7 @@ public class HUDGame : MonoBehaviour
 		
 		if(cse.id == AppConfig.BOOST_VERTICAL_EXPLOSIVES)
 		{
-			cof += 100 * AppConfig.Instance.dialogsMulty;
+			offset += 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_vertical_explosives");
 			description = TextUtil.Instance.GetText("info_vertical_explosives");
 		}
@@ -1240,42 +1240,42 @@ public class HUDGame : MonoBehaviour
 		
 		if(cse.id == AppConfig.BOOST_CURE_ALL_WAX)
 		{
-			cof -= 100 * AppConfig.Instance.dialogsMulty;
+			offset -= 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_unlock_cards");
 			description = TextUtil.Instance.GetText("info_unlock_cards");
 		}
 		
 		if(cse.id == AppConfig.BOOST_CURE_ALL_COBEWEB)
 		{
-			cof -= 100 * AppConfig.Instance.dialogsMulty;
+			offset -= 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_unravel_double_play_cards");
 			description = TextUtil.Instance.GetText("info_unravel_double_play_cards");
 		}
 		
 		if(cse.id == AppConfig.BOOST_CURE_ALL_SAND)
 		{
-			cof -= 100 * AppConfig.Instance.dialogsMulty;
+			offset -= 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_cure_all_sand");
 			description = TextUtil.Instance.GetText("info_cure_all_sand");
 		}
 		
 		if(cse.id == AppConfig.BOOST_CURE_ALL_FROZEN)
 		{
-			cof -= 100 * AppConfig.Instance.dialogsMulty;
+			offset -= 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_cure_all_frozen");
 			description = TextUtil.Instance.GetText("info_cure_all_frozen");
 		}
 		
 		if(cse.id == AppConfig.BOOST_CURE_ALL_INFECTED)
 		{
-			cof -= 100 * AppConfig.Instance.dialogsMulty;
+			offset -= 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_cure_all_infected");
 			description = TextUtil.Instance.GetText("info_cure_all_infected");
 		}
 		
 		if(cse.id == AppConfig.BOOST_CURE_ALL_WOOD)
 		{
-			cof -= 100 * AppConfig.Instance.dialogsMulty;
+			offset -= 100 * AppConfig.Instance.dialogsMulty;
 			name = TextUtil.Instance.GetText("booster_cure_all_wood");
 			description = TextUtil.Instance.GetText("info_cure_all_wood");
 		}
@@ -1295,7 +1295,7 @@ public class HUDGame : MonoBehaviour
 		GameObject tooltip_go = NGUITools.AddChild(cse.clicked_game_object.transform.parent.gameObject, tooltip_pf_local);
 		TooltipManager tm = tooltip_go.GetComponent<TooltipManager>();
 		
-		tm.Init(cse.clicked_game_object.transform, name, type, price, description, cof, _scale);
+		tm.Init(cse.clicked_game_object.transform, name, type, price, description, offset, _scale);
 		
 		openedTooltips.Add(tooltip_go);
 	}
