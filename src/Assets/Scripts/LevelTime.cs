@@ -24,12 +24,12 @@ public class LevelTime : MonoBehaviour {
 	private UILabel _l2_txt;
 	private UILabel _l3_txt;
 	
-	private float _c_float;
+	private float _time_left;
 	
 	private int _level_time;
 	
-	private int _c;
-	private int _c_last_draw;
+	private int _seconds_left;
+	private int _last_drawn_seconds;
 	
 	private bool _update_timer;
 	
@@ -71,32 +71,32 @@ public class LevelTime : MonoBehaviour {
 		if(_update_timer)
 		{
 			totalTimeLeft += Time.deltaTime;
-			_c_float = _c_float - Time.deltaTime;
-			_c = Mathf.FloorToInt(_c_float);
+			_time_left = _time_left - Time.deltaTime;
+			_seconds_left = Mathf.FloorToInt(_time_left);
 			
-			if(_c_last_draw != _c)
+			if(_last_drawn_seconds != _seconds_left)
 			{
-				_c_last_draw = _c;
-				DrawTime(_c);
+				_last_drawn_seconds = _seconds_left;
+				DrawTime(_seconds_left);
 			}
 			
-			if(_c < 1)
+			if(_seconds_left < 1)
 			{
                 Finished();
 			}
 		}
 	}
 	
-	private void DrawTime(int c){
+	private void DrawTime(int seconds){
 		
-		int m = Mathf.FloorToInt(c/60);
-		int s_mod = c - m*60;
-		int s = Mathf.FloorToInt(s_mod/10);
-		int S = s_mod - s*10;
+		int minutes = Mathf.FloorToInt(seconds/60);
+		int s_mod = seconds - minutes*60;
+		int tens = Mathf.FloorToInt(s_mod/10);
+		int units = s_mod - tens*10;
 		
-		_l0_txt.text = "" + S;
-		_l1_txt.text = "" + s;
-		_l2_txt.text = "" + m;
+		_l0_txt.text = "" + units;
+		_l1_txt.text = "" + tens;
+		_l2_txt.text = "" + minutes;
 	}
 	
 	
@@ -106,18 +106,18 @@ public class LevelTime : MonoBehaviour {
 		this.Start();
 		
 		
-		_c_float = t;
-        int m = Mathf.FloorToInt(t / 60);
-		int s_mod = t - m*60;
-		int s = Mathf.FloorToInt(s_mod/10);
-		int S = s_mod - s*10;
+		_time_left = t;
+        int minutes = Mathf.FloorToInt(t / 60);
+		int s_mod = t - minutes*60;
+		int tens = Mathf.FloorToInt(s_mod/10);
+		int units = s_mod - tens*10;
 		
-		_l0_txt.text = "" + S;
-		_l1_txt.text = "" + s;
-		_l2_txt.text = "" + m;
+		_l0_txt.text = "" + units;
+		_l1_txt.text = "" + tens;
+		_l2_txt.text = "" + minutes;
 		
 		_level_time = t;
-		_c = t;
+		_seconds_left = t;
 			
 		_update_timer = true;
 	}
@@ -139,12 +139,12 @@ public class LevelTime : MonoBehaviour {
 	public void AddTime(int t,int showAdditionalAnimation = 0){
 		this.showAdditionalAnimation = showAdditionalAnimation;
 
-		_c_float = _c_float + t;
-		_c = _c+t;
+		_time_left = _time_left + t;
+		_seconds_left = _seconds_left+t;
 		
-		if(_c > _level_time)
+		if(_seconds_left > _level_time)
 		{
-			_level_time = _c;
+			_level_time = _seconds_left;
 		}
 		
 		if(TaskTimeCompletedEv != null) {
@@ -172,8 +172,8 @@ public class LevelTime : MonoBehaviour {
 	}
 	
 	private IEnumerator ShowAddtitionalTime() {
-		int end = _c;
-		int start = _c - showAdditionalAnimation;
+		int end = _seconds_left;
+		int start = _seconds_left - showAdditionalAnimation;
 		showAdditionalAnimation = 0;
 		DrawTime(start);
 		
