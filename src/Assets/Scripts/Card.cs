@@ -871,11 +871,11 @@ public class Card : MonoBehaviour
 				destination = new Vector3();
 				
 				destination.z = transform.localPosition.z;	// let the cards fly in right order
-				float cur_y = Screen.width*0.35f*AppConfig.Instance.pixelSize;
-				destination.x = UnityEngine.Random.Range(-cur_y, cur_y);
+				float x_range = Screen.width*0.35f*AppConfig.Instance.pixelSize;
+				destination.x = UnityEngine.Random.Range(-x_range, x_range);
 				
-				float cur_x =  Screen.height*0.8f*AppConfig.Instance.pixelSize;
-				destination.y = UnityEngine.Random.Range(transform.localPosition.y + cur_x*0.3f, transform.localPosition.y+cur_x*0.8f);
+				float y_range =  Screen.height*0.8f*AppConfig.Instance.pixelSize;
+				destination.y = UnityEngine.Random.Range(transform.localPosition.y + y_range*0.3f, transform.localPosition.y+y_range*0.8f);
                 if (jo)
                 {
                     destination.x = -30 * AppConfig.Instance.dialogsMulty;
