@@ -112,7 +112,7 @@ public class EndBoosterPopUp : MonoBehaviour
 	private void OnBuyClickHandler(ClickSenderEvent cse){
 		if (PlayerModel.Instance.player.cash >= AppModel.Instance.items_library[_type].price){
 			_pop_ups_controller.waiting.FadeInNoBack();
-			if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("buy") as AudioClip);
+			if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("buy"));
 			
 			if (_remote_manager == null){
 				_remote_manager = gameObject.GetComponent<RemoteManager>();
@@ -139,7 +139,7 @@ public class EndBoosterPopUp : MonoBehaviour
 			_remote_manager.Call(buy_booster_service);
 
 		}else{
-			if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click") as AudioClip);
+			if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 			_pop_ups_controller.ShowAdditionalPanel("cash");
 		}
 		
@@ -206,7 +206,7 @@ public class EndBoosterPopUp : MonoBehaviour
 	}
 	
 	private void CloseMe() {
-		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click") as AudioClip);
+		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		NGUITools.SetActive (this.gameObject, false);
 		
 		ClickSender cs;
