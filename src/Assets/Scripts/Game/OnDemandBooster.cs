@@ -44,7 +44,7 @@ public class OnDemandBooster : MonoBehaviour
 	
 	void Start()
 	{
-		ClickSender btn = gameObject.GetComponent<ClickSender>() as ClickSender;
+		ClickSender btn = gameObject.GetComponent<ClickSender>();
 		btn.MouseHold += OnMouseHold;
 	}
 	
@@ -111,7 +111,7 @@ public class OnDemandBooster : MonoBehaviour
 		{
 			this._tip_go = NGUITools.AddChild(gameObject, tip_pf);
 			TipPrice tip_price = this._tip_go.GetComponent<TipPrice>();
-			ItemVO item = AppModel.Instance.items_library[this._item_name] as ItemVO;
+			ItemVO item = AppModel.Instance.items_library[this._item_name];
             string text = TextUtil.Instance.GetText("booster_"+item.name);
 			string price = "" + item.price;
             string info = TextUtil.Instance.GetText("info_"+item.name);
