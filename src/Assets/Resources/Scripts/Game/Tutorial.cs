@@ -49,12 +49,12 @@ public class Tutorial : MonoBehaviour {
 
 		cardContainer.transform.localScale *= 2f;
 
-		GameObject card1 = NGUITools.AddChild(cardContainer, cardPrefab);
-		card1.transform.localPosition = new Vector3(0, 0, 0);
-		card1.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
+		GameObject card_go = NGUITools.AddChild(cardContainer, cardPrefab);
+		card_go.transform.localPosition = new Vector3(0, 0, 0);
+		card_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 
 
-		Card temp_card = card1.GetComponent<Card>();
+		Card temp_card = card_go.GetComponent<Card>();
 		temp_card.killed = false;
 		temp_card.iks = 0f;
 		temp_card.igrek = 0f;
