@@ -92,9 +92,7 @@ public class TableWithCardsBlitz : MonoBehaviour
 
 	public bool CheckMissedMove(string card_face)
 	{
-		bool status = false;
-
-		return status;
+		return false;
 	}
 
 	public bool CheckMovePossibility(List<string> open_cards_values)
