@@ -539,11 +539,11 @@ public class TutorialPanelManager : MonoBehaviour {
 		position = new Vector3(0f, 49f, 0f) * AppConfig.Instance.dialogsMulty + game._level_time_cs.transform.localPosition;
 		position.y -= (float)Screen.height/2f * AppConfig.Instance.pixelSize;
 		position.z = -10;
-		var cir2 = Instantiate(tutorialCircle.gameObject) as GameObject;
-		cir2.transform.parent = this.transform;
-		cir2.transform.localPosition = position;
-		cir2.transform.localScale = new Vector3(0.65f, 0.35f, 1f) * AppConfig.Instance.dialogsMulty;
-		cir2.gameObject.GetComponent<BoxCollider>().enabled = false;
+		var second_circle = Instantiate(tutorialCircle.gameObject) as GameObject;
+		second_circle.transform.parent = this.transform;
+		second_circle.transform.localPosition = position;
+		second_circle.transform.localScale = new Vector3(0.65f, 0.35f, 1f) * AppConfig.Instance.dialogsMulty;
+		second_circle.gameObject.GetComponent<BoxCollider>().enabled = false;
 		yield return new WaitForSeconds(1.1f);
 		game._level_time_cs.Pause();
 	}
