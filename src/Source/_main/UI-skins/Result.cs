@@ -58,8 +58,8 @@ public class Result : MonoBehaviour
 		ClickSender cs_close = close_btn.GetComponent<ClickSender>();
 		cs_close.MouseClick += CloseMe;
 		
-		ClickSender cs_buy = play_btn.GetComponent<ClickSender>();
-		cs_buy.MouseClick += Continue;
+		ClickSender cs_play = play_btn.GetComponent<ClickSender>();
+		cs_play.MouseClick += Continue;
 		
 	
 		if (this.invite_all_btn != null)
@@ -151,11 +151,11 @@ public class Result : MonoBehaviour
 			
 			coins_value.text = LevelModel.Instance.gold_won.ToString();
 			
-			ClickSender cs_buy = play_btn.GetComponent<ClickSender>();
+			ClickSender cs_play = play_btn.GetComponent<ClickSender>();
 			if (AppModel.Instance.user_type == "fb")
-				cs_buy.SetLabel(TextUtil.Instance.GetText("btn_share", new string[]{}), "");
+				cs_play.SetLabel(TextUtil.Instance.GetText("btn_share", new string[]{}), "");
 			else
-				cs_buy.SetLabel(TextUtil.Instance.GetText("btn_continue", new string[]{}), "");
+				cs_play.SetLabel(TextUtil.Instance.GetText("btn_continue", new string[]{}), "");
 		
 			AppModel.Instance.GetLevelBackgroundIfNeeded(LevelModel.Instance.level.number, 0);
 		}
@@ -192,8 +192,8 @@ public class Result : MonoBehaviour
 			
 			score_value.text = temp_string;
 			
-			ClickSender cs_buy = play_btn.GetComponent<ClickSender>();
-			cs_buy.SetLabel(TextUtil.Instance.GetText("btn_finish", new string[]{}), "");
+			ClickSender cs_play = play_btn.GetComponent<ClickSender>();
+			cs_play.SetLabel(TextUtil.Instance.GetText("btn_finish", new string[]{}), "");
 		}
 		
 		string[] lost_reasons = new string[]{"no_goal",
