@@ -501,15 +501,15 @@ public class Game : MonoBehaviour {
 		}
 		else
 		{
-			List<string> boos = new List<string>();
-			boos.Add(gea.type);
+			List<string> boosters = new List<string>();
+			boosters.Add(gea.type);
 			if(gea.int_data > 0)
 			{
-				AddBoosters(boos, gea.int_data);
+				AddBoosters(boosters, gea.int_data);
 			}
 			else
 			{
-				AddBoosters(boos);
+				AddBoosters(boosters);
 			}
 			StartCoroutine(UnpauseIn2Secs());
 		}
