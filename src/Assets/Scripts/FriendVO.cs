@@ -17,14 +17,14 @@ public class FriendVO : UserVO
 
 		if(!String.IsNullOrEmpty(hi_scores_stars))
 		{
-			string[] temp = hi_scores_stars.Split(',');
-			string temp2 = string.Empty;
-			for(int i = 0; i < temp.Length; i++)
+			string[] scoreEntries = hi_scores_stars.Split(',');
+			string scoreEntry = string.Empty;
+			for(int i = 0; i < scoreEntries.Length; i++)
 			{
-				temp2 = temp[i];
-				string[] temp3 = temp2.Split('-');
-				hi_scores[i] = Int32.Parse(temp3[0]);
-				stars[i] = Int32.Parse(temp3[1]);
+				scoreEntry = scoreEntries[i];
+				string[] scoreAndStars = scoreEntry.Split('-');
+				hi_scores[i] = Int32.Parse(scoreAndStars[0]);
+				stars[i] = Int32.Parse(scoreAndStars[1]);
 			}
 		}
 

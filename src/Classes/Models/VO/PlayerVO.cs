@@ -36,13 +36,13 @@ public class PlayerVO : UserVO
 		
 		var stars_str = hi_scores_stars.Split(',');
 
-		string tmp = string.Empty;
+		string score_entry = string.Empty;
 		
 		if(hi_scores_stars.Length > 1)
 			for(int i = 0; i < stars_str.Length; i++)
 			{
-				tmp = stars_str[i];
-				var hi_scores_stars_ar = tmp.Split('-');
+				score_entry = stars_str[i];
+				var hi_scores_stars_ar = score_entry.Split('-');
 				
 				hi_scores[i] = int.Parse(hi_scores_stars_ar[0]);
 				stars[i] = int.Parse(hi_scores_stars_ar[1]);

@@ -119,11 +119,11 @@ public class UserVO : BaseData
 		max_level = (int)data["maxLevel"];		
 		hi_scores_stars = (string)data["highScores"];
 		var stars_str = hi_scores_stars.Split(new char[]{','}, StringSplitOptions.RemoveEmptyEntries);
-		string tmp = string.Empty;
+		string score_entry = string.Empty;
 		for(int i = 0; i < stars_str.Length; i++)
 		{
-			tmp = stars_str[i];
-			var hi_scores_stars_ar = tmp.Split('-');
+			score_entry = stars_str[i];
+			var hi_scores_stars_ar = score_entry.Split('-');
 			hi_scores[i] = int.Parse(hi_scores_stars_ar[0]);
 			stars[i] = int.Parse(hi_scores_stars_ar[1]);
 		}
