@@ -107,23 +107,23 @@ public class GiftSlot : MonoBehaviour {
             
             System.Int32 time_left_int = (System.Int32)_time_left;
             
-            Int32 resultHrs = time_left_int / 60;
-            Int32 resultDay = resultHrs / 60;
-            resultHrs -= resultDay * 60;
-            Int32 resultSec = time_left_int - (resultHrs * 60 + resultDay * 60*60);
+            Int32 resultMin = time_left_int / 60;
+            Int32 resultHrs = resultMin / 60;
+            resultMin -= resultHrs * 60;
+            Int32 resultSec = time_left_int - (resultMin * 60 + resultHrs * 60*60);
             string resultSecStr = resultSec.ToString();
             if(resultSecStr.Length == 1) {
                 resultSecStr = "0" + resultSecStr;
             }
-            string resultMinStr = resultHrs.ToString();
+            string resultMinStr = resultMin.ToString();
             if (resultMinStr.Length == 1)
             {
                 resultMinStr = "0" + resultMinStr;
             }
 
             string resultStr    = string.Empty;
-            if(resultDay>0)
-                resultStr   = resultStr + resultDay.ToString() + ":";
+            if(resultHrs>0)
+                resultStr   = resultStr + resultHrs.ToString() + ":";
             resultStr       = resultStr + resultMinStr + ":" + resultSecStr;
 
             time_txt.text = resultStr;
