@@ -200,14 +200,14 @@ public class Gifts : MonoBehaviour
 		ClickSender cs = received_btn_go.GetComponent<ClickSender>();
 		cs.is_locked = true;
 		cs.colliding_sprite.gameObject.GetComponent<UISprite>().spriteName = "gifts_tab_enable";
-		TweenColor tc = TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.white);
-		TweenColor tc2 = TweenColor.Begin(cs.label_go, 0.01f, Color.white);
+		TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.white);
+		TweenColor.Begin(cs.label_go, 0.01f, Color.white);
 				
 		cs = gift_btn_go.GetComponent<ClickSender>();
 		cs.is_locked = false;
 		cs.colliding_sprite.gameObject.GetComponent<UISprite>().spriteName = "gifts_tab_disable";
-		tc = TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.gray);
-		tc2 = TweenColor.Begin(cs.label_go, 0.01f, Color.gray);
+		TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.gray);
+		TweenColor.Begin(cs.label_go, 0.01f, Color.gray);
 
 		NGUITools.SetActive(give_tab_go, false);
 		NGUITools.SetActive(received_tab_go, true);
@@ -595,14 +595,14 @@ public class Gifts : MonoBehaviour
 		ClickSender cs = received_btn_go.GetComponent<ClickSender>();
 		cs.is_locked = false;
 		cs.colliding_sprite.gameObject.GetComponent<UISprite>().spriteName = "gifts_tab_disable";
-		TweenColor tc = TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.gray);
-		TweenColor tc2 = TweenColor.Begin(cs.label_go, 0.01f, Color.gray);
+		TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.gray);
+		TweenColor.Begin(cs.label_go, 0.01f, Color.gray);
 		
 		cs = gift_btn_go.GetComponent<ClickSender>();
 		cs.is_locked = true;
 		cs.colliding_sprite.gameObject.GetComponent<UISprite>().spriteName = "gifts_tab_enable";
-		tc = TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.white);
-		tc2 = TweenColor.Begin(cs.label_go, 0.01f, Color.white);
+		TweenColor.Begin(cs.colliding_sprite, 0.01f, Color.white);
+		TweenColor.Begin(cs.label_go, 0.01f, Color.white);
 
 		NGUITools.SetActive(give_tab_go, true);
 		NGUITools.SetActive(received_tab_go, false);

@@ -92,11 +92,11 @@ public class GiftSlot : MonoBehaviour {
     public void Lock(bool b) {
         click_sender.is_locked = b;
         if (b) {
-            TweenColor tc = TweenColor.Begin(click_sender.colliding_sprite, 0.01f, Color.gray);
-            TweenColor tc2 = TweenColor.Begin(click_sender.label_go, 0.01f, Color.gray);
+            TweenColor.Begin(click_sender.colliding_sprite, 0.01f, Color.gray);
+            TweenColor.Begin(click_sender.label_go, 0.01f, Color.gray);
         }else {
-            TweenColor tc = TweenColor.Begin(click_sender.colliding_sprite, 0.01f, Color.white);
-            TweenColor tc2 = TweenColor.Begin(click_sender.label_go, 0.01f, Color.white);
+            TweenColor.Begin(click_sender.colliding_sprite, 0.01f, Color.white);
+            TweenColor.Begin(click_sender.label_go, 0.01f, Color.white);
         }
     }
 
