@@ -52,7 +52,7 @@ public class FacebookLoginPanel : MonoBehaviour
 	
 	void LoginToFB(ClickSenderEvent cse)
 	{
-		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click") as AudioClip);
+		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		
 		FbLogin(null);
 		NGUITools.SetActive (this.gameObject, false);
@@ -60,7 +60,7 @@ public class FacebookLoginPanel : MonoBehaviour
 	
 	void CloseMe(ClickSenderEvent cse)
 	{
-		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click") as AudioClip);
+		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		
 		NGUITools.SetActive (this.gameObject, false);
 	}

@@ -91,19 +91,19 @@ public class Gifts : MonoBehaviour
 		_gifts_slotes				= new Dictionary<GiftVO, GameObject>();
 		_pop_ups_controller			= pop_ups_controller.GetComponent<PopUpsController>();
 
-		UILabel label				= label_txt.GetComponent<UILabel>() as UILabel;
+		UILabel label				= label_txt.GetComponent<UILabel>();
 		label.text					= TextUtil.Instance.GetText("label_gift");
 
-		label						= label_life_go.GetComponent<UILabel>() as UILabel;
+		label						= label_life_go.GetComponent<UILabel>();
 		label.text					= TextUtil.Instance.GetText("gift_life");
 
-		label						= label_elf_go.GetComponent<UILabel>() as UILabel;
+		label						= label_elf_go.GetComponent<UILabel>();
 		label.text					= TextUtil.Instance.GetText("booster_"+ AppConfig.BOOST_ELF);
 
-		label						= label_dwarf_go.GetComponent<UILabel>() as UILabel;
+		label						= label_dwarf_go.GetComponent<UILabel>();
 		label.text					= TextUtil.Instance.GetText("booster_" + AppConfig.BOOST_DWARF);
 
-		label						= label_wizard_go.GetComponent<UILabel>() as UILabel;
+		label						= label_wizard_go.GetComponent<UILabel>();
 		label.text					= TextUtil.Instance.GetText("booster_" + AppConfig.BOOST_WIZARD);
 
 		ShowGift(null);
@@ -115,7 +115,7 @@ public class Gifts : MonoBehaviour
 		topScrollBarButton.BroadcastMessage("MakePixelPerfect", SendMessageOptions.DontRequireReceiver);
 		bottomScrollBarButton.BroadcastMessage("MakePixelPerfect", SendMessageOptions.DontRequireReceiver);
 
-		UIScrollBar scrollBarComponent = scrollBar.GetComponent<UIScrollBar>() as UIScrollBar;
+		UIScrollBar scrollBarComponent = scrollBar.GetComponent<UIScrollBar>();
 		Vector3 scale = scrollBarComponent.background.transform.localScale;
 		scale *= AppConfig.Instance.dialogsMulty;
 		scrollBarComponent.background.transform.localScale = scale;
@@ -125,7 +125,7 @@ public class Gifts : MonoBehaviour
 		scrollBarComponent.foreground.transform.localScale = scale;
 
 
-		UIPanel giftsListAreaPanel = giftsListArea.GetComponent<UIPanel>() as UIPanel;
+		UIPanel giftsListAreaPanel = giftsListArea.GetComponent<UIPanel>();
 		Vector4 panelGiftsListAreaclipRange = giftsListAreaPanel.clipRange;
 		panelGiftsListAreaclipRange.w *= AppConfig.Instance.dialogsMulty;
 		panelGiftsListAreaclipRange.z *= AppConfig.Instance.dialogsMulty;
@@ -265,8 +265,8 @@ public class Gifts : MonoBehaviour
 
 	private IEnumerator ResetScrollBar() {
 		yield return new WaitForEndOfFrame();
-		UIScrollBar bar	= scrollBar.GetComponent<UIScrollBar>() as UIScrollBar;
-		UIPanel barPanel = scrollBar.GetComponent<UIPanel>() as UIPanel;
+		UIScrollBar bar	= scrollBar.GetComponent<UIScrollBar>();
+		UIPanel barPanel = scrollBar.GetComponent<UIPanel>();
 		grid.repositionNow = true;
 		bar.scrollValue = 0.001f;
 
@@ -363,8 +363,8 @@ public class Gifts : MonoBehaviour
 			}
 			}
 		}
-	UIScrollBar bar	= scrollBar.GetComponent<UIScrollBar>() as UIScrollBar;
-		UIPanel barPanel = scrollBar.GetComponent<UIPanel>() as UIPanel;
+	UIScrollBar bar	= scrollBar.GetComponent<UIScrollBar>();
+		UIPanel barPanel = scrollBar.GetComponent<UIPanel>();
 		grid.repositionNow = true;
 		bar.scrollValue = 0.001f;
 
