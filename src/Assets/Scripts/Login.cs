@@ -33,7 +33,7 @@ public class Login : MonoBehaviour
 
     void Awake()
     {
-        Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         AppConfig.Instance.loginManager = this;
         AppConfig.Instance.mapFirstLoad = true;
@@ -288,13 +288,13 @@ public class Login : MonoBehaviour
                 break;
 
             default:
-                float scaleFoctorH = 1;
+                float scaleFactorH = 1;
                 if (Screen.height >= 1080)
                 {
-                    scaleFoctorH = 0.5f;
+                    scaleFactorH = 0.5f;
                 }
                 float w = background.mainTexture.width * ((float)Screen.height / (float)background.mainTexture.height);
-                background.transform.localScale = new Vector3(w, Screen.height, 1f) * scaleFoctorH;
+                background.transform.localScale = new Vector3(w, Screen.height, 1f) * scaleFactorH;
                 break;
         }
     }
