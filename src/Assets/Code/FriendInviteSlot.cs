@@ -68,9 +68,7 @@ public class FriendInviteSlot : MonoBehaviour {
 				loadingImage = new WWW(_imageURL);
 			}
 			catch(System.Exception e){
-				System.Exception err = e;
-				
-				throw err;
+				throw e;
 			}
 			
 			if(loadingImage != null){

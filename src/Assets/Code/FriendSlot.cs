@@ -226,7 +226,7 @@ public class FriendSlot : MonoBehaviour {
 		}
 	}
 	
-	public void SetAvatar(Texture2D _texture){
+	public void SetAvatar(Texture2D texture){
 		
 		Shader shader = Shader.Find("Unlit/Transparent Colored");
 		
@@ -240,7 +240,7 @@ public class FriendSlot : MonoBehaviour {
 		material.name = "ForAvatar";
 		avatar.material = material;
 		
-		avatar.material.mainTexture = _texture;
+		avatar.material.mainTexture = texture;
 		
 		avatar.transform.localScale = new Vector3(avatarSize * AppConfig.Instance.dialogsMulty, avatarSize * AppConfig.Instance.dialogsMulty, 1);
 	}
@@ -254,9 +254,7 @@ public class FriendSlot : MonoBehaviour {
 				loadingImage = new WWW(_imageURL);
 			}
 			catch(System.Exception e){
-				System.Exception err = e;
-				
-				throw err;
+				throw e;
 			}
 			
 			if(loadingImage != null){

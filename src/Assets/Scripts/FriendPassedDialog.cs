@@ -101,19 +101,16 @@ public class FriendPassedDialog : MonoBehaviour
 	}
 	
 	IEnumerator LoadAvatar(UserVO user, UITexture avatar) {
-		string _imageURL = user.photo_Path;
-		if (!string.IsNullOrEmpty(_imageURL)) {
+		string imageURL = user.photo_Path;
+		if (!string.IsNullOrEmpty(imageURL)) {
             WWW loadingImage = null;
             try
             {
-                loadingImage = new WWW(_imageURL);
+                loadingImage = new WWW(imageURL);
             }
             catch (Exception e)
             {
-
-                Exception err = e;
-
-                throw err;
+                throw e;
             }
             
             if (loadingImage != null)
