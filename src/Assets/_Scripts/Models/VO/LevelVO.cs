@@ -36,7 +36,6 @@ public class LevelVO : BaseData
 		tasks = new List<int>();
 		tasks_values = new List<int>();
 		cards = new List<CardProperties>();
-		return;
 	}
 
 	protected override void fillData(Amf3Object data)
@@ -48,13 +47,11 @@ public class LevelVO : BaseData
 		stars[1] = (int)stars_array.DenseArray[1];
 		stars[2] = (int)stars_array.DenseArray[2];
 		properties = (string)data["properties"];
-		return;
 	}
 
 	public void InitLevelData()
 	{
-		string json_text = properties;
-		var level_json = SimpleJSON.JSON.Parse(json_text);
+		var level_json = SimpleJSON.JSON.Parse(properties);
 		mode = NodeToString(level_json["mode"]);
 		cards_deck = System.Int32.Parse((string)level_json["cards_deck"]);
 		if (mode == "puzzle")
@@ -169,13 +166,12 @@ public class LevelVO : BaseData
 			time_bonus = System.Int32.Parse((string)level_json["time_bonus"]);
 			level_time = System.Int32.Parse((string)level_json["level_time"]);
 		}
-		return;
 	}
 
 	private string NodeToString(SimpleJSON.JSONNode node)
 	{
 		var text = node.ToString();
 		text = text.Substring(1, text.Length - 2);
-		return (string)text;
+		return text;
 	}
 }
