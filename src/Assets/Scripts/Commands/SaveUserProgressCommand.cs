@@ -37,10 +37,10 @@ public class SaveUserProgressCommand  {
 			PlayerModel.Instance.player.stars[current_level] = LevelModel.Instance.stars;
 
 			// overall score calculation
-			int p_os = 0;
+			int overall_score = 0;
 			for (int i = 0; i < PlayerModel.Instance.player.hi_scores.Count; i++) {
 				if (PlayerModel.Instance.player.hi_scores.ContainsKey(i)) {
-					p_os = p_os + PlayerModel.Instance.player.hi_scores[i];
+					overall_score = overall_score + PlayerModel.Instance.player.hi_scores[i];
 				}
 			}
 			int stars_before_counted = PlayerModel.Instance.player.overall_stars;
@@ -58,12 +58,12 @@ public class SaveUserProgressCommand  {
 			if (stars_counted > stars_before_counted) {
 				// run throw treasures
 				for (int o = 0; o < AppConfig.Instance.TREASURES.Count; o++) {
-					TreasureVO _trs = AppConfig.Instance.TREASURES[o];
+					TreasureVO treasure = AppConfig.Instance.TREASURES[o];
 					
-					if (_trs.id >= PlayerModel.Instance.player.treasures) {
-						if (stars_counted == _trs.stars || (stars_before_counted < _trs.stars && stars_counted > _trs.stars)) {
-							PlayerModel.Instance.player.coins_difference += _trs.coins;
-							PlayerModel.Instance.player.cash_difference += _trs.cash;
+					if (treasure.id >= PlayerModel.Instance.player.treasures) {
+						if (stars_counted == treasure.stars || (stars_before_counted < treasure.stars && stars_counted > treasure.stars)) {
+							PlayerModel.Instance.player.coins_difference += treasure.coins;
+							PlayerModel.Instance.player.cash_difference += treasure.cash;
 							LevelModel.Instance.is_treasure_won = true;
 							PlayerModel.Instance.player.treasures++;
 							PlayerModel.Instance.player.treasures_added++;
@@ -73,7 +73,7 @@ public class SaveUserProgressCommand  {
 				}
 			}
 			
-			PlayerModel.Instance.player.overall_score = p_os;
+			PlayerModel.Instance.player.overall_score = overall_score;
 			
 			
 		}
@@ -150,13 +150,13 @@ public class SaveUserProgressCommand  {
 
 
 			if (PlayerModel.Instance.player.lives < PlayerModel.Instance.player.life_slots) {
-				double _timeToRefill = ((double)Resolver.Resolve(dataContent, "lives") - (int)lives)*(double)AppConfig.Instance.LIFE_REFILL_TIME;
+				double timeToRefill = ((double)Resolver.Resolve(dataContent, "lives") - (int)lives)*AppConfig.Instance.LIFE_REFILL_TIME;
 
-				_timeToRefill = AppConfig.Instance.LIFE_REFILL_TIME - _timeToRefill;
-				_timeToRefill = System.Math.Round(_timeToRefill); 
+				timeToRefill = AppConfig.Instance.LIFE_REFILL_TIME - timeToRefill;
+				timeToRefill = System.Math.Round(timeToRefill); 
 				
-				_timeToRefill = ChronoModel.Instance.current_time + _timeToRefill;
-				ChronoModel.Instance.life_refill_time = (int)_timeToRefill;
+				timeToRefill = ChronoModel.Instance.current_time + timeToRefill;
+				ChronoModel.Instance.life_refill_time = (int)timeToRefill;
 			}
 			else {
 				ChronoModel.Instance.life_refill_time = 0;
