@@ -12,7 +12,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 	public AudioSource music;
 
 	private RemoteManagerSimple _remote_manager_simple;
-	private RemoteManager remote_menager;
+	private RemoteManager remote_manager;
 
 	public void StartCommand() {
 		AppConfig.Instance.loginManager.loaderCapsule.currentScore = 10;
@@ -32,7 +32,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 				AMFRequest request = new AMFRequest(AppConfig.Instance.LIVE_SERVICE, AppConfig.Instance.REMOVE_LIFE_METHOD, array);
 				request.successHandler += OnRemoveLiveSuccess;
 				request.failHandler += OnRemoveLifeFail;
-				remote_menager.Call(request);
+				remote_manager.Call(request);
 			} else {
 				OnRemoveLiveSuccess(null);
 			}
@@ -100,11 +100,11 @@ public class ApplicationInitCommand : MonoBehaviour {
 				PlayerModel.Instance.player.lives = (int)lives_d;
 				PlayerModel.Instance.player.life_slots = (int)lives.AssociativeArray["lifeSlots"];
 				if (PlayerModel.Instance.player.lives < PlayerModel.Instance.player.life_slots) {
-					double temp_double = ((double)lives.AssociativeArray["lives"] - (int)lives_d) * AppConfig.Instance.LIFE_REFILL_TIME;
-					temp_double = AppConfig.Instance.LIFE_REFILL_TIME - temp_double;
-					temp_double = Math.Round(temp_double);
-					temp_double = ChronoModel.Instance.current_time + temp_double;
-					ChronoModel.Instance.life_refill_time = (int)temp_double;
+					double timeToRefill = ((double)lives.AssociativeArray["lives"] - (int)lives_d) * AppConfig.Instance.LIFE_REFILL_TIME;
+					timeToRefill = AppConfig.Instance.LIFE_REFILL_TIME - timeToRefill;
+					timeToRefill = Math.Round(timeToRefill);
+					timeToRefill = ChronoModel.Instance.current_time + timeToRefill;
+					ChronoModel.Instance.life_refill_time = (int)timeToRefill;
 				} else {
 					ChronoModel.Instance.life_refill_time = 0;
 				}
@@ -177,8 +177,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 		url = AppConfig.Instance.REST_API_BASE_URL + "/mobileFbMerge/uid/" + PlayerModel.Instance.player.user_id + "/token/" + FacebookController.Instance.GetAccessToken();
 		string hash = AppConfig.Instance.Md5Sum(PlayerModel.Instance.player.user_id + FacebookController.Instance.GetAccessToken() + AppConfig.Instance.API_SECRET);
 
-		string temp_url = url;
-		url = temp_url + "/hash/" + hash + "/device_id/" + PlayerModel.Instance.device_id + "/format/json";
+		url = url + "/hash/" + hash + "/device_id/" + PlayerModel.Instance.device_id + "/format/json";
 
 		if(_remote_manager_simple == null) {
 			_remote_manager_simple = gameObject.GetComponent<RemoteManagerSimple>();
@@ -217,8 +216,8 @@ public class ApplicationInitCommand : MonoBehaviour {
 				PlayerModel.Instance.mobi_id = NodeToString(json_object ["userData"] ["userId"]);
 				Debug.Log("PlayerModel.Instance.mobi_id = " + PlayerModel.Instance.mobi_id);
 			}
-			int _is_bonus = int.Parse((string)json_object ["dailyBonus"] ["isBonus"]);
-			if (_is_bonus == 0) {
+			int isBonus = int.Parse((string)json_object ["dailyBonus"] ["isBonus"]);
+			if (isBonus == 0) {
 				AppModel.Instance.is_bonus = false;
 			} else {
 				AppModel.Instance.is_bonus = true;
@@ -288,11 +287,11 @@ public class ApplicationInitCommand : MonoBehaviour {
 			globalDataObject["userType"] = "fb";
 		}
 		AMFRequest.addGlobalHeader("data", false, globalDataObject);
-		if(remote_menager == null) {
-			remote_menager = gameObject.GetComponent<RemoteManager>();
-			remote_menager.AddHeader("Content-Type", "application/x-amf");
-			remote_menager.AddHeader("Accept-Encoding", "gzip,deflate,sdch");
-			remote_menager.url = AppConfig.Instance.GATEWAY_URL;
+		if(remote_manager == null) {
+			remote_manager = gameObject.GetComponent<RemoteManager>();
+			remote_manager.AddHeader("Content-Type", "application/x-amf");
+			remote_manager.AddHeader("Accept-Encoding", "gzip,deflate,sdch");
+			remote_manager.url = AppConfig.Instance.GATEWAY_URL;
 		}
 		Amf3Array args = new Amf3Array();
 		args.DenseArray.Add(new Amf3Array().DenseArray);
@@ -306,7 +305,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 		AMFRequest request = new AMFRequest(AppConfig.Instance.INIT_SERVICE, AppConfig.Instance.GAME_METHOD, args);
 		request.successHandler += OnRemoteResponse;
 		request.failHandler += OnRemoteFail;
-		remote_menager.Call(request);
+		remote_manager.Call(request);
 	}
 
 	private void OnRemoteResponse(System.Object data) {
@@ -330,7 +329,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 		int collectionNumber = items.DenseArray.Count;
 		ItemVO item_vo = null;
 		Amf3Object currentObject = null;
-		string temp_s = string.Empty;
+		string config_entry = string.Empty;
 		AppModel.Instance.items_library = new Dictionary<string,ItemVO>();
 		int i = 0;
 		while (i < collectionNumber) {
@@ -404,13 +403,13 @@ public class ApplicationInitCommand : MonoBehaviour {
 		AppConfig.Instance.TREASURES = new List<TreasureVO> ();
 		i = 0;
 		while (i < all_chests.Length) {
-			temp_s = all_chests [i];
-			string[] hs_s = temp_s.Split (new char[]{ '_' });
+			config_entry = all_chests [i];
+			string[] chest_fields = config_entry.Split (new char[]{ '_' });
 			TreasureVO t_vo = new TreasureVO ();
-			t_vo.cash = int.Parse (hs_s [2]);
-			t_vo.coins = int.Parse (hs_s [1]);
+			t_vo.cash = int.Parse (chest_fields [2]);
+			t_vo.coins = int.Parse (chest_fields [1]);
 			t_vo.id = i ;
-			t_vo.stars = int.Parse (hs_s [0]);
+			t_vo.stars = int.Parse (chest_fields [0]);
 			AppConfig.Instance.TREASURES.Add (t_vo);
 			i++;
 		}
@@ -430,8 +429,8 @@ public class ApplicationInitCommand : MonoBehaviour {
 		AppConfig.Instance.TUTORIALS = new Dictionary<int, int> ();
 		i = 0;
 		while (i < all_tutorials.Length) {
-			temp_s = all_tutorials [i];
-			string[] tut = temp_s.Split (new char[]{ '_' });
+			config_entry = all_tutorials [i];
+			string[] tut = config_entry.Split (new char[]{ '_' });
 			int tut_id = int.Parse (tut [0]);
 			int tut_level = int.Parse (tut [1]);
 
@@ -445,8 +444,8 @@ public class ApplicationInitCommand : MonoBehaviour {
 		i = 0;
 		
 		while (i < all_f_helpers.Length) {
-			temp_s = all_f_helpers [i];
-			string[] f_help = temp_s.Split (new char[]{ '_' });
+			config_entry = all_f_helpers [i];
+			string[] f_help = config_entry.Split (new char[]{ '_' });
 			int helper_level = int.Parse (f_help [0]);
 			FriendHelperVO friend_helper_vo = new FriendHelperVO ();
 			friend_helper_vo.chance = int.Parse (f_help [1]);
@@ -528,7 +527,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 			collectionNumber = gifts.DenseArray.Count;
 			GiftVO gift_vo = null;
 			currentObject = null;
-			temp_s = string.Empty;
+			config_entry = string.Empty;
 			i = 0;
 
 			while (i < collectionNumber) {
@@ -673,11 +672,11 @@ public class ApplicationInitCommand : MonoBehaviour {
 			globalDataObject["userType"] = "fb";
 		}
 		AMFRequest.addGlobalHeader("data", false, globalDataObject);
-		if(remote_menager == null) {
-			remote_menager = gameObject.GetComponent<RemoteManager>();
-			remote_menager.AddHeader("Content-Type", "application/x-amf");
-			remote_menager.AddHeader("Accept-Encoding", "gzip,deflate,sdch");
-			remote_menager.url = AppConfig.Instance.GATEWAY_URL;
+		if(remote_manager == null) {
+			remote_manager = gameObject.GetComponent<RemoteManager>();
+			remote_manager.AddHeader("Content-Type", "application/x-amf");
+			remote_manager.AddHeader("Accept-Encoding", "gzip,deflate,sdch");
+			remote_manager.url = AppConfig.Instance.GATEWAY_URL;
 		}
 		Amf3Array args = new Amf3Array();
 		args.DenseArray.Add(new Amf3Array().DenseArray);
@@ -687,7 +686,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 		AMFRequest request = new AMFRequest(AppConfig.Instance.INIT_SERVICE, AppConfig.Instance.GAME_METHOD, args);
 		request.successHandler += OnRemoteLevelsResponse;
 		request.failHandler += OnRemoteFail;
-		remote_menager.Call(request);
+		remote_manager.Call(request);
 	}
 
 	private void OnRemoteLevelsResponse(System.Object data) {
