@@ -34,7 +34,7 @@ public class AppModel : MonoBehaviour
 
 	private int _query_inventory_tries = 0;
 
-	private int mapBackroundCount = 11;
+	private int mapBackgroundCount = 11;
 
 	// -------------------------------------------------------------------------
 	// -------------------------------------------------------------------------
@@ -94,7 +94,7 @@ public class AppModel : MonoBehaviour
 
 		string backgroundsPath = AppConfig.Instance.GATEWAY_URL.Replace("/gateway.php", AppConfig.Instance.RESOURCES_PART_URL) + "/" + downloadSourceType + "/" + WWW.EscapeURL(deviceName) + "/";
 		
-		for(int i = 3; i <= mapBackroundCount; i++)
+		for(int i = 3; i <= mapBackgroundCount; i++)
 		{
 			if(i == 7)
 			{
@@ -109,9 +109,7 @@ public class AppModel : MonoBehaviour
 				downloadSourceName = "map" + i + ".jpg";
 			}
 
-			string tmpStorePath = Application.persistentDataPath;
-			
-			string storePath = Path.Combine(tmpStorePath, downloadSourceType);
+			string storePath = Path.Combine(Application.persistentDataPath, downloadSourceType);
 			storePath = Path.Combine(storePath, deviceName);
 			storePath = Path.Combine(storePath, downloadSourceName);
 
@@ -178,9 +176,7 @@ public class AppModel : MonoBehaviour
 				{
 					downloadSourceName = "zone-" + i + ".jpg";
 
-					string tmpStorePath = Application.persistentDataPath;
-
-					string storePath = Path.Combine(tmpStorePath, downloadSourceType);
+					string storePath = Path.Combine(Application.persistentDataPath, downloadSourceType);
 					storePath = Path.Combine(storePath, deviceName);
 					storePath = Path.Combine(storePath, downloadSourceName);
 
@@ -207,9 +203,7 @@ public class AppModel : MonoBehaviour
 
 		downloadSourceName = "zone-" + zoneToGet + ".jpg";
 		
-		string tmpStorePath2 = Application.persistentDataPath;
-		
-		string storePath2 = Path.Combine(tmpStorePath2, downloadSourceType);
+		string storePath2 = Path.Combine(Application.persistentDataPath, downloadSourceType);
 		storePath2 = Path.Combine(storePath2, deviceName);
 		storePath2 = Path.Combine(storePath2, downloadSourceName);
 		
@@ -250,9 +244,7 @@ public class AppModel : MonoBehaviour
 	{
 		string deviceName = retinaProAtlasController.realDeviceName;
 		
-		string tmpStorePath = Application.persistentDataPath;
-
-		string storePath = Path.Combine(tmpStorePath, downloadSourceType);
+		string storePath = Path.Combine(Application.persistentDataPath, downloadSourceType);
 
 		if(!Directory.Exists(storePath))
 		{
@@ -288,9 +280,7 @@ public class AppModel : MonoBehaviour
 	{
 		string deviceName = retinaProAtlasController.realDeviceName;
 		
-		string tmpStorePath = Application.persistentDataPath;
-
-		string storePath = Path.Combine(tmpStorePath, downloadSourceType);
+		string storePath = Path.Combine(Application.persistentDataPath, downloadSourceType);
 		
 		if(!Directory.Exists(storePath))
 		{
@@ -476,8 +466,7 @@ public class AppModel : MonoBehaviour
 	
 	private IEnumerator SendStats(string method, WWWForm sendData)
 	{
-		string targetURL = "";
-		targetURL = AppConfig.Instance.STATS_URL + method;
+		string targetURL = AppConfig.Instance.STATS_URL + method;
 		WWW www = new WWW(targetURL, sendData);
 		yield return www;
 		www.Dispose();
