@@ -31,7 +31,7 @@ public class BaseData
 
 	public void setProperty(string name, object property)
 	{
-		MemberInfo[] members = base.GetType().GetMember(name);
+		MemberInfo[] members = GetType().GetMember(name);
 	}
 
 	public BaseData Clone()
