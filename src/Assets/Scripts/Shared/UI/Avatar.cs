@@ -36,8 +36,8 @@ public class Avatar : MonoBehaviour {
                     onLoaded();
                 }
             } else {
-                string[] sides  = _imageURL.Split('.');
-                if (sides.Length > 0 && sides[sides.Length - 1] != "gif") {
+                string[] parts  = _imageURL.Split('.');
+                if (parts.Length > 0 && parts[parts.Length - 1] != "gif") {
                     StartCoroutine(LoadImage());
                 }
                 
