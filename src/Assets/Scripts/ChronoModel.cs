@@ -92,13 +92,13 @@ public class ChronoModel : MonoBehaviour
 			minutes -= seconds;
 			minutes /=60;
 
-			string sData = seconds.ToString();
-			if(sData.Length == 1)
+			string secondsText = seconds.ToString();
+			if(secondsText.Length == 1)
 			{
-				sData = "0" + sData;
+				secondsText = "0" + secondsText;
 			}
 
-			lives_time = minutes.ToString() + ":" + sData;
+			lives_time = minutes.ToString() + ":" + secondsText;
 		}
 		else if(life_refill_time > 0)
 		{
