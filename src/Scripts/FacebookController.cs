@@ -678,7 +678,7 @@ public class FacebookController : MonoBehaviourGUI
 
 			string data_str = requestData ["data"].ToString();
 
-			JSONNode GiftData = JSON.Parse(data_str);
+			JSONNode giftData = JSON.Parse(data_str);
 
 			GiftVO gvo = new GiftVO ();
 			UserVO sender;
@@ -695,7 +695,7 @@ public class FacebookController : MonoBehaviourGUI
 				sender.username = fromUserName;
 			}
 			gvo.sender = sender;
-			gvo.label = GiftData["data"]["gift"];
+			gvo.label = giftData["data"]["gift"];
 			if (string.IsNullOrEmpty(gvo.label))
 			{
 				Debug.Log("[FacebookController] [UpdateGifts] JSON data Error. giftdata[data][gift] is NULL or empty");
@@ -704,7 +704,7 @@ public class FacebookController : MonoBehaviourGUI
 
 			gvo.label = gvo.label.ToLower ();
 			gvo.request_id = requestData ["id"] as string;
-			gvo.quantity = int.Parse(GiftData["data"]["qty"]);
+			gvo.quantity = int.Parse(giftData["data"]["qty"]);
 			if (gvo.label == AppConfig.Instance.GIFT_DWARF){
 				gvo.name = TextUtil.Instance.GetText("booster_" + AppConfig.BOOST_DWARF);
 			}else if (gvo.label == AppConfig.Instance.GIFT_ELF){
