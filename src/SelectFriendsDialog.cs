@@ -223,7 +223,7 @@ public class SelectFriendsDialog : MonoBehaviour
 		
 		for (int i = 1; i <= 5; i++)
 		{
-			barPanel.alpha = (float)i/5.0f;
+			barPanel.alpha = i/5.0f;
 			yield return new WaitForEndOfFrame();
 		}
 		
