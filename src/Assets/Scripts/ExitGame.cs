@@ -55,7 +55,7 @@ public class ExitGame : MonoBehaviour
 	}
 	
 	private void EndGame(ClickSenderEvent cse){
-		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click") as AudioClip);
+		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		
 		if (LevelModel.Instance.level.mode == "puzzle"){
 			if (game_go == null) game_go = GameObject.Find("Game");
@@ -67,7 +67,7 @@ public class ExitGame : MonoBehaviour
 	}
 	
 	private void CloseMe(ClickSenderEvent cse = null) {
-		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click") as AudioClip);
+		if (_pop_ups_controller.Audio_Source) _pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		
 		NGUITools.SetActive (this.gameObject, false);
 		LevelModel.Instance.PauseLevel(false);
