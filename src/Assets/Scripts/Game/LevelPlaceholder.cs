@@ -160,7 +160,7 @@ public class LevelPlaceholder : MonoBehaviour
 		if(user != null)
 		{
 			GameObject avatar = NGUITools.AddChild(gameObject, avatarPlaceholder);
-			LevelPlaceholderAvatar lp_avatar = avatar.GetComponent<LevelPlaceholderAvatar>() as LevelPlaceholderAvatar;
+			LevelPlaceholderAvatar lp_avatar = avatar.GetComponent<LevelPlaceholderAvatar>();
 			lp_avatar.levelPlaceholder = this;
 			lp_avatar.Init(photo_path, user);
 		}

@@ -24,7 +24,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(booster.gameObject, true);
 		
 		TweenColor tween = TweenColor.Begin(booster.gameObject, 0.01f, new Color(0.4f, 0.4f, 0.4f));
-		ClickSender btn = gameObject.GetComponent<ClickSender>() as ClickSender;
+		ClickSender btn = gameObject.GetComponent<ClickSender>();
 		btn.is_locked = false;
 		btn.click_sender_event.action = "tip";
 		btn.MouseClick += ShowTip;
@@ -39,7 +39,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(booster.gameObject, true);
 		
 		TweenColor tween = TweenColor.Begin(booster.gameObject, 0.01f, Color.gray);
-		ClickSender btn = gameObject.GetComponent<ClickSender>() as ClickSender;
+		ClickSender btn = gameObject.GetComponent<ClickSender>();
 		btn.is_locked = false;
 		btn.click_sender_event.action = "panel";
 		btn.MouseClick -= ShowTip;
@@ -54,7 +54,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(booster.gameObject, true);
 		
 		TweenColor tween = TweenColor.Begin(booster.gameObject, 0.01f, Color.white);
-		ClickSender btn = gameObject.GetComponent<ClickSender>() as ClickSender;
+		ClickSender btn = gameObject.GetComponent<ClickSender>();
 		btn.is_locked = false;
 		btn.click_sender_event.action = "panel";
 		btn.MouseClick -= ShowTip;
