@@ -65,7 +65,7 @@ public class HUD : MonoBehaviour {
 	private List<GameObject> openedTooltips;
 
 	void Start () {
-		_pop_ups_controller_cs = pop_ups_controller.GetComponent<PopUpsController>() as PopUpsController;
+		_pop_ups_controller_cs = pop_ups_controller.GetComponent<PopUpsController>();
 		
 		_cash_txt = cash_txt.GetComponent<UILabel>();
 		_coins_txt = coins_txt.GetComponent<UILabel>();
@@ -109,7 +109,7 @@ public class HUD : MonoBehaviour {
 		ToggleVisual m_vis = music_btn_go.GetComponent<ToggleVisual>();
 		m_vis.TurnOn(AppModel.Instance.Music);
 		
-		AudioSource src = base.gameObject.GetComponent<AudioSource>();
+		AudioSource src = gameObject.GetComponent<AudioSource>();
 		src.enabled = true;
 		src.time = AppConfig.Instance.stoppedMusic;
 		AppConfig.Instance.stoppedMusic = 0f;
@@ -303,7 +303,7 @@ public class HUD : MonoBehaviour {
 	}
 	
 	private void MusicToggle(ClickSenderEvent cse) {
-		AudioSource src = base.gameObject.GetComponent<AudioSource>();
+		AudioSource src = gameObject.GetComponent<AudioSource>();
 		src.enabled = true;
 		
 		if (AppModel.Instance.Music == true)
@@ -539,8 +539,7 @@ public class HUD : MonoBehaviour {
 	}
 	
 	private void OnTickHandler() {
-		string text = ChronoModel.Instance.lives_time;
-		string my_text = text;
+		string my_text = ChronoModel.Instance.lives_time;
 		if (ChronoModel.Instance.locale_name != string.Empty) {
 			my_text = TextUtil.Instance.GetText(ChronoModel.Instance.locale_name, new string[] {ChronoModel.Instance.lives_time});
 		}
