@@ -935,12 +935,12 @@ public class PreLevelPuzzle : MonoBehaviour
 		}
 		
 		string name = string.Empty;
-		string label = "coins";
+		string currency = "coins";
 		string price = string.Empty;
 		string description = string.Empty;
 	
-		float z_index = 0.0f;
-		float angle   = 100.0f;
+		float width  = 0.0f;
+		float height = 100.0f;
 		
 		ItemVO  item = AppModel.Instance.items_library[AppConfig.BOOST_UNDO];
 		
@@ -1010,7 +1010,7 @@ public class PreLevelPuzzle : MonoBehaviour
 		
 		GameObject tooltip_go = NGUITools.AddChild(cse.clicked_game_object.transform.parent.gameObject, tooltip);
 		TooltipManager tm = tooltip_go.GetComponent<TooltipManager>();
-		tm.Init(cse.clicked_game_object.transform,name,label,price,description,z_index,angle);
+		tm.Init(cse.clicked_game_object.transform,name,currency,price,description,width,height);
 		
 		openedTooltips.Add(tooltip_go);
 	}	
