@@ -293,36 +293,36 @@ public class PreLevelPuzzle : MonoBehaviour
 			ClickSender cs = slot.GetComponent<ClickSender>();
 			cs.click_sender_event.clicked_game_object = _booster_slots[i].gameObject;
 			cs.click_sender_event.id = booster.name;
-			int idd = -1;
+			int buttonIndex = -1;
 			
 			if (booster.name == AppConfig.BOOST_EXTRA_CARDS) {
-				idd = 0;
+				buttonIndex = 0;
 			}
 			if (booster.name == AppConfig.BOOST_EXTRA_JOKER) {
-				idd = 1;
+				buttonIndex = 1;
 			}
 			if (booster.name == AppConfig.BOOST_SAVE_CARD) {
-				idd = 2;
+				buttonIndex = 2;
 			}
 			if (booster.name == AppConfig.BOOST_WILD_CARD) {
-				idd = 3;
+				buttonIndex = 3;
 			}
 			if (booster.name == AppConfig.BOOST_EXTRA_TIME) {
-				idd = 4;
+				buttonIndex = 4;
 			}
 			if (booster.name == AppConfig.BOOST_START_WITH_JOKER) {
-				idd = 0;
+				buttonIndex = 0;
 			}
 			if (booster.name == AppConfig.BOOST_UNLOCK_ALL_SLOTES) {
-				idd = 1;
+				buttonIndex = 1;
 			}
 			if (booster.name == AppConfig.BOOST_ADD_JOKERS) {
-				idd = 2;
+				buttonIndex = 2;
 			}
 			if (booster.name == AppConfig.BOOST_ADD_CARDS_AND_JOKERS) {
-				idd = 3;
+				buttonIndex = 3;
 			}
-			cs.click_sender_event.id_int = idd;
+			cs.click_sender_event.id_int = buttonIndex;
 			cs.MouseClick += DeselectBoosterTop;					
 			
 			i++;			
@@ -631,14 +631,14 @@ public class PreLevelPuzzle : MonoBehaviour
 		
 		//remove add time
 		_time_task = true;
-		List<int> levelTusks = AppModel.Instance.levels_library[LevelModel.Instance.current_level-1].tasks;
-		bool fd = false;
-		for (int i = 0; i < levelTusks.Count; i++) {
-			if (levelTusks[i] == 2) {
-				fd = true;
+		List<int> levelTasks = AppModel.Instance.levels_library[LevelModel.Instance.current_level-1].tasks;
+		bool hasTimeTask = false;
+		for (int i = 0; i < levelTasks.Count; i++) {
+			if (levelTasks[i] == 2) {
+				hasTimeTask = true;
 			}
 		}
-		if (!fd) {
+		if (!hasTimeTask) {
 			_time_task = false;
 			_booster_buttons.RemoveAt(_booster_buttons.Count-1);
 		}
@@ -871,13 +871,13 @@ public class PreLevelPuzzle : MonoBehaviour
 						
 			if (lives_array != null) 
 			{
-				double u = System.Math.Floor((double)lives_array.AssociativeArray["lives"]);
-				PlayerModel.Instance.player.lives = (int)u;
+				double lives_count = System.Math.Floor((double)lives_array.AssociativeArray["lives"]);
+				PlayerModel.Instance.player.lives = (int)lives_count;
 				PlayerModel.Instance.player.life_slots = (int)lives_array.AssociativeArray["lifeSlots"];
 				
 				if (PlayerModel.Instance.player.lives < PlayerModel.Instance.player.life_slots) 
 				{				
-					double first_live = ((double)lives_array.AssociativeArray["lives"]-(int)u)*AppConfig.Instance.LIFE_REFILL_TIME;
+					double first_live = ((double)lives_array.AssociativeArray["lives"]-(int)lives_count)*AppConfig.Instance.LIFE_REFILL_TIME;
 					first_live = AppConfig.Instance.LIFE_REFILL_TIME-first_live;
 					first_live = System.Math.Round(first_live);
 					first_live = ChronoModel.Instance.current_time+first_live;					
