@@ -13,7 +13,7 @@ public class Carousel:MonoBehaviour {
 	
 	private int _division;
 	
-	private bool removeDrug;
+	private bool removeDrag;
 	
 	public float max_scale = 1.2f;
 	
@@ -36,7 +36,7 @@ public class Carousel:MonoBehaviour {
 	
 	public void AddScroll(int direction) {
 		_drag_me = true;
-		removeDrug = true;
+		removeDrag = true;
 		
 		_pressed_time = 0.5f;
 		
@@ -108,8 +108,8 @@ public class Carousel:MonoBehaviour {
 				_prev_x = cur_x;
 			}
 			
-			if(removeDrug){
-				removeDrug = false;
+			if(removeDrag){
+				removeDrag = false;
 				_drag_me = false;
 			}
 		}
