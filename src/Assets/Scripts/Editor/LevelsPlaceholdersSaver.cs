@@ -47,20 +47,20 @@ public class LevelsPlaceholdersSaver : MonoBehaviour
         }
 
         var j_root = new JSONObject(JSONObject.Type.ARRAY);
-        var lvls = container.GetComponentsInChildren<Gate>();
+        var gates = container.GetComponentsInChildren<Gate>();
         int num = 1;
         
-        foreach (var l in lvls)
+        foreach (var gate in gates)
         {
-            var j_lvl = new JSONObject(JSONObject.Type.OBJECT);
-            j_lvl.AddField("num", num);
-            j_lvl.AddField("x", Mathf.RoundToInt(l.gameObject.transform.localPosition.x));
-            j_lvl.AddField("y", Mathf.RoundToInt(l.gameObject.transform.localPosition.y));
+            var j_gate = new JSONObject(JSONObject.Type.OBJECT);
+            j_gate.AddField("num", num);
+            j_gate.AddField("x", Mathf.RoundToInt(gate.gameObject.transform.localPosition.x));
+            j_gate.AddField("y", Mathf.RoundToInt(gate.gameObject.transform.localPosition.y));
             
-            var gateSprite = l.gate.GetComponent<UISprite>();
-            j_lvl.AddField("sprite", gateSprite.spriteName);
+            var gateSprite = gate.gate.GetComponent<UISprite>();
+            j_gate.AddField("sprite", gateSprite.spriteName);
             
-            j_root.Add(j_lvl);
+            j_root.Add(j_gate);
             num++;
         }
         
@@ -83,17 +83,17 @@ public class LevelsPlaceholdersSaver : MonoBehaviour
         }
 
         var j_root = new JSONObject(JSONObject.Type.ARRAY);
-        var lvls = container.GetComponentsInChildren<Chest>();
+        var chests = container.GetComponentsInChildren<Chest>();
         int num = 1;
         
-        foreach (var l in lvls)
+        foreach (var chest in chests)
         {
-            var j_lvl = new JSONObject(JSONObject.Type.OBJECT);
-            j_lvl.AddField("num", num);
-            j_lvl.AddField("x", Mathf.RoundToInt(l.gameObject.transform.localPosition.x));
-            j_lvl.AddField("y", Mathf.RoundToInt(l.gameObject.transform.localPosition.y));
+            var j_chest = new JSONObject(JSONObject.Type.OBJECT);
+            j_chest.AddField("num", num);
+            j_chest.AddField("x", Mathf.RoundToInt(chest.gameObject.transform.localPosition.x));
+            j_chest.AddField("y", Mathf.RoundToInt(chest.gameObject.transform.localPosition.y));
             
-            j_root.Add(j_lvl);
+            j_root.Add(j_chest);
             num++;
         }
         
