@@ -618,7 +618,7 @@ public class Intro : MonoBehaviour
 
                 diffPos.z = -1;
                 placeholder.transform.localPosition = diffPos;
-                LevelPlaceholder tmp = placeholder.GetComponent<LevelPlaceholder>();
+                LevelPlaceholder levelPlaceholder = placeholder.GetComponent<LevelPlaceholder>();
 
                 if (_levelsFriends.ContainsKey(iNum))
                 {
@@ -628,11 +628,11 @@ public class Intro : MonoBehaviour
                     }
                 }
 
-                _levels[iNum] = tmp;
-                tmp.level_id = iNum;
-                tmp.ui_label.text = iNum.ToString();
-                tmp.MouseClick += StartLevel;
-                tmp.LookNew();
+                _levels[iNum] = levelPlaceholder;
+                levelPlaceholder.level_id = iNum;
+                levelPlaceholder.ui_label.text = iNum.ToString();
+                levelPlaceholder.MouseClick += StartLevel;
+                levelPlaceholder.LookNew();
             }
         }
 
@@ -823,53 +823,53 @@ public class Intro : MonoBehaviour
 
         for (int iNum = startWorkIteration; iNum <= endWorkIteration; iNum++)
         {
-            LevelPlaceholder tmp;
+            LevelPlaceholder levelPlaceholder;
 
-            tmp = packManager.levels[localNum];
+            levelPlaceholder = packManager.levels[localNum];
 
             JSONObject level = (JSONObject)levelsJSON["levels"].list[iNum-1];
             Vector3 pos = new Vector3((float)level["x"].n, (float)level["y"].n, 0) * mapMulty;
 
             pos.z = -1;
-            tmp.tr.parent = levelsContainer;
-            tmp.tr.localPosition = pos;
+            levelPlaceholder.tr.parent = levelsContainer;
+            levelPlaceholder.tr.localPosition = pos;
 
             if (level["t"] != null)
             {
                 if (level["t"].str == "l")
                 {
-                    tmp.avatarPosition = AvatarPosition.Left;
+                    levelPlaceholder.avatarPosition = AvatarPosition.Left;
                 }
                 if (level["t"].str == "r")
                 {
-                    tmp.avatarPosition = AvatarPosition.Right;
+                    levelPlaceholder.avatarPosition = AvatarPosition.Right;
                 }
                 if (level["t"].str == "b")
                 {
-                    tmp.avatarPosition = AvatarPosition.Bottom;
+                    levelPlaceholder.avatarPosition = AvatarPosition.Bottom;
                 }
             }
 
-            NGUITools.SetActive(tmp.gameObject, true);
-            _levels[iNum] = tmp;
-            tmp.level_id = iNum;
-            tmp.ui_label.text = iNum.ToString();
-            tmp.MouseClick += StartLevel;
+            NGUITools.SetActive(levelPlaceholder.gameObject, true);
+            _levels[iNum] = levelPlaceholder;
+            levelPlaceholder.level_id = iNum;
+            levelPlaceholder.ui_label.text = iNum.ToString();
+            levelPlaceholder.MouseClick += StartLevel;
 
             if (iNum == PlayerModel.Instance.player.max_level)
             {
                 if (PlayerModel.Instance.player.stars.ContainsKey(iNum - 1))
                 {
-                    tmp.ShowStars(PlayerModel.Instance.player.stars[iNum - 1]);
-                    tmp.LookNormal();
+                    levelPlaceholder.ShowStars(PlayerModel.Instance.player.stars[iNum - 1]);
+                    levelPlaceholder.LookNormal();
                 }
                 else
                 {
-                    tmp.LookNew();
+                    levelPlaceholder.LookNew();
                     if (LevelModel.Instance.has_advanced_level && iNum >= 2)
                     {
                         // Switch off not passed etc level
-                        NGUITools.SetActive(tmp.gameObject, false);
+                        NGUITools.SetActive(levelPlaceholder.gameObject, false);
 
                         StartCoroutine(ShowBaloon(iNum));
                     }
@@ -879,32 +879,32 @@ public class Intro : MonoBehaviour
             {
                 if (PlayerModel.Instance.player.stars.ContainsKey(iNum - 1))
                 {
-                    tmp.ShowStars(PlayerModel.Instance.player.stars[iNum - 1]);
+                    levelPlaceholder.ShowStars(PlayerModel.Instance.player.stars[iNum - 1]);
                 }
-                tmp.LookNormal();
+                levelPlaceholder.LookNormal();
             }
 
             if (iNum == currentLevelNum)
             {
                 string imageURL = PlayerModel.Instance.player.photo_Path;
-                tmp.ShowPhoto(imageURL, PlayerModel.Instance.player);
-                _current_level_placeholder = tmp;
+                levelPlaceholder.ShowPhoto(imageURL, PlayerModel.Instance.player);
+                _current_level_placeholder = levelPlaceholder;
             }
             else if (PlayerModel.Instance.friendsToLevels.ContainsKey(iNum))
             {
                 string imageURL = PlayerModel.Instance.friendsToLevels[iNum].photo_Path;
-                tmp.ShowPhoto(imageURL, PlayerModel.Instance.friendsToLevels[iNum]);
+                levelPlaceholder.ShowPhoto(imageURL, PlayerModel.Instance.friendsToLevels[iNum]);
             }
 
             if (_max_level_placeholder == null)
             {
-                _max_level_placeholder = tmp;
+                _max_level_placeholder = levelPlaceholder;
             }
             else
             {
-                if (_max_level_placeholder.level_id < tmp.level_id)
+                if (_max_level_placeholder.level_id < levelPlaceholder.level_id)
                 {
-                    _max_level_placeholder = tmp;
+                    _max_level_placeholder = levelPlaceholder;
                 }
             }
 
