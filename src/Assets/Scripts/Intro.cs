@@ -774,7 +774,7 @@ public class Intro : MonoBehaviour
                     _levelsFriends[i] = lp;
                 }
 
-                JSONObject level = (JSONObject)levelsJSON["levels"].list[i - 1];
+                JSONObject level = levelsJSON["levels"].list[i - 1];
                 Vector3 pos = new Vector3((float)level["x"].n, (float)level["y"].n, 0) * mapMulty;
 
                 pos.z = -1;
@@ -827,7 +827,7 @@ public class Intro : MonoBehaviour
 
             levelPlaceholder = packManager.levels[localNum];
 
-            JSONObject level = (JSONObject)levelsJSON["levels"].list[iNum-1];
+            JSONObject level = levelsJSON["levels"].list[iNum-1];
             Vector3 pos = new Vector3((float)level["x"].n, (float)level["y"].n, 0) * mapMulty;
 
             pos.z = -1;
