@@ -170,20 +170,20 @@ public class LevelPlaceholder : MonoBehaviour
 		}
 	}
 	
-	public void ShowStars(int a)
+	public void ShowStars(int starCount)
 	{
-		stars = a;
+		stars = starCount;
 		
 		if(!reInited)
 			return;
 		
-		if(a == 1)
+		if(starCount == 1)
 			starSprite.spriteName = "star_1";
 		else
-		if(a == 2)
+		if(starCount == 2)
 			starSprite.spriteName = "star_2";
 		else
-		if(a == 3)
+		if(starCount == 3)
 			starSprite.spriteName = "star_3";
 		else // Stars == 0 	
 			NGUITools.SetActive(starSprite.gameObject, false);
