@@ -144,7 +144,7 @@ public class TutorialView : MonoBehaviour
 					arrow_2_go.transform.localPosition = new Vector3(255 + but_add, 30, 0) * AppConfig.Instance.dialogsMulty;
 					
 					pos = new Vector3(0, 0, 0);
-					pos.y = (float)Screen.height * 0.69f * AppConfig.Instance.pixelSize + bg_go.transform.localScale.y * 0.5f * AppConfig.Instance.pixelSize - but_add * AppConfig.Instance.dialogsMulty;
+					pos.y = Screen.height * 0.69f * AppConfig.Instance.pixelSize + bg_go.transform.localScale.y * 0.5f * AppConfig.Instance.pixelSize - but_add * AppConfig.Instance.dialogsMulty;
 					pos.x = -185 * AppConfig.Instance.dialogsMulty - but_add * AppConfig.Instance.dialogsMulty;
 					pos.z = -5;
 					

@@ -30,8 +30,8 @@ public class StoryImg : MonoBehaviour
         _file_name = "story_" + _img_number.ToString();
         _imageURL = server_url + _file_name + ".jpg";
         
-        _width = Mathf.FloorToInt((float)Screen.width * AppConfig.Instance.pixelSize);
-        _height = Mathf.FloorToInt((float)Screen.height * AppConfig.Instance.pixelSize);
+        _width = Mathf.FloorToInt(Screen.width * AppConfig.Instance.pixelSize);
+        _height = Mathf.FloorToInt(Screen.height * AppConfig.Instance.pixelSize);
         
         string path = Application.persistentDataPath;
         string fileName = Path.Combine(path, _file_name + ".png");
