@@ -47,8 +47,8 @@ public class LanguageSelector : MonoBehaviour
         }
 
         // show current flag panel
-        GameObject cur_dobj = _current_flags[TextUtil.Instance.current_language];
-        NGUITools.SetActive(cur_dobj, true);
+        GameObject cur_flag = _current_flags[TextUtil.Instance.current_language];
+        NGUITools.SetActive(cur_flag, true);
 
         ClickSender cs = change_lang_go.GetComponent<ClickSender>();
         cs.MouseClick += new ClickSender.SendClick(ChangeLanguage);
@@ -63,8 +63,8 @@ public class LanguageSelector : MonoBehaviour
             GameObject go = elem.Value;
             NGUITools.SetActive(go, false);
         }
-        GameObject cur_dobj = _current_flags[cse.id];
-        NGUITools.SetActive(cur_dobj, true);
+        GameObject cur_flag = _current_flags[cse.id];
+        NGUITools.SetActive(cur_flag, true);
         
     }
     private void ChangeLanguage(ClickSenderEvent cse)
