@@ -98,10 +98,10 @@ public class BonusDaily : MonoBehaviour {
 		} else {
 			dbs.NotOwned();
 			// open store and buy for it
-			ClickSender temp_cs3 = dbs.buy_btn_go.GetComponent<ClickSender>();
-			temp_cs3.click_sender_event.id = AppConfig.Instance.BOOSTER_COINS;
-			temp_cs3.click_sender_event.panel_id = "permanent_booster";
-			temp_cs3.MouseClick += OnBuy;			
+			ClickSender buy_cs = dbs.buy_btn_go.GetComponent<ClickSender>();
+			buy_cs.click_sender_event.id = AppConfig.Instance.BOOSTER_COINS;
+			buy_cs.click_sender_event.panel_id = "permanent_booster";
+			buy_cs.MouseClick += OnBuy;			
 		}
 		
 		_total_coins += AppConfig.Instance.DAILY_BONUS;
